@@ -1,0 +1,28 @@
+using System.Runtime.CompilerServices;
+
+using AI.Movement.Services;
+using GALRANIA.AI;
+using CB.Systems;
+using GALRANIA.WorldGen;
+
+using NodeCanvas.Framework;
+
+using UnityEngine;
+
+namespace GALRANIA.ActionTasks
+{
+	/// <summary>
+	/// Copies the spawn area's bounds to the blackboard and succeeds at once.
+	/// </summary>
+	public class SetBoundsFromSpawnArea : ActionTask 
+	{
+        public BBParameter<ISpawnArea> spawnArea;
+        public BBParameter<Bounds> bounds;
+
+        protected override void OnExecute()
+		{
+            this.bounds.value = this.spawnArea.value.GetSpawnBounds();
+            this.EndAction(true);
+		}
+	}
+}

@@ -1,0 +1,105 @@
+using UnityEngine;
+using Sirenix.Serialization;
+using Sirenix.OdinInspector;
+using FMODUnity;
+using FMOD.Studio;
+using MEC;
+using GaltaRa.Util;
+using GaltaRa.Core;
+using GaltaRa.Save;
+using GaltaRa.Debugging;
+using GaltaRa.Objects;
+using GaltaRa.UI;
+using GALRANIA.Objects;
+using GALRANIA.Input;
+using GALRANIA.Extensions;
+using GALRANIA.Audio;
+using GALRANIA.Messages;
+using GALRANIA.Save;
+using GALRANIA.Save.Settings;
+using GALRANIA.Streaming;
+using GALRANIA.Utils;
+using GALRANIA.Weapons;
+using GALRANIA.WorldGen;
+using GALRANIA.WorldGen.ProceduralSpacialObjects;
+namespace GALRANIA.Audio
+{
+    /// <summary>
+    /// Sets a global FMOD parameter while the player is in the zone, then restores the previous
+    /// value on exit.
+    /// </summary>
+    [AddComponentMenu("GALRANIA Audio/GALRANIA Global Parameter Trigger")]
+    public class GlobalParameterTrigger : SimpleStreamableObject
+    {
+        [SerializeField]
+        [ParamRef]
+        private string parameter;
+
+        [SerializeField]
+        private float value;
+
+        [SerializeField]
+        private EventTrigger trigger;
+
+        [SerializeField]
+        private bool ignoreSeekSpeed;
+
+        [SerializeField]
+        private bool ignoreSeekSpeedOnReset;
+
+        float originalValue;
+        public override void OnStreamableEnable(IStreamableParent parent)
+        {
+            if (trigger != null)
+            {
+                trigger.onEnterTrigger += OnEnterTrigger;
+                trigger.onExitTrigger += OnExitTrigger;
+            }
+            if (trigger.PlayerInCollider())
+            {
+                HandleEnter();
+            }
+        }
+        public override void OnStreamableDisable()
+        {
+            if (trigger != null)
+            {
+                trigger.onEnterTrigger -= OnEnterTrigger;
+                trigger.onExitTrigger -= OnExitTrigger;
+            }
+        }
+
+
+        void OnEnterTrigger(Collider collider)
+        {
+            if (collider.IsColliderPlayer())
+            {
+                HandleEnter();
+            }
+        }
+        void HandleEnter()
+        {
+            // The value is saved on each enter, so a second enter without an exit would record the
+            // trigger's own value as the one to restore.
+            RuntimeManager.StudioSystem.getParameterByName(parameter, out originalValue);
+            // The last argument tells FMOD to skip the parameter's seek speed, so the value
+            // changes at once.
+            RuntimeManager.StudioSystem.setParameterByName(parameter, value, ignoreSeekSpeed);
+        }
+        void OnExitTrigger(Collider collider)
+        {
+            if (collider.IsColliderPlayer())
+            {
+                HandleExit();
+            }
+        }
+        void HandleExit()
+        {
+            RuntimeManager.StudioSystem.setParameterByName(parameter, originalValue, ignoreSeekSpeedOnReset);
+        }
+        void OnDrawGizmos()
+        {
+            Gizmos.DrawIcon(transform.position, "CBComponents/GlobalParameterTrigger.png", true);
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using UnityEngine;
+using Sirenix.Serialization;
+using Sirenix.OdinInspector;
+using FMODUnity;
+using FMOD.Studio;
+using MEC;
+using GaltaRa.Util;
+using GaltaRa.Core;
+using GaltaRa.Save;
+using GaltaRa.Debugging;
+using GaltaRa.Objects;
+using GaltaRa.UI;
+using GALRANIA.Objects;
+using GALRANIA.Input;
+using GALRANIA.Extensions;
+using GALRANIA.Audio;
+using GALRANIA.Messages;
+using GALRANIA.Save;
+using GALRANIA.Save.Settings;
+using GALRANIA.Streaming;
+using GALRANIA.Utils;
+using GALRANIA.Weapons;
+using GALRANIA.WorldGen;
+using GALRANIA.WorldGen.ProceduralSpacialObjects;
+namespace GALRANIA.Audio
+{
+    /// <summary>
+    /// Plays an FMOD snapshot while the player is inside the zone.
+    /// </summary>
+    [AddComponentMenu("GALRANIA Audio/GALRANIA Mixer Snapshot Trigger")]
+    public class MixerSnapshotTrigger : SimpleStreamableObject
+    {
+        bool incorrectPath
+        {
+            get
+            {
+                return !snapshotPath.StartsWith("snapshot:");
+            }
+        }
+
+        [SerializeField]
+        [EventRef]
+        private string snapshotPath;
+
+        [SerializeField]
+        private EventTrigger trigger;
+
+        SerializedID snapshotID;
+
+        public override void OnStreamableEnable(IStreamableParent parent)
+        {
+            if (trigger != null)
+            {
+                trigger.onEnterTrigger += OnEnterTrigger;
+                trigger.onExitTrigger += OnExitTrigger;
+            }
+            if (trigger.PlayerInCollider())
+            {
+                HandleEnter();
+            }
+        }
+        public override void OnStreamableDisable()
+        {
+            if (trigger != null)
+            {
+                trigger.onEnterTrigger -= OnEnterTrigger;
+                trigger.onExitTrigger -= OnExitTrigger;
+            }
+        }
+        void OnEnterTrigger(Collider other)
+        {
+            if (other.IsColliderPlayer())
+            {
+                HandleEnter();
+            }
+        }
+        void HandleEnter()
+        {
+            // Only paths in the snapshot: form are played; other event paths are ignored.
+            if (snapshotPath.StartsWith("snapshot:"))
+            {
+                GameServices.audioController.PlaySnapshot(snapshotPath, out snapshotID);
+            }
+
+        }
+        void OnExitTrigger(Collider other)
+        {
+            if (other.IsColliderPlayer())
+            {
+                HandleExit();
+            }
+        }
+        void HandleExit()
+        {
+            // This runs even if nothing was played, passing whatever snapshotID currently holds.
+            GameServices.audioController.StopSnapshot(snapshotID);
+        }
+        void OnDrawGizmos()
+        {
+            Gizmos.DrawIcon(transform.position, "CBComponents/SnapshotTrigger.png", true);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using GALRANIA;
+using GALRANIA.Player;
+using CB.SCP;
+using GALRANIA.Streaming;
+using MEC;
+using UnityEngine;
+
+namespace GALRANIA.Audio
+{
+	[System.Serializable]
+	public class StanceAudioInfo
+	{
+		public float stepModeID;
+	}
+}

@@ -1,0 +1,58 @@
+using GALRANIA.Messages;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GALRANIA.Interactables
+{
+    /// <summary>
+    /// Lever that opens its doors when set Up and closes them otherwise, refusing to move while any
+    /// door is switching.
+    /// </summary>
+    public class DoorLever : Lever
+    {
+
+        [SerializeField]
+        private List<Door> _targetDoors;
+
+        protected override bool canToggle
+        {
+            get
+            {
+                for (int i = 0; i < _targetDoors.Count; i++)
+                {
+                    if (_targetDoors[i].switchingStates)
+                        return false;
+                }
+                return true;
+            }
+        }
+
+        public override void OnStreamableEnable(Streaming.IStreamableParent parent)
+        {
+            base.OnStreamableEnable(parent);
+            // Subscribed on every enable, with no matching removal here.
+            onLeverToggled += OnLeverToggled;
+        }
+
+
+        private void OnLeverToggled(LeverState newState)
+        {
+            if(newState == LeverState.Up)
+            {
+                for (int i = 0; i < _targetDoors.Count; i++)
+                {
+                    _targetDoors[i].OpenViaScript(false);
+                }
+            }
+            else
+            {
+                for (int i = 0; i < _targetDoors.Count; i++)
+                {
+                    _targetDoors[i].CloseViaScript(false);
+                }
+            }
+        }
+
+
+    }
+}

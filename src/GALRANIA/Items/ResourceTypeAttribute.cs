@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace GALRANIA.Items
+{
+	public class ResourceTypeAttribute : PropertyAttribute
+	{
+	}
+}

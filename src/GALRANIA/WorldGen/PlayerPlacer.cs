@@ -1,0 +1,17 @@
+using System;
+using GALRANIA.Utils;
+using GALRANIA.WorldGen.Utilities;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace GALRANIA.WorldGen
+{
+	/// <summary>
+	/// Called by Map only for games that have not been saved.
+	/// </summary>
+	[Serializable]
+	public abstract class PlayerPlacer
+	{
+		public abstract void Place(GeneratedMap map, Transform playerTransform);
+	}
+}
