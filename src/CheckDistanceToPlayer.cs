@@ -1,5 +1,4 @@
 using GALRANIA.Movement;
-using RenderingPluginInterface;
 using UnityEngine;
 
 /// <summary>

@@ -7,6 +7,7 @@ using GALRANIA.Settings;
 using GALRANIA.Utils;
 using MEC;
 using GALRANIA.Integration.Discord;
+using GALRANIA.Movement;
 
 /// <summary>
 /// Persistent singleton that owns the game state machine and the time scale. Most of its state is

@@ -130,7 +130,7 @@ public class EventTrigger : SimpleStreamableObject
     }
 
     [Obsolete("Register is deprecated, please subscribe to onEnterTrigger / onExitTrigger instead.")]
-    public void Register(Action<Collider> enterAction, System.Action<Collider> exitAction)
+    public void Register(Action<Collider> enterAction, System.Action<Collider> exitAction = null)
     {
         RegisterActions(enterAction, exitAction);
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GALRANIA.Cache;
 using GALRANIA.Settings;
 using GALRANIA.Streaming;
 using I2.Loc;

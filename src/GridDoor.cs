@@ -13,7 +13,7 @@ using Sirenix.Serialization;
 /// Door that joins two streamed rooms, feeds their sectors to its portal and persists its open
 /// state under a key built from the injected deterministic ID.
 /// </summary>
-public class GridDoor : Door, IRoomPrefabConnector
+public class GridDoor : Door, IRoomPrefabConnector, ISectorConnector, ILocationConnector, IStreamableParent
 {
     [SerializeField, Tooltip("Whether to save the door's open / closed state")]
     private bool _saveDoorState = true;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CB.Save.GameSave.Interface;
 using GALRANIA.Streaming;
 
 [RequireComponent(typeof(SerializedIDComponent))]

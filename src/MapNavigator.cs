@@ -1,5 +1,6 @@
 using UnityEngine;
 using Rewired;
+using GALRANIA.Movement;
 
 public class MapNavigator : MonoBehaviour
 {

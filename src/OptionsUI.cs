@@ -33,7 +33,7 @@ public class OptionsUI : CanvasController
     private bool optionsHaveChanged;
     public GameObject warning;
 
-    private Player rewiredPlayer;
+    private Rewired.Player rewiredPlayer;
     
     private TMP_Text graphicsButtonText;
     private TMP_Text generalButtonText;

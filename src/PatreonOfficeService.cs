@@ -74,7 +74,7 @@ public class PatreonOfficeService : SimpleMapService
             {
                 yield return Timing.WaitForOneFrame;
             }
-            loadedOffices.Add(new LoadedOffice(officesToLoad[i].officeData, Instantiate(officeLoadOp.asset)));
+            loadedOffices.Add(new LoadedOffice(officesToLoad[i].officeData, UnityEngine.Object.Instantiate(officeLoadOp.asset)));
         }
         onComplete.Invoke(loadedOffices);
     }

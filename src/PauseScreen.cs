@@ -13,7 +13,7 @@ using GALRANIA.Audio;
 /// </summary>
 public class PauseScreen : CanvasController
 {
-    Player rewiredPlayer;
+    Rewired.Player rewiredPlayer;
 
     [SerializeField] SoundEventData _clickSound;
 

@@ -1,6 +1,5 @@
 using GALRANIA.Audio;
 using GALRANIA.LookObjects;
-using GALRANIA.Physics;
 using GALRANIA.Utils;
 using MEC;
 using System.Collections.Generic;

@@ -8,6 +8,7 @@ using GALRANIA.Interactables;
 using GALRANIA.Messages;
 using GALRANIA.Audio;
 using GALRANIA;
+using GALRANIA.Movement;
 
 /// <summary>
 /// Player health, sprint stamina and save state. Health changes are broadcast so other systems

@@ -302,7 +302,7 @@ public class PlayerBlink : MonoBehaviour
             blinkSystemActive = true;
             blinkInterval.Start(true);
             Messenger.Broadcast(GameEvents.BlinkSystemActive);
-            _blinkHeartbeatLoop.Play(loop: true);
+            _blinkHeartbeatLoop.Play();
             darkenCornersEffect.enabled = true;
             darkenCornersEffect.Size = hiddenDarkenSize;
             darkenCornersEffect.Smooth = hiddenDarkenSmooth;
@@ -320,7 +320,7 @@ public class PlayerBlink : MonoBehaviour
         {
             blinkSystemActive = false;
             blinkInterval.StopAndReset();
-            _blinkHeartbeatLoop.Stop(graceful: true);
+            _blinkHeartbeatLoop.Stop(allowFadeout: true);
             darkenCornersEffect.enabled = false;
 
             if (eyesShut)

@@ -4,12 +4,10 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 using DG.Tweening;
 using GALRANIA.Messages;
-using SupaFast;
 using Rewired;
 using UnityEngine.Rendering.PostProcessing;
 using DistantLands.Cozy;
 using PigeonCoopToolkit.Effects.Trails;
-using GALRANIA.Player;
 
 /// <summary>
 /// Player-facing camera that layers field of view from a base value, a sprint increase, right-click

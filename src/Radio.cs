@@ -1,5 +1,4 @@
 using GALRANIA.Audio;
-using CB.Save;
 using GALRANIA.Streaming;
 using GALRANIA.Utils;
 using UnityEngine;

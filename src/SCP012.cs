@@ -1,4 +1,3 @@
-using CB.Quantum;
 using GALRANIA.Streaming;
 using GALRANIA.UI;
 using UnityEngine;

@@ -6,8 +6,6 @@ using MEC;
 using GALRANIA.Audio;
 using GALRANIA.Items;
 using GALRANIA.Streaming;
-using CB.Quantum;
-using CB.Input;
 using GALRANIA.Messages;
 using GALRANIA.Interactables;
 using DG.Tweening;

@@ -5,7 +5,6 @@ using System.Linq;
 using GALRANIA;
 using GALRANIA.AI;
 using GALRANIA.Items;
-using CB.Localization;
 using GALRANIA.Messages;
 using GALRANIA.UI;
 using GALRANIA.Utils;

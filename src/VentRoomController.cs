@@ -5,7 +5,6 @@ using GALRANIA.Interactables;
 using GALRANIA.Interactables.Components;
 using GALRANIA.Messages;
 using GALRANIA.Streaming;
-using GALRANIA.Streaming.LightLoading;
 using GALRANIA.Utils;
 using DG.Tweening;
 using MEC;

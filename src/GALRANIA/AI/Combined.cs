@@ -489,8 +489,6 @@ namespace GALRANIA.Cutscenes
 
 namespace GALRANIA.Dynamics
 {
-	public delegate void ArgonBoxDoorOpenEvent();
-
 	/// <summary>
 	/// The explicit values fix each name's integer, so a stored or serialized number keeps meaning
 	/// the same state. The values rise in the listed order, from DepletedCanister = 0 to Open = 10.
@@ -511,15 +509,14 @@ namespace GALRANIA.Dynamics
 		Open = 10
 	}
 
-	public delegate void ArgonCanisterInsertedEvent();
-
 	public enum ArgonScreenState
 	{
 		Replace = 0,
 		Ready = 1,
 		Purging = 2,
 		Pressurizing = 3,
-		Complete = 4
+		Complete = 4,
+		_init = 5
 	}
 
 	public enum ElevatorMoveDirection
@@ -531,12 +528,6 @@ namespace GALRANIA.Dynamics
 	public delegate void MovingElevatorStart(float duration, int targetFloor, ElevatorMoveDirection direction);
 
 	public delegate void MovingElevatorStop();
-
-	public delegate void PressureChangeEvent(float currentPressure);
-
-	public delegate void PressurizationBeginEvent();
-
-	public delegate void PressurizationEndEvent();
 }
 
 namespace GALRANIA.Entities
@@ -799,7 +790,8 @@ namespace GALRANIA.Streaming
 	{
 		disabled,
 		enabling,
-		enabled
+		enabled,
+		unloading
 	}
 
 	public delegate void PrecombineDisabledEvent(PrecombineHandler precombineHandler);

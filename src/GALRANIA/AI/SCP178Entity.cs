@@ -1,5 +1,4 @@
 using GALRANIA.Audio;
-using CB.FPS;
 using GALRANIA.Messages;
 using GALRANIA.Timers;
 using GALRANIA.Utils;

@@ -9,7 +9,6 @@ using GALRANIA.Timers;
 using GALRANIA.Utils;
 using GALRANIA.WorldGen;
 using MEC;
-using MemoryLib.Core.Save;
 using Pathfinding;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -1,6 +1,5 @@
 using GALRANIA.Messages;
 using GALRANIA.Utils;
-using MemoryLib.Core.Save;
 using UnityEngine;
 using GALRANIA.Streaming;
 

@@ -1,4 +1,3 @@
-using AI.Pathfinding;
 using GALRANIA.Utils;
 using Pathfinding;
 using UnityEngine;

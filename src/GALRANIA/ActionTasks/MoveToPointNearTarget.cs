@@ -5,7 +5,6 @@ using Pathfinding;
 using NodeCanvas.Framework;
 
 using ParadoxNotion.Design;
-using CB.Systems;
 using GALRANIA.WorldGen;
 using GALRANIA.Utils;
 

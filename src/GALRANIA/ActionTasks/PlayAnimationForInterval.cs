@@ -4,7 +4,6 @@ using ParadoxNotion;
 using ParadoxNotion.Design;
 using Animancer;
 using GALRANIA.Animations;
-using GALRANIA.Player;
 using GALRANIA.Utils;
 using PlayerInput = Rewired.Player;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using AI.Pathfinding;
 using GALRANIA.AI;
 
 namespace GALRANIA.ActionTasks

@@ -1,8 +1,6 @@
 using System.Runtime.CompilerServices;
 
-using AI.Movement.Services;
 using GALRANIA.AI;
-using CB.Systems;
 using GALRANIA.WorldGen;
 
 using NodeCanvas.Framework;

@@ -6,7 +6,6 @@ using GALRANIA.AI;
 using GALRANIA.LookObjects;
 using GALRANIA.WorldGen;
 using System.Collections.Generic;
-using GALRANIA.Player;
 using Pathfinding;
 
 namespace GALRANIA.ActionTasks

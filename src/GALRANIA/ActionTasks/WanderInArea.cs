@@ -9,7 +9,6 @@ using ParadoxNotion.Design;
 using Sirenix.OdinInspector;
 using GALRANIA.Utils;
 using GALRANIA.WorldGen;
-using CB.Systems;
 
 
 namespace GALRANIA.ActionTasks

@@ -6,7 +6,6 @@ using NodeCanvas.Framework;
 
 using ParadoxNotion.Design;
 using GALRANIA.AI;
-using AI.Movement.Services;
 using Animancer;
 
 namespace GALRANIA.ActionTasks

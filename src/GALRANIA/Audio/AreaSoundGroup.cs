@@ -6,24 +6,11 @@ using Sirenix.OdinInspector;
 using FMODUnity;
 using FMOD.Studio;
 using MEC;
-using GaltaRa.Util;
-using GaltaRa.Core;
-using GaltaRa.Save;
-using GaltaRa.Debugging;
-using GaltaRa.Objects;
-using GaltaRa.UI;
-using GALRANIA.Objects;
-using GALRANIA.Input;
-using GALRANIA.Extensions;
 using GALRANIA.Audio;
 using GALRANIA.Messages;
-using GALRANIA.Save;
-using GALRANIA.Save.Settings;
 using GALRANIA.Streaming;
 using GALRANIA.Utils;
-using GALRANIA.Weapons;
 using GALRANIA.WorldGen;
-using GALRANIA.WorldGen.ProceduralSpacialObjects;
 namespace GALRANIA.Audio
 {
     /// <summary>

@@ -4,7 +4,6 @@ using FMODUnity;
 using FMOD.Studio;
 using UnityEngine.Serialization;
 using MEC;
-using CB.Math;
 
 namespace GALRANIA.Audio
 {

@@ -2,21 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Sirenix.Serialization;
 using Sirenix.OdinInspector;
-using GaltaRa.Util;
-using GaltaRa.Core;
 using GALRANIA.WorldGen;
-using GALRANIA.Save;
-using GALRANIA.Save.Settings;
 using GALRANIA.Audio;
-using GALRANIA.WorldGen.ProceduralSpacialObjects;
-using GaltaRa.Debugging;
-using GaltaRa.Objects;
 using GALRANIA.Messages;
-using GALRANIA.Objects;
-using GALRANIA.Weapons;
-using GALRANIA.Spirits;
-using GALRANIA.Bindings;
-using GaltaRa.UI;
 using MEC;
 using GALRANIA.Utils;
 using GALRANIA.UI;
@@ -107,7 +95,7 @@ namespace GALRANIA.Audio
             Messenger.RemoveListener<ILocation>(GameEvents.PlayerEnteredLocation, OnFirstLocation);
             removedFirst = true;
             CheckTriggers();
-            if (location is RadialGridMap.CoreRoomPrefab)
+            if (location is WorldGen.RadialGridMap.CoreRoomPrefab)
             {
                 inCoreRoom = true;
                 if (!IsInTrigger())
@@ -130,7 +118,7 @@ namespace GALRANIA.Audio
         void OnLocationChange(ILocation location)
         {
             CheckTriggers();
-            if (location is RadialGridMap.CoreRoomPrefab)
+            if (location is WorldGen.RadialGridMap.CoreRoomPrefab)
             {
                 inCoreRoom = true;
                 if (!IsInTrigger())

@@ -2,24 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using Sirenix.Serialization;
 using Sirenix.OdinInspector;
-using GaltaRa.Util;
-using GaltaRa.Core;
-using GALRANIA.Save;
-using GaltaRa.Debugging;
-using GaltaRa.Objects;
 using GALRANIA.Messages;
-using GALRANIA.Objects;
-using GALRANIA.Weapons;
-using GALRANIA.Spirits;
-using GALRANIA.Bindings;
-using GaltaRa.UI;
 using GALRANIA.Audio;
 using MEC;
 using GALRANIA.Streaming;
 using FMODUnity;
 using FMOD;
 using GALRANIA.Utils;
-using GALRANIA.Extensions;
 namespace GALRANIA.Audio
 {
     /// <summary>

@@ -4,6 +4,7 @@ using GALRANIA.Messages;
 using FMODUnity;
 using MEC;
 using UnityEngine;
+using GALRANIA.Movement;
 
 namespace GALRANIA.Audio
 {

@@ -3,11 +3,7 @@ using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using FMODUnity;
 using FMOD.Studio;
-using GaltaRa.Core;
-using GaltaRa.Objects;
-using GALRANIA.Objects;
 using GALRANIA.Audio;
-using GALRANIA.Save;
 using GALRANIA.Streaming;
 namespace GALRANIA.Audio
 {

@@ -1,6 +1,4 @@
 using GALRANIA;
-using GALRANIA.Player;
-using CB.SCP;
 using GALRANIA.Streaming;
 using MEC;
 using UnityEngine;

@@ -4,6 +4,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using MEC;
 using GALRANIA.Streaming;
+using GALRANIA.SpawnEvents;
 
 
 

@@ -32,7 +32,7 @@ namespace GALRANIA.Dynamics
         /// </summary>
         private void OnElevatorMoveStart(float duration, int targetFloor, ElevatorMoveDirection direction)
         {
-            if (direction == ElevatorMoveDirection.Up)
+            if (direction == ElevatorMoveDirection.up)
             {
                 _upButtonAnimator.PlayState();
             }
@@ -47,8 +47,8 @@ namespace GALRANIA.Dynamics
         /// </summary>
         private void OnElevatorMoveStop()
         {
-            _upButtonAnimator.Stop(immediately: true);
-            _downButtonAnimator.Stop(immediately: true);
+            _upButtonAnimator.Stop();
+            _downButtonAnimator.Stop();
         }
     }
 }

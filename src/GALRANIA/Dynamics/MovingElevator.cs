@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GALRANIA.Narrative;
 using DG.Tweening;
 using UnityEngine;
 using GALRANIA.Streaming;
@@ -170,7 +169,7 @@ namespace GALRANIA.Dynamics
             _movingSound.Play();
 
             // An equal height counts as DOWN.
-            ElevatorMoveDirection direction = targetFloor.data.floorHeight > _elevatorTransform.position.y ? ElevatorMoveDirection.UP : ElevatorMoveDirection.DOWN;
+            ElevatorMoveDirection direction = targetFloor.data.floorHeight > _elevatorTransform.position.y ? ElevatorMoveDirection.up : ElevatorMoveDirection.down;
             onElevatorMoveStart?.Invoke(moveDuration, targetFloorIndex, direction);
             
             // Smooth towards the position of the floor
@@ -180,7 +179,7 @@ namespace GALRANIA.Dynamics
                 }
             );
 
-            if (direction == ElevatorMoveDirection.UP)
+            if (direction == ElevatorMoveDirection.up)
             {
                 tween.SetEase(_moveUpCurve);
             }

@@ -16,7 +16,7 @@ namespace GALRANIA.Events
         /// Runs once per instance; later calls return early, so the hallway is never turned twice
         /// or back.
         /// </summary>
-        public void CheckRotationDirection(RadialGridMap.CoreRoomPrefab coreRoomPrefab)
+        public void CheckRotationDirection(WorldGen.RadialGridMap.CoreRoomPrefab coreRoomPrefab)
         {
             if (rotationHandled == true)
             {

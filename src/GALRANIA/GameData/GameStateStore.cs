@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using ALVILIO.Databases;
 using GALRANIA.Utils;
 using UnityEngine;
 using GALRANIA.Messages;

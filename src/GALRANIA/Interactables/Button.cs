@@ -11,7 +11,7 @@ namespace GALRANIA.Interactables
     /// <summary>
     /// Base click behaviour for buttons: the base click plus an optional sound on this object.
     /// </summary>
-    public class Button : Interactables.ClickableObject
+    public class Button : ClickableObject
     {
         [SerializeField]
         protected SoundEventData buttonSound;

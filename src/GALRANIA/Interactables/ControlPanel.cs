@@ -52,7 +52,7 @@ namespace GALRANIA.Interactables
             // Stops any previous activation sound so rapid toggles do not stack it.
             _activationSound.Stop(true);
             _activationSound.Play();
-            if (_state == ControlPanelState.Closed)
+            if (_state == ControlPanelState.closed)
             {
                 Open();
                 // For one-shot panels the lever stops responding as soon as it starts opening.
@@ -108,7 +108,7 @@ namespace GALRANIA.Interactables
         {
             // An open panel that cannot be toggled again never registers the lever, so it stays
             // inert after reloading.
-            if (_state == ControlPanelState.Closed || _canBeToggledMultipleTimes)
+            if (_state == ControlPanelState.closed || _canBeToggledMultipleTimes)
             {
                 _lever.Register(OnLeverClicked);
             }
@@ -118,7 +118,7 @@ namespace GALRANIA.Interactables
             }
             // The screen texture is set from the serialized state, not the lever's current
             // position.
-            if (_state == ControlPanelState.Closed)
+            if (_state == ControlPanelState.closed)
             {
                 SetClosedTexture();
             }

@@ -1,7 +1,6 @@
 using GALRANIA.Animations;
 using GALRANIA.Audio;
 using GALRANIA.Items;
-using GALRANIA.Persistence;
 using GALRANIA.Streaming;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using GALRANIA.Interactables.Components;
 using GALRANIA.Messages;
 using GALRANIA.UI;
-using GALRANIA.UI.HUD;
 using MEC;
 using System.Collections.Generic;
 using UnityEngine;

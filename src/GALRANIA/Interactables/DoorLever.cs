@@ -5,7 +5,7 @@ using UnityEngine;
 namespace GALRANIA.Interactables
 {
     /// <summary>
-    /// Lever that opens its doors when set Up and closes them otherwise, refusing to move while any
+    /// Lever that opens its doors when set open and closes them otherwise, refusing to move while any
     /// door is switching.
     /// </summary>
     public class DoorLever : Lever
@@ -37,7 +37,7 @@ namespace GALRANIA.Interactables
 
         private void OnLeverToggled(LeverState newState)
         {
-            if(newState == LeverState.Up)
+            if(newState == LeverState.open)
             {
                 for (int i = 0; i < _targetDoors.Count; i++)
                 {

@@ -65,7 +65,7 @@ namespace GALRANIA.Interactables
                 return;
             }
 
-            if(_currentState == ItemSwapperState.Normal)
+            if(_currentState == ItemSwapperState.HasItemToTake)
             {
                 RemoveItem();                
             }
@@ -78,7 +78,7 @@ namespace GALRANIA.Interactables
         private void RemoveItem()
         {
             // Nothing changes unless the pickup reports success, so a refused pickup leaves the
-            // slot in Normal and clickable.
+            // slot in HasItemToTake and clickable.
             if(GameServices.pickupFactory.GetItem(_oldItem).OnPickup())
             {
                 removingItem = true;
@@ -127,7 +127,7 @@ namespace GALRANIA.Interactables
 
         public override InteractionData GetInteractionData()
         {
-            if(_currentState == ItemSwapperState.Normal)
+            if(_currentState == ItemSwapperState.HasItemToTake)
             {
                 return oldInteractionData;
             }
@@ -136,7 +136,7 @@ namespace GALRANIA.Interactables
                 return _newItemInteractionData;
             }
 
-            // Any state other than Normal or Empty has no prompt.
+            // Any state other than HasItemToTake or Empty has no prompt.
             return null;
         }        
     }

@@ -1,4 +1,3 @@
-using Sybenor;
 using MEC;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CB.SavedData;
 using GALRANIA.Audio;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,4 +1,3 @@
-using CB.SavedData;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using CB.SavedData;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

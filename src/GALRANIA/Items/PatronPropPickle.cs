@@ -1,7 +1,5 @@
 using GALRANIA.Animations;
 using GALRANIA.Items;
-using GALRANIA.Persistence;
-using GALRANIA.SaveData;
 using GALRANIA.Streaming;
 using GALRANIA.Utils;
 using DG.Tweening;

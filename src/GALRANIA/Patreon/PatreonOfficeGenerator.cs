@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CB.Extensions;
 using UnityEngine;
 using GALRANIA.Streaming;
 using GALRANIA.SaveLoad;
@@ -48,7 +47,7 @@ namespace GALRANIA.Patreon {
 		}
 
 		private void Start() {
-			officeService = GALRANIA.Engine.world.currentMap.GetMapService<PatreonOfficeService>();
+			officeService = Engine.world.currentMap.GetMapService<PatreonOfficeService>();
 		}
 
 		public void UnloadOffices() {

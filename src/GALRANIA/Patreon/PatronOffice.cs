@@ -1,8 +1,8 @@
 using System;
 using UnityEngine;
-using GALRANIA.Manipulators;
 using GALRANIA.Streaming;
 using Sirenix.OdinInspector;
+using GALRANIA.Inventory;
 
 #if UNITY_EDITOR
 using UnityEditor;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Sirenix.OdinInspector;
+using GALRANIA.Inventory;
 
 namespace GALRANIA.Patreon
 {

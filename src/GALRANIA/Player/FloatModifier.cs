@@ -3,8 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Serialization;
 
-namespace GALRANIA.Player
-{
     /// <summary>
     /// A flat or percentage change applied to a stat. A change to its amount is pushed to the
     /// owning stat through the callback set when it was added.
@@ -80,7 +78,6 @@ namespace GALRANIA.Player
         /// </summary>
         public static bool IsFlatModifier(FloatModifier modifier)
         {
-            return modifier.modifierType == ModifierType.Add || modifier.modifierType == ModifierType.subtract;
+            return modifier.modifierType == ModifierType.add || modifier.modifierType == ModifierType.subtract;
         }
     }
-}

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using GALRANIA.Messages;
 using UnityEngine;
 
-namespace GALRANIA.Player
-{
     //CREATE ASSET IN PROJECT
     [System.Serializable]
     [CreateAssetMenu(menuName = "CB/GameAssets/PlayerStat")]
@@ -51,7 +49,7 @@ namespace GALRANIA.Player
             for (int i = 0; i < flatModifiers.Count; i++)
             {
                 // Any type other than Add counts as a subtraction here.
-                if (flatModifiers[i].modifierType == ModifierType.Add)
+                if (flatModifiers[i].modifierType == ModifierType.add)
                 {
                     flatEditorAmount += flatModifiers[i].amount;
                 }
@@ -167,4 +165,3 @@ namespace GALRANIA.Player
             ApplyModifiers();
         }
     }
-}

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace GALRANIA.Player
-{
     [CreateAssetMenu(menuName = "CB/GameAssets/Player Stat Database")]
     public class PlayerStatDatabase : ScriptableObject
     {
@@ -26,4 +24,3 @@ namespace GALRANIA.Player
             return statInstances;
         }
     }
-}

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GALRANIA;
 
-namespace GALRANIA.Player
-{
     /// <summary>
     /// Per-player stat lookup by name. Initialize must be called before any other method.
     /// </summary>
@@ -66,4 +64,3 @@ namespace GALRANIA.Player
             stat.changeAction += action;
         }
     }
-}

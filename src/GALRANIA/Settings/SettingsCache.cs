@@ -1,6 +1,7 @@
 using GALRANIA.Messages;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
+using GALRANIA.Movement;
 
 namespace GALRANIA.Settings
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GALRANIA.FX.Visual_Effects;
 using DG.Tweening;
 using Unity.Collections;
 using Unity.Mathematics;
@@ -8,8 +7,6 @@ using UnityEngine;
 
 using TMPro;
 
-using GALRANIA.Contract;
-using GALRANIA.FX;
 using GALRANIA.Messages;
 
 using UnityEngine.PostProcessing;

@@ -1,7 +1,6 @@
 using MEC;
 using GALRANIA.Audio;
 using GALRANIA.Interactables;
-using CB.PlayerSaver;
 using GALRANIA.Streaming;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,12 +1,10 @@
 using GALRANIA.SaveLoad;
 using GALRANIA.Utils;
-using CommandSystem;
 using JetBrains.Annotations;
 using MEC;
 using System;
 using System.Collections.Generic;
 using Rewired.UI.ControlMapper;
-using SECTR_TimeWeather;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;

@@ -1,10 +1,8 @@
 using MEC;
 using System;
 using GALRANIA.Messages;
-using GALRANIA.Pooling;
 using GALRANIA.SaveLoad;
 using GALRANIA.WorldGen;
-using DecalSystem;
 using Rewired;
 using UnityEngine;
 

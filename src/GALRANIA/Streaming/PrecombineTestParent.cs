@@ -4,7 +4,6 @@ using MEC;
 using TerrainComposer2;
 using UnityEngine;
 using UnityEngine.Events;
-using Cities;
 
 namespace GALRANIA.Streaming
 {

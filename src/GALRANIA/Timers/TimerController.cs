@@ -65,7 +65,7 @@ namespace GALRANIA.Timers
         {
             // Timers tick during a game in progress and also on the main menu, and are frozen in
             // every other state.
-            if (Engine.GameInProgress == false && Engine.GameState != GameState.MainMenu)
+            if (Engine.GameInProgress == false && Engine.GameState != GameState.menu)
                 return;
             
             

@@ -44,7 +44,7 @@ namespace GALRANIA.UI
 
 		private bool isMasking;
 		private bool actionComplete;
-        private Player player;
+        private Rewired.Player player;
 
         /// <summary>
         /// Total hold time for completion, 1.15 s with the default values.

@@ -13,7 +13,7 @@ namespace GALRANIA.Utils
         /// <summary>
         ///  return a new rotated specified clockwise 
         /// </summary>
-        public static T[,] Rotate90<T>(T[,] original)
+        public static T[,] Rotate90<T>(this T[,] original)
         {
             //https://rosettacode.org/wiki/Matrix_transposition#C.23
 
@@ -39,14 +39,14 @@ namespace GALRANIA.Utils
             return rotated;
         }
 
-        public static T[,] Rotate180<T>(T[,] original)
+        public static T[,] Rotate180<T>(this T[,] original)
         {
             // Each quarter turn allocates a new array, so this builds two arrays and Rotate270
             // builds three.
             return Rotate90(Rotate90(original));
         }
 
-        public static T[,] Rotate270<T>(T[,] original)
+        public static T[,] Rotate270<T>(this T[,] original)
         {
             return Rotate90(Rotate90(Rotate90(original)));
         }

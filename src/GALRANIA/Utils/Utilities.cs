@@ -107,7 +107,7 @@ namespace GALRANIA.Utils
         /// Only 90 and 270 degrees change the footprint; 180 keeps the same extents, so it falls
         /// through unchanged like 0.
         /// </summary>
-        public static Bounds RotateBounds(Bounds input, RotateAngle rotateAngle)
+        public static Bounds RotateBounds(this Bounds input, RotateAngle rotateAngle)
         {
             switch (rotateAngle)
             {

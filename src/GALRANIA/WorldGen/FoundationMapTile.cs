@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using Utils = GALRANIA.Utils.Utilities;
 
 namespace GALRANIA.WorldGen
 {
+	using Utils = GALRANIA.Utils.Utilities;
 	/// <summary>
 	/// A tile's type and its four exit flags; Rotate replaces the exits rather than changing them
 	/// in place.

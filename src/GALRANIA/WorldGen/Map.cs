@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GALRANIA.Items;
 using GALRANIA.Messages;
-using CB.Rendering.FogOverrides;
 using ES3Types;
 using UnityEngine;
 using Utils = GALRANIA.Utils.Utilities;

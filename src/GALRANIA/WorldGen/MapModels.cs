@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Utils = GALRANIA.Utils.Utilities;
 
 namespace GALRANIA.WorldGen
 {
+	using Utils = GALRANIA.Utils.Utilities;
 	[Serializable]
 	public struct ClusterOffsets
 	{

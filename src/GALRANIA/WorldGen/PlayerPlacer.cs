@@ -1,6 +1,5 @@
 using System;
 using GALRANIA.Utils;
-using GALRANIA.WorldGen.Utilities;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

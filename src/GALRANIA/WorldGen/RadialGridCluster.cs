@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GALRANIA.WorldGen.Dimension;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

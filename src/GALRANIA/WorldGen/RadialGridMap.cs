@@ -3,7 +3,6 @@ using GALRANIA.Messages;
 using GALRANIA.Streaming;
 using System.Collections.Generic;
 using UnityEngine;
-using GALRANIA.Save;
 using GALRANIA.Utils;
 using System;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using GALRANIA.Audio;
 using GALRANIA.Streaming;
 using Sirenix.OdinInspector;
+using Sirenix.Serialization;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,4 +1,3 @@
-using GALRANIA.Paradrop;
 using GALRANIA.Utils;
 using UnityEngine;
 

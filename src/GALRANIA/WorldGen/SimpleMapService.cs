@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GALRANIA.Generation;
 namespace GALRANIA.WorldGen
 {
     public abstract class SimpleMapService : IMapService

@@ -16,7 +16,7 @@ namespace GALRANIA.Entities.Followers {
 
         public bool hasFollowers => _currentFollowers.Count > 0;
 
-        private Player player;
+        private Rewired.Player player;
 
         private void Awake() {
             // Input player 0 is fetched here.

@@ -1,6 +1,5 @@
 using System;
 using GALRANIA.Messages;
-using CB.SOLink;
 using GALRANIA.WorldGen;
 using NodeCanvas.Framework;
 using NodeCanvas.Tasks.Conditions;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GALRANIA.Messages;
-using CB.SOLink;
 using GALRANIA.WorldGen;
 using NodeCanvas.Framework;
 using NodeCanvas.Tasks.Conditions;

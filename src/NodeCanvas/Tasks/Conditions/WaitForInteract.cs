@@ -1,4 +1,3 @@
-using CB.Puzzle;
 using NodeCanvas.Framework;
 using UnityEngine;
 

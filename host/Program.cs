@@ -1,0 +1,62 @@
+// The start, in the Unity player's place: creates what the boot scene holds, runs the player loop at a fixed step and
+// hands each line typed on standard input to the in-game console, as its input field would.
+using System.Collections.Concurrent;
+using System.Reflection;
+using System.Threading;
+using GALRANIA.Integration.Discord;
+using GALRANIA.Movement;
+using SickDev.DevConsole;
+using UnityEngine;
+
+public static class Program
+{
+    // Frames still run after the end of input, so that what the last line started can finish.
+    private const int FramesAfterInput = 100;
+
+    public static int Main()
+    {
+        var lines = new BlockingCollection<string>();
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = System.Console.ReadLine()) != null)
+            {
+                lines.Add(line);
+            }
+            lines.CompleteAdding();
+        });
+        reader.IsBackground = true;
+
+        // The boot scene: the "Engine" object with Engine and its DiscordController, and a child with InputController.
+        var engineObject = new GameObject("Engine");
+        engineObject.SetActive(false);
+        var engine = engineObject.AddComponent<Engine>();
+        var discordController = engineObject.AddComponent<DiscordController>();
+        typeof(Engine).GetField("discordController", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, discordController);
+        var inputObject = new GameObject("InputController");
+        inputObject.transform.SetParent(engineObject.transform);
+        inputObject.AddComponent<InputController>();
+        engineObject.SetActive(true);
+
+        reader.Start();
+        int framesLeft = FramesAfterInput;
+        while (!UnityPlayer.quitRequested && framesLeft > 0)
+        {
+            UnityPlayer.Step();
+            while (lines.TryTake(out string line))
+            {
+                DevConsole.singleton.ExecuteCommand(line);
+            }
+            if (lines.IsCompleted)
+            {
+                framesLeft--;
+            }
+            else
+            {
+                Thread.Sleep((int)(Time.fixedDeltaTime * 1000));
+            }
+        }
+        Application.Quit();
+        return 0;
+    }
+}

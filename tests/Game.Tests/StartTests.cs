@@ -1,0 +1,38 @@
+using GALRANIA.Integration.Discord;
+using GALRANIA.Movement;
+using SickDev.DevConsole;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The job "start the game": the boot scene's objects go through Engine, GameServices and SceneLoader to the menu.
+/// </summary>
+public class StartTests : GameTest
+{
+    [Fact]
+    public void BootReachesTheMenuWithTheScenesAndServices()
+    {
+        var engineObject = new GameObject("Engine");
+        engineObject.SetActive(false);
+        var engine = engineObject.AddComponent<Engine>();
+        Set(engine, "discordController", engineObject.AddComponent<DiscordController>());
+        var inputObject = new GameObject("InputController");
+        inputObject.transform.SetParent(engineObject.transform);
+        inputObject.AddComponent<InputController>();
+        engineObject.SetActive(true);
+
+        Assert.True(UnityPlayer.StepUntil(() => SceneManager.GetActiveScene().name == SceneLoader.GAME_SCENE, 100));
+
+        Assert.Equal(GameState.menu, Engine.GameState);
+        foreach (string scene in new[] { SceneLoader.MENU_SCENE, SceneLoader.GAME_SCENE, SceneLoader.OPTIONS_SCENE })
+        {
+            Assert.True(SceneManager.GetSceneByName(scene).isLoaded, scene);
+        }
+        Assert.Same(engineObject, GameServices.audioController.gameObject);
+        Assert.Same(engineObject, GameServices.cutsceneManager.gameObject);
+        Assert.Same(engineObject, GameServices.console.gameObject);
+        Assert.Same(inputObject.GetComponent<InputController>(), Engine.playerInput);
+        Assert.Contains(DevConsole.singleton.entries, entry => entry.text.StartsWith("Click the button to the left of the input bar"));
+    }
+}
