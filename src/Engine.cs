@@ -179,8 +179,8 @@ public class Engine : MonoBehaviour
     private void Initialize()
     {
 
-        settings = Utilities.FindOrCreateComponent<SettingsLoader>(gameObject);
         playerInput = GetComponentInChildren<InputController>();
+        settings = Utilities.FindOrCreateComponent<SettingsLoader>(gameObject);
         sceneLoader = new SceneLoader();
 
     }

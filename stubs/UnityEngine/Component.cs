@@ -144,7 +144,7 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type)
         {
-            var instance = (ScriptableObject)ObjectCloner.CreateRaw(type);
+            var instance = (ScriptableObject)ObjectCloner.CreateSerialized(type);
             UnityPlayer.Send(instance, "Awake");
             UnityPlayer.Send(instance, "OnEnable");
             return instance;

@@ -82,7 +82,7 @@ namespace UnityEngine
                     AddComponent(needed);
                 }
             }
-            var component = (Component)ObjectCloner.CreateRaw(componentType);
+            var component = (Component)ObjectCloner.CreateSerialized(componentType);
             component.gameObjectRef = this;
             components.Add(component);
             if (activeInHierarchy)

@@ -274,6 +274,43 @@ namespace UnityEngine
             }
         }
 
+        // A new object as Unity's serializer leaves it: a serialized field of a [Serializable] class, List or array type
+        // holds an empty value, never null.
+        internal static object CreateSerialized(Type type)
+        {
+            object created = CreateRaw(type);
+            FillSerialized(created, 0);
+            return created;
+        }
+
+        private static void FillSerialized(object target, int depth)
+        {
+            foreach (KeyValuePair<FieldInfo, bool> pair in SerializedFields(target.GetType()))
+            {
+                FieldInfo field = pair.Key;
+                Type type = field.FieldType;
+                if (pair.Value || depth > 6 || field.GetValue(target) != null)
+                {
+                    continue;
+                }
+                if (type.IsArray && type.GetArrayRank() == 1)
+                {
+                    field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    field.SetValue(target, Activator.CreateInstance(type));
+                }
+                else if (type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type)
+                    && !typeof(Delegate).IsAssignableFrom(type) && (type.Namespace == null || !type.Namespace.StartsWith("System")))
+                {
+                    object value = CreateRaw(type);
+                    FillSerialized(value, depth + 1);
+                    field.SetValue(target, value);
+                }
+            }
+        }
+
         private static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             var receiver = from as ISerializationCallbackReceiver;
