@@ -122,7 +122,7 @@ namespace GALRANIA.WorldGen
             VectorXZ entranceCell = Utilities.GetVectorFromDirection(VectorXZ.Zero, direction, generationParams.coreRoomOffset);
             Vector3 position = gridSize.CellToWorldPosition(entranceCell, direction, generationParams.shiftClusterCells, floorHeight)
                 + ConnectedTilesData.GetPlacementOffset(direction.GetOppositeDirection()) * (gridSize.cellSize + gridSize.gutterSize);
-            RotateAngle angle = GetAngleForDirection(direction);
+            RotateAngle angle = MapRoomConnector.GetAngleForDirection(direction);
 
             GameObject airlock = Object.Instantiate(asset.prefab, position, Quaternion.Euler(angle.ConvertRotateAngleToEuler()), parent);
             airlock.name = $"Airlock {direction}";
@@ -150,24 +150,6 @@ namespace GALRANIA.WorldGen
             for (int i = 0; i < airlockDoors.Length; i++)
             {
                 airlockDoors[i].Initialize(cluster);
-            }
-        }
-
-        /// <summary>
-        /// Up faces 0 degrees and each quarter turn clockwise adds 90.
-        /// </summary>
-        private static RotateAngle GetAngleForDirection(GridDirection direction)
-        {
-            switch (direction)
-            {
-                case GridDirection.right:
-                    return RotateAngle.deg90;
-                case GridDirection.down:
-                    return RotateAngle.deg180;
-                case GridDirection.left:
-                    return RotateAngle.deg270;
-                default:
-                    return RotateAngle.deg0;
             }
         }
 

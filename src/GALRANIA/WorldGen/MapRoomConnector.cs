@@ -322,7 +322,7 @@ namespace GALRANIA.WorldGen
 		/// <summary>
 		/// Up faces 0 degrees and each quarter turn clockwise adds 90.
 		/// </summary>
-		private static RotateAngle GetAngleForDirection(GridDirection direction)
+		public static RotateAngle GetAngleForDirection(GridDirection direction)
 		{
 			switch (direction)
 			{

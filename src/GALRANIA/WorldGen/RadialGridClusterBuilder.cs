@@ -356,7 +356,7 @@ namespace GALRANIA.WorldGen
 
                         Vector3 position = GetTileWorldPosition(pos + GetClusterOffset(), clusterData, floorHeight)
                             + ConnectedTilesData.GetPlacementOffset(exit) * (gridSize.cellSize + gridSize.gutterSize);
-                        PlaceConnector(caps[random.Next(caps.Length)], position, GetAngleForDirection(exit));
+                        PlaceConnector(caps[random.Next(caps.Length)], position, MapRoomConnector.GetAngleForDirection(exit));
                     }
                 }
             }
@@ -389,24 +389,6 @@ namespace GALRANIA.WorldGen
             RoomConnectorAsset[] ofType = connectors.Where(c => c.connectorType == type).ToArray();
             RoomConnectorAsset[] pool = ofType.Length > 0 ? ofType : connectors;
             return pool[random.Next(pool.Length)];
-        }
-
-        /// <summary>
-        /// Up faces 0 degrees and each quarter turn clockwise adds 90.
-        /// </summary>
-        private static RotateAngle GetAngleForDirection(GridDirection direction)
-        {
-            switch (direction)
-            {
-                case GridDirection.right:
-                    return RotateAngle.deg90;
-                case GridDirection.down:
-                    return RotateAngle.deg180;
-                case GridDirection.left:
-                    return RotateAngle.deg270;
-                default:
-                    return RotateAngle.deg0;
-            }
         }
 
         /// <summary>
