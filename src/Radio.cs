@@ -37,7 +37,7 @@ public class Radio : SimpleStreamableObject
 
     public override void OnStreamableEnable(IStreamableParent parent)
     {
-        RadioData radioData = GameServices.gameSaver.cachedFile.Load<RadioData>(saveKey);
+        RadioData radioData = GameServices.gameSaver.cachedFile.Load<RadioData>(saveKey, null);
 
         // With no saved record, hasPlayed keeps its current value, false on a fresh object.
         if (radioData != null)

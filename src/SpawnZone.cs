@@ -114,7 +114,7 @@ public class SpawnZone : MonoBehaviour
             Debug.LogError($"Error, failed to spawn item '{itemData.itemReference.name}'");
         }
 
-        int r = Random.Range(0, emptySlots.Count - 1);
+        int r = Random.Range(0, emptySlots.Count);
         emptySlots[r].FillSlot(spawnedGO, roomPos, rotateAngle);
         emptySlots.RemoveAt(r);
     }

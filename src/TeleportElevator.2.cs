@@ -65,7 +65,7 @@ public class TeleportElevator : SimpleStreamableObject
 
         // With no save entry, or a saved id that matches no floor, currentFloor keeps its
         // serialized value.
-        TeleportElevatorSaveData teleportElevatorSaveData = GameServices.gameSaver.cachedFile.Load<TeleportElevatorSaveData>(SAVE_KEY);
+        TeleportElevatorSaveData teleportElevatorSaveData = GameServices.gameSaver.cachedFile.Load<TeleportElevatorSaveData>(SAVE_KEY, null);
 
         if (teleportElevatorSaveData != null)
         {

@@ -303,7 +303,7 @@ namespace GALRANIA.AI {
         }
 
         private void Load() {
-            SCP650State loadedState = GameServices.gameSaver.cachedFile.Load<SCP650State>(SAVE_DATA_NAME);
+            SCP650State loadedState = GameServices.gameSaver.cachedFile.Load<SCP650State>(SAVE_DATA_NAME, null);
 
             if (loadedState != null) {
                 Debug.Log("After loading SCP650, highActivity is: " + highActivity);

@@ -141,7 +141,7 @@ namespace GALRANIA.Audio
                     }
                     break;
                 case EmitterType.triggered:
-                    TriggeredSoundSaveData loadedData = GameServices.gameSaver.cachedFile.Load<TriggeredSoundSaveData>(triggeredSaveKey);
+                    TriggeredSoundSaveData loadedData = GameServices.gameSaver.cachedFile.Load<TriggeredSoundSaveData>(triggeredSaveKey, null);
                     if(loadedData != null)
                     {
                         hasTriggered = loadedData.hasTriggered;

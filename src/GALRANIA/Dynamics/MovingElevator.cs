@@ -241,7 +241,7 @@ namespace GALRANIA.Dynamics
         /// </summary>
         public void OnStreamableEnable(IStreamableParent parent)
         {
-            var currentFloorID = GameServices.gameSaver.cachedFile.Load<string>(SAVE_KEY);
+            var currentFloorID = GameServices.gameSaver.cachedFile.Load<string>(SAVE_KEY, null);
             if (!string.IsNullOrEmpty(currentFloorID))
             {
                 for (int i = 0; i < _floors.Length; i++)

@@ -1,0 +1,149 @@
+using GALRANIA.AI;
+using GALRANIA.AI.Stealth;
+using GALRANIA.ActionTasks;
+using GALRANIA.ConditionTasks;
+using GALRANIA.Messages;
+using NodeCanvas.Framework;
+using NodeCanvas.StateMachines;
+using NodeCanvas.Tasks.Actions;
+using NodeCanvas.Tasks.Conditions;
+using Pathfinding;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A patrolling creature as its prefab and FSM graph asset would hold it: StandardFSMEntity starts the FSMOwner, whose
+/// states run the project's tasks (choose a patrol point, walk to it, wait; on a heard noise take the noise's source as
+/// target, chase it and kill it), joined by the project's FSMConnection.
+/// </summary>
+public class FsmCreatureTests : GameTest
+{
+    private static readonly Vector3[] route = { new Vector3(-6f, 0f, -6f), new Vector3(-6f, 0f, 6f), new Vector3(6f, 0f, -6f) };
+
+    private readonly GridGraph grid;
+    private readonly Player player;
+    private readonly NoiseEmitter noise;
+    private GameObject creature;
+    private FSM fsm;
+
+    public FsmCreatureTests()
+    {
+        grid = (GridGraph)new GameObject("A*").AddComponent<AstarPath>().data.AddGraph(typeof(GridGraph));
+        grid.SetDimensions(20, 20, 1f);
+
+        var playerObject = new GameObject("Player");
+        playerObject.SetActive(false);
+        playerObject.transform.position = new Vector3(8.5f, 0f, 8.5f);
+        playerObject.AddComponent<CharacterController>();
+        var database = Set(ScriptableObject.CreateInstance<PlayerStatDatabase>(), "playerStats", new System.Collections.Generic.List<PlayerStat>());
+        player = playerObject.AddComponent<Player>();
+        Set(player, "_playerStats", Set(playerObject.AddComponent<PlayerStats>(), "_statDatabase", database));
+        noise = playerObject.AddComponent<NoiseEmitter>();
+        noise.damageReceiverTransform = playerObject.transform;
+        noise.walkNoiseDistance = 30f;
+        playerObject.SetActive(true);
+    }
+
+    private static BBParameter<T> Bb<T>(string variable)
+    {
+        return new BBParameter<T> { name = variable };
+    }
+
+    /// <summary>The creature prefab: pathfinder, body, ears, patrol route, blackboard and the FSM graph.</summary>
+    private void SpawnCreature(bool checkPathToTarget)
+    {
+        creature = new GameObject("Creature");
+        creature.SetActive(false);
+        creature.AddComponent<Seeker>();
+        var pathfinder = creature.AddComponent<AIPath>();
+        creature.AddComponent<CapsuleCollider>();
+        // A kinematic body, so that the player's noise trigger reaches the creature's collider.
+        creature.AddComponent<Rigidbody>().isKinematic = true;
+        var ears = Set(creature.AddComponent<NoiseDetector>(), "maxDetectionDistance", 30f);
+        var patrol = creature.AddComponent<PatrolPoints>();
+        patrol.SetPatrolRoute(route);
+        var blackboard = creature.AddComponent<Blackboard>();
+        blackboard.SetValue("self", creature.transform);
+        blackboard.SetValue("pathfinder", pathfinder);
+        blackboard.SetValue("speed", 8f);
+        blackboard.SetValue("patrol", patrol);
+        blackboard.SetValue("ears", ears);
+        blackboard.SetValue("checkPath", checkPathToTarget);
+        blackboard.SetValue("attacker", Set(new AttackerData(), "_attackerName", "Creature"));
+        blackboard.AddVariable("point", typeof(Vector3));
+        blackboard.AddVariable("target", typeof(IDamageReceiver));
+
+        fsm = new FSM();
+        var choose = fsm.AddState("Choose point", new ChoosePatrolPoint { selectedPoint = Bb<Vector3>("point"), patrolPoints = Bb<PatrolPoints>("patrol") });
+        var walk = fsm.AddState("Walk", new MoveEntityToTargetPoint { thisTransform = Bb<Transform>("self"), moveSpeed = Bb<float>("speed"), targetPoint = Bb<Vector3>("point"), pathfinder = Bb<IAstarAI>("pathfinder") });
+        var wait = fsm.AddState("Wait", new WaitForRandomInterval { minTime = 0.1f, maxTime = 0.3f });
+        var hear = fsm.AddState("Hear", new GetTargetFromNoise { noiseDetector = Bb<NoiseDetector>("ears"), attackTarget = Bb<IDamageReceiver>("target"), checkPathToTarget = Bb<bool>("checkPath"), thisTransform = Bb<Transform>("self") });
+        var chase = fsm.AddState("Chase", new MoveToTarget { thisTransform = Bb<Transform>("self"), moveSpeed = Bb<float>("speed"), target = Bb<IDamageReceiver>("target"), pathfinder = Bb<IAstarAI>("pathfinder") });
+        var kill = fsm.AddState("Kill", new DoInstakill { attackTarget = Bb<IDamageReceiver>("target"), attackerData = Bb<AttackerData>("attacker") });
+        foreach (var patrolling in new[] { choose, walk, wait })
+        {
+            fsm.AddConnection(patrolling, hear, new ShouldInvestigateNoise { noiseDetector = Bb<NoiseDetector>("ears") });
+        }
+        fsm.AddConnection(choose, walk, null);
+        fsm.AddConnection(walk, wait, null);
+        fsm.AddConnection(wait, choose, null);
+        fsm.AddConnection(hear, chase, new CheckHasTarget { target = Bb<IDamageReceiver>("target") });
+        fsm.AddConnection(hear, choose, null);
+        fsm.AddConnection(chase, kill, null);
+
+        var owner = creature.AddComponent<FSMOwner>();
+        owner.behaviour = fsm;
+        Set(creature.AddComponent<StandardFSMEntity>(), "_fsmOwner", owner);
+        creature.SetActive(true);
+    }
+
+    private bool Reached(Vector3 point)
+    {
+        return Vector3.Distance(creature.transform.position, point) < 0.5f;
+    }
+
+    [Fact]
+    public void ThePatrolWalksItsRouteThenChasesAndKillsWhatItHears()
+    {
+        grid.Scan();
+        AttackerData killer = null;
+        Messenger.AddListener<AttackerData>(GameEvents.PLAYER_DEAD, data => killer = data);
+        SpawnCreature(true);
+
+        foreach (Vector3 point in new[] { route[0], route[1], route[2], route[0] })
+        {
+            Assert.True(UnityPlayer.StepUntil(() => Reached(point), 300), "patrol point " + point);
+            Assert.Equal("Walk", fsm.currentState.name);
+        }
+        Assert.True(UnityPlayer.StepUntil(() => fsm.currentState.name == "Wait", 50));
+
+        noise.BroadcastNoise(0.5f, NoiseLevel.walk);
+        Assert.True(UnityPlayer.StepUntil(() => player.IsDead, 300));
+
+        Assert.Equal("Kill", fsm.currentState.name);
+        Assert.Equal("Creature", killer.attackerName);
+        Assert.True(Vector3.Distance(creature.transform.position, player.transform.position) < 0.5f);
+    }
+
+    [Fact]
+    public void ANoiseItCannotReachIsIgnoredWhenThePathIsChecked()
+    {
+        foreach (var (center, size) in new[] { (new Vector3(6.5f, 1f, 8.25f), new Vector3(0.5f, 2f, 3.5f)), (new Vector3(8.25f, 1f, 6.5f), new Vector3(3.5f, 2f, 0.5f)) })
+        {
+            var wall = new GameObject("Wall") { layer = 8 }.AddComponent<BoxCollider>();
+            wall.transform.position = center;
+            wall.size = size;
+        }
+        grid.collision.mask = 1 << 8;
+        grid.Scan();
+        SpawnCreature(true);
+        Assert.True(UnityPlayer.StepUntil(() => Reached(route[0]), 300));
+
+        noise.BroadcastNoise(0.5f, NoiseLevel.walk);
+        Assert.True(UnityPlayer.StepUntil(() => fsm.currentState.name == "Hear", 50));
+
+        Assert.True(UnityPlayer.StepUntil(() => Reached(route[1]), 300));
+        Assert.Null(creature.GetComponent<Blackboard>().GetVariable("target").objectValue);
+        Assert.False(player.IsDead);
+    }
+}
