@@ -44,6 +44,27 @@ public class AudioTests : GameTest
         return coreRoom;
     }
 
+    /// <summary>The player's foley with its head-bob and noise emitter: steps sound from the map, concrete by default.</summary>
+    internal static PlayerFoleySystem AddFoley(GameObject player, MappedAudio steps)
+    {
+        var headbob = player.AddComponent<HeadbobListener>();
+        var foley = player.AddComponent<PlayerFoleySystem>();
+        foley.noiseEmitter = player.AddComponent<NoiseEmitter>();
+        foley.noiseEmitter.damageReceiverTransform = player.transform;
+        Set(foley, "_mappedAudio", steps);
+        Set(foley, "_defaultAudio", "concrete");
+        Set(foley, "_headbobListener", headbob);
+        foreach (string stance in new[] { "walkStanceInfo", "runStanceInfo", "crouchStanceInfo" })
+        {
+            Set(foley, stance, new StanceAudioInfo());
+        }
+        foreach (string sound in new[] { "turnSound", "shuffleSound", "crouchSound" })
+        {
+            Set(foley, sound, new SoundEventData());
+        }
+        return foley;
+    }
+
     [Fact]
     public void EnteringAnAudioZoneChangesTheSoundscapeAndLeavingItRestoresThePreviousOne()
     {
@@ -122,21 +143,7 @@ public class AudioTests : GameTest
         player.SetActive(false);
         player.AddComponent<CharacterController>();
         player.AddComponent<CharacterMover>();
-        var headbob = player.AddComponent<HeadbobListener>();
-        var foley = player.AddComponent<PlayerFoleySystem>();
-        foley.noiseEmitter = player.AddComponent<NoiseEmitter>();
-        foley.noiseEmitter.damageReceiverTransform = player.transform;
-        Set(foley, "_mappedAudio", steps);
-        Set(foley, "_defaultAudio", "concrete");
-        Set(foley, "_headbobListener", headbob);
-        foreach (string stance in new[] { "walkStanceInfo", "runStanceInfo", "crouchStanceInfo" })
-        {
-            Set(foley, stance, new StanceAudioInfo());
-        }
-        foreach (string sound in new[] { "turnSound", "shuffleSound", "crouchSound" })
-        {
-            Set(foley, sound, new SoundEventData());
-        }
+        AddFoley(player, steps);
         player.SetActive(true);
         var floor = new GameObject("Floor") { layer = 20 };
         floor.transform.position = new Vector3(0f, -1f, 0f);

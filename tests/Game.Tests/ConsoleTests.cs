@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using GALRANIA.Messages;
 using SickDev.DevConsole;
 using UnityEngine;
@@ -11,12 +10,6 @@ using Xunit;
 /// </summary>
 public class ConsoleTests : GameTest
 {
-    public override void Dispose()
-    {
-        base.Dispose();
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, GameState.menu);
-    }
-
     private static string LastEntry => DevConsole.singleton.entries.Last().text;
 
     private static void PressConsoleKey()
@@ -52,7 +45,7 @@ public class ConsoleTests : GameTest
     [Fact]
     public void OpeningTheConsolePausesTheGameAndClosingItResumes()
     {
-        MenuTests.BootEngine();
+        BootEngine();
         Messenger.Broadcast(LoadEvents.PlayerPressedStart);
 
         PressConsoleKey();
@@ -70,7 +63,7 @@ public class ConsoleTests : GameTest
     [Fact]
     public void AGamePausedBeforeTheConsoleOpenedStaysPausedWhenItCloses()
     {
-        MenuTests.BootEngine();
+        BootEngine();
         Messenger.Broadcast(LoadEvents.PlayerPressedStart);
         Engine.PauseGame();
 

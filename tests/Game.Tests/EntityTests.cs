@@ -31,7 +31,7 @@ public class EntityTests : GameTest
     /// </summary>
     public EntityTests()
     {
-        TimerTests.SetGameState(GameState.menu);
+        SetGameState(GameState.menu);
         player = PlayerTests.NewPlayer();
         Assert.Equal(100f, player.maxHealth); // the HUD's health bar reads it when the game has loaded
         assets = new GameObject("Assets").transform; // prefabs live here, never in the scene
@@ -77,29 +77,17 @@ public class EntityTests : GameTest
     public override void Dispose()
     {
         base.Dispose();
-        TimerTests.SetGameState(GameState.menu);
-        Engine.player = null;
-        Engine.world = null;
         Engine.playerInput = null;
-        GameUI.S = null;
         SCP650.Instance = null;
         SCP650Controller.S = null;
         SCP178EntityController.S = null;
-        GameServices.timerController = null;
-        GameServices.lookObjectController = null;
-        GameServices.gameSaver = null;
-        GameServices.musicController = null;
-        GameServices.entityGenerator = null;
-        GameServices.stateStore = null;
-        GameServices.assetCaches = null;
-        GameServices.console = null;
     }
 
     /// <summary>The press on "Interact" that ends loading: the game is on.</summary>
     private static void PressStart()
     {
         Messenger.Broadcast(LoadEvents.PlayerPressedStart);
-        TimerTests.SetGameState(GameState.active);
+        SetGameState(GameState.active);
     }
 
     private static BetterTimer Timer(string name, float duration)
@@ -332,7 +320,7 @@ public class EntityTests : GameTest
         Set(spawner, "_params", Set(new EntitySpawnParams(), "_spawnLocation", point));
         Set(spawner, "_trigger", NewTrigger(new Vector3(0f, 1f, 5f)));
         spawnerObject.SetActive(true);
-        TimerTests.SetGameState(GameState.active);
+        SetGameState(GameState.active);
         UnityPlayer.Step(2);
 
         WalkThrough(new Vector3(0f, 1f, 5f));
@@ -372,7 +360,7 @@ public class EntityTests : GameTest
         NewRoamer("SCP106", 1f); // the roamers the entity generator looks up once the game has loaded
         NewRoamer("SCP173", 1f);
         Messenger.Broadcast(LoadEvents.GameLoadComplete);
-        TimerTests.SetGameState(GameState.active);
+        SetGameState(GameState.active);
         UnityPlayer.Step();
 
         follower.StartFollowing();
@@ -471,7 +459,8 @@ public class EntityTests : GameTest
         Assert.InRange(beings.Count, 1, 2);
         foreach (GameObject being in beings)
         {
-            Assert.InRange(Vector3.Distance(player.transform.position, being.transform.position), 5f, 15f);
+            // A random point on a 1 m node whose centre is 5 to 15 m away.
+            Assert.InRange(Vector3.Distance(player.transform.position, being.transform.position), 5f - 0.71f, 15f + 0.71f);
             Assert.Equal("178 idle", being.GetComponent<SCP178Entity>().currentBehavior.name);
         }
         controller.GlassesTakenOff();

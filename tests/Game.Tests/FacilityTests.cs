@@ -18,12 +18,6 @@ public class FacilityTests : GameTest
         GameServices.Initialize(new GameObject("Engine"));
     }
 
-    public override void Dispose()
-    {
-        PlayerTests.SetGameState(GameState.menu);
-        base.Dispose();
-    }
-
     [Fact]
     public void TheElevatorCarriesWhatIsInsideToTheCalledFloor()
     {
@@ -139,7 +133,7 @@ public class FacilityTests : GameTest
     [Fact]
     public void TheCheckpointSanitizesWhoeverEntersThenReopens()
     {
-        PlayerTests.SetGameState(GameState.active);
+        SetGameState(GameState.active);
         Messenger.Broadcast(LoadEvents.GameLoadBegin);
         Door left = DoorTests.NewDoor("Left", false);
         Door right = DoorTests.NewDoor("Right", false);

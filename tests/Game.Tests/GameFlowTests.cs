@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using GALRANIA.GameData;
-using GALRANIA.Integration.Discord;
 using GALRANIA.Items;
 using GALRANIA.Messages;
 using GALRANIA.Movement;
@@ -31,19 +29,6 @@ using Xunit;
 /// </summary>
 public class GameFlowTests : GameTest
 {
-    public override void Dispose()
-    {
-        base.Dispose();
-        // The engine's and the services' static state outlives the objects that UnityPlayer.Reset destroys.
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, GameState.menu);
-        Engine.player = null;
-        Engine.world = null;
-        foreach (FieldInfo field in typeof(GameServices).GetFields(BindingFlags.Static | BindingFlags.Public))
-        {
-            field.SetValue(null, null);
-        }
-    }
-
     [Fact]
     public void QuickGameLoadsTheWorldAndStartsPlayOnInteract()
     {
@@ -280,13 +265,6 @@ public class GameFlowTests : GameTest
         Assert.True(Engine.player.sanicMode);
     }
 
-    private static void Press(string action)
-    {
-        ReInput.players.GetPlayer(0).SetButton(action, true);
-        UnityPlayer.Step();
-        ReInput.players.GetPlayer(0).SetButton(action, false);
-    }
-
     private static TMP_Text Text(LoadGameScreen screen, string field)
     {
         return (TMP_Text)Get(screen, field);
@@ -323,18 +301,6 @@ public class GameFlowTests : GameTest
         UnityPlayer.Step(2);
     }
 
-    private static void BootEngine()
-    {
-        var engineObject = new GameObject("Engine");
-        engineObject.SetActive(false);
-        var engine = engineObject.AddComponent<Engine>();
-        Set(engine, "discordController", engineObject.AddComponent<DiscordController>());
-        var inputObject = new GameObject("InputController");
-        inputObject.transform.SetParent(engineObject.transform);
-        inputObject.AddComponent<InputController>().mouseLook = new MouseLook();
-        engineObject.SetActive(true);
-    }
-
     /// <summary>
     /// Boots to the menu, then fills the asset caches with what the bundles would bring: the database
     /// store with the starting map, and the entity prefabs (the player and the two roamers).
@@ -342,7 +308,6 @@ public class GameFlowTests : GameTest
     private MainMenu Boot()
     {
         BootEngine();
-        Assert.True(UnityPlayer.StepUntil(() => SceneManager.GetActiveScene().name == SceneLoader.GAME_SCENE, 100));
         new GameObject("GameUI").AddComponent<GameUI>();
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);

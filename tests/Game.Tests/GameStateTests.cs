@@ -11,13 +11,6 @@ using Xunit;
 /// </summary>
 public class GameStateTests : ItemsInPlayTest
 {
-    public override void Dispose()
-    {
-        GameServices.gameLoader = null;
-        GameServices.console = null;
-        base.Dispose();
-    }
-
     [Fact]
     public void TheConsoleSetsADatabaseFlagWhichIsBroadcastSavedAndLoaded()
     {

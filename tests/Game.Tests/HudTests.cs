@@ -19,19 +19,14 @@ public class HudTests : GameTest
 
     public HudTests()
     {
-        PlayerTests.SetGameState(GameState.active);
+        SetGameState(GameState.active);
         hud = new GameObject("HUD", typeof(RectTransform));
         hud.SetActive(false);
     }
 
     public override void Dispose()
     {
-        PlayerTests.SetGameState(GameState.menu);
-        Engine.player = null;
         Engine.settings = null;
-        GameUI.S = null;
-        GameServices.timerController = null;
-        GameServices.lookObjectController = null;
         base.Dispose();
     }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using GALRANIA.Interactables;
 using GALRANIA.Messages;
 using GALRANIA.Movement;
@@ -50,29 +49,6 @@ public class InteractionTests : GameTest
         Messenger.AddListener(GameEvents.OnInteractableZoomExitButton, () => broadcasts.Add("zoom exit"));
     }
 
-    public override void Dispose()
-    {
-        SetGameState(GameState.menu);
-        Engine.player = null;
-        GameServices.timerController = null;
-        GameServices.lookObjectController = null;
-        base.Dispose();
-    }
-
-    private static void SetGameState(GameState state)
-    {
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, state);
-    }
-
-    /// <summary>The player presses the Interact button for one frame.</summary>
-    private static void PressInteract()
-    {
-        ReInput.players.GetPlayer(0).SetButton("Interact", true);
-        UnityPlayer.Step();
-        ReInput.players.GetPlayer(0).SetButton("Interact", false);
-        UnityPlayer.Step();
-    }
-
     /// <summary>An interactable as a room prefab holds it: a box collider on the object, 1.5 m ahead of the eye.</summary>
     private T Place<T>(string name, float ahead = 1.5f) where T : InteractableObject
     {
@@ -93,7 +69,7 @@ public class InteractionTests : GameTest
         Assert.NotNull(button.GetComponent<Highlighter>());
         Assert.Equal(LayerMask.NameToLayer("InteractableObject"), button.gameObject.layer);
 
-        PressInteract();
+        Press("Interact");
         Assert.Equal(1, clicks);
 
         // Turning away loses the target, and its highlight goes once the fade is over.
@@ -101,7 +77,7 @@ public class InteractionTests : GameTest
         Assert.True(UnityPlayer.StepUntil(() => !handler.hasTarget, 20));
         UnityPlayer.Step(15);
         Assert.Null(button.GetComponent<Highlighter>());
-        PressInteract();
+        Press("Interact");
         Assert.Equal(1, clicks);
     }
 
@@ -133,7 +109,7 @@ public class InteractionTests : GameTest
         Object.DestroyImmediate(knob.gameObject);
         var screen = Place<ZoomableObject>("Screen", 1f);
         Assert.True(UnityPlayer.StepUntil(() => screen.GetComponent<Highlighter>() != null, 20));
-        PressInteract();
+        Press("Interact");
         Assert.True(handler.interactingWithScreen);
         Assert.False(handler.hasTarget);
         keys.SetButton("Exit screen", true);

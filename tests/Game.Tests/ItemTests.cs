@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GALRANIA.GameData;
 using GALRANIA.Items;
 using GALRANIA.Messages;
@@ -90,26 +89,6 @@ public abstract class ItemsInPlayTest : GameTest
         Set(hud, "_hintDisplay", hintDisplay);
         Set(ui.AddComponent<GameUI>(), "_hud", hud);
         ui.SetActive(true);
-    }
-
-    public override void Dispose()
-    {
-        SetGameState(GameState.menu);
-        typeof(Engine).GetField("prevGameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, GameState.menu);
-        Engine.player = null;
-        Engine.world = null;
-        GameUI.S = null;
-        GameServices.assetCaches = null;
-        GameServices.timerController = null;
-        GameServices.pickupFactory = null;
-        GameServices.stateStore = null;
-        GameServices.gameSaver = null;
-        base.Dispose();
-    }
-
-    protected static void SetGameState(GameState state)
-    {
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, state);
     }
 
     /// <summary>An item template as the item database asset holds it, with a pickup model prefab.</summary>

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using GALRANIA.Integration.Discord;
 using GALRANIA.Messages;
-using GALRANIA.Movement;
 using GALRANIA.Patreon;
 using GALRANIA.SaveLoad;
 using GALRANIA.Streaming;
@@ -12,11 +10,9 @@ using GALRANIA.UI;
 using GALRANIA.UI.Components;
 using GALRANIA.WorldGen;
 using I2.Loc;
-using Rewired;
 using SimpleJSON;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -28,28 +24,7 @@ public class MenuTests : GameTest
 {
     private readonly List<string> broadcasts = new List<string>();
 
-    public override void Dispose()
-    {
-        base.Dispose();
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, GameState.menu);
-    }
-
     /// <summary>The boot scene's engine object, started and run until the menu is up.</summary>
-    internal static GameObject BootEngine(Action<GameObject> compose = null)
-    {
-        var engineObject = new GameObject("Engine");
-        engineObject.SetActive(false);
-        var engine = engineObject.AddComponent<Engine>();
-        Set(engine, "discordController", engineObject.AddComponent<DiscordController>());
-        var inputObject = new GameObject("InputController");
-        inputObject.transform.SetParent(engineObject.transform);
-        inputObject.AddComponent<InputController>();
-        compose?.Invoke(engineObject);
-        engineObject.SetActive(true);
-        Assert.True(UnityPlayer.StepUntil(() => SceneManager.GetActiveScene().name == SceneLoader.GAME_SCENE, 100));
-        return engineObject;
-    }
-
     private static T NewUI<T>(string name, bool active = true) where T : Component
     {
         var uiObject = new GameObject(name);
@@ -60,15 +35,6 @@ public class MenuTests : GameTest
     private static Canvas NewCanvas(string name) => NewUI<Canvas>(name, false);
 
     private void Record(string message) => Messenger.AddListener(message, () => broadcasts.Add(message));
-
-    private static void Press(string action)
-    {
-        Rewired.Player input = ReInput.players.GetPlayer(0);
-        input.SetButton(action, true);
-        UnityPlayer.Step();
-        input.SetButton(action, false);
-        UnityPlayer.Step();
-    }
 
     private static string CaptureLog(Action act)
     {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.Reflection;
 using GALRANIA.Items;
 using GALRANIA.Messages;
 using GALRANIA.UI;
-using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,14 +15,6 @@ public class PDATests : GameTest
     public PDATests()
     {
         SetGameState(GameState.active);
-    }
-
-    public override void Dispose()
-    {
-        SetGameState(GameState.menu);
-        Engine.player = null;
-        GameServices.pickupFactory = null;
-        base.Dispose();
     }
 
     [Fact]
@@ -85,20 +75,6 @@ public class PDATests : GameTest
         Assert.True(helmet.isEquipped);
         Assert.Same(card, dropped.GetComponent<ItemActor>().item);
         Assert.Null(screen.GetComponentInChildren<ItemOptionsPanel>());
-    }
-
-    private static void SetGameState(GameState state)
-    {
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, state);
-    }
-
-    private static void Press(string action)
-    {
-        Rewired.Player input = ReInput.players.GetPlayer(0);
-        input.SetButton(action, true);
-        UnityPlayer.Step();
-        input.SetButton(action, false);
-        UnityPlayer.Step();
     }
 
     private static T WithCanvas<T>(T controller) where T : CanvasController

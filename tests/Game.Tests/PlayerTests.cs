@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using GALRANIA.Animations;
 using GALRANIA.Audio;
 using GALRANIA.Interactables;
@@ -22,20 +21,6 @@ public class PlayerTests : GameTest
     public PlayerTests()
     {
         SetGameState(GameState.active);
-    }
-
-    public override void Dispose()
-    {
-        SetGameState(GameState.menu);
-        Engine.player = null;
-        GameServices.timerController = null;
-        GameServices.lookObjectController = null;
-        base.Dispose();
-    }
-
-    internal static void SetGameState(GameState state)
-    {
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, state);
     }
 
     /// <summary>

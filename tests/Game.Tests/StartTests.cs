@@ -1,4 +1,3 @@
-using GALRANIA.Integration.Discord;
 using GALRANIA.Movement;
 using SickDev.DevConsole;
 using UnityEngine;
@@ -13,16 +12,8 @@ public class StartTests : GameTest
     [Fact]
     public void BootReachesTheMenuWithTheScenesAndServices()
     {
-        var engineObject = new GameObject("Engine");
-        engineObject.SetActive(false);
-        var engine = engineObject.AddComponent<Engine>();
-        Set(engine, "discordController", engineObject.AddComponent<DiscordController>());
-        var inputObject = new GameObject("InputController");
-        inputObject.transform.SetParent(engineObject.transform);
-        inputObject.AddComponent<InputController>();
-        engineObject.SetActive(true);
-
-        Assert.True(UnityPlayer.StepUntil(() => SceneManager.GetActiveScene().name == SceneLoader.GAME_SCENE, 100));
+        GameObject engineObject = BootEngine();
+        GameObject inputObject = engineObject.GetComponentInChildren<InputController>().gameObject;
 
         Assert.Equal(GameState.menu, Engine.GameState);
         foreach (string scene in new[] { SceneLoader.MENU_SCENE, SceneLoader.GAME_SCENE, SceneLoader.OPTIONS_SCENE })

@@ -16,16 +16,7 @@ public class StealthTests : GameTest
 
     public StealthTests()
     {
-        PlayerTests.SetGameState(GameState.active);
-    }
-
-    public override void Dispose()
-    {
-        PlayerTests.SetGameState(GameState.menu);
-        Engine.player = null;
-        GameServices.timerController = null;
-        GameServices.lookObjectController = null;
-        base.Dispose();
+        SetGameState(GameState.active);
     }
 
     /// <summary>
@@ -36,23 +27,9 @@ public class StealthTests : GameTest
         NoiseEmitter noise = null;
         Player player = PlayerTests.NewPlayer(p =>
         {
-            var headbob = p.AddComponent<HeadbobListener>();
-            var foley = p.AddComponent<PlayerFoleySystem>();
-            noise = foley.noiseEmitter = p.AddComponent<NoiseEmitter>();
-            noise.damageReceiverTransform = p.transform;
             var steps = ScriptableObject.CreateInstance<MappedAudio>();
             steps.audioMaterialMaps.Add(new FootstepMaterialMap { materialName = "concrete", materialSound = new SoundEventData() });
-            Set(foley, "_mappedAudio", steps);
-            Set(foley, "_defaultAudio", "concrete");
-            Set(foley, "_headbobListener", headbob);
-            foreach (string stance in new[] { "walkStanceInfo", "runStanceInfo", "crouchStanceInfo" })
-            {
-                Set(foley, stance, new StanceAudioInfo());
-            }
-            foreach (string sound in new[] { "turnSound", "shuffleSound", "crouchSound" })
-            {
-                Set(foley, sound, new SoundEventData());
-            }
+            noise = AudioTests.AddFoley(p, steps).noiseEmitter;
         });
         emitter = noise;
         return player;

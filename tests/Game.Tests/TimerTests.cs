@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using GALRANIA.Timers;
 using UnityEngine;
 using Xunit;
@@ -14,18 +13,6 @@ public class TimerTests : GameTest
     {
         GameServices.timerController = new GameObject("Engine").AddComponent<TimerController>();
         SetGameState(GameState.active);
-    }
-
-    public override void Dispose()
-    {
-        SetGameState(GameState.menu);
-        GameServices.timerController = null;
-        base.Dispose();
-    }
-
-    internal static void SetGameState(GameState state)
-    {
-        typeof(Engine).GetField("gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, state);
     }
 
     [Fact]
