@@ -30,15 +30,10 @@ public static class DiscordRpc
         public string userId;
         public string username;
         public string discriminator;
-        public string avatar;
     }
 
     public struct JoinRequest
     {
-        public string userId;
-        public string username;
-        public string discriminator;
-        public string avatar;
     }
 
     public class RichPresence
@@ -46,18 +41,6 @@ public static class DiscordRpc
         public string state;
         public string details;
         public long startTimestamp;
-        public long endTimestamp;
-        public string largeImageKey;
-        public string largeImageText;
-        public string smallImageKey;
-        public string smallImageText;
-        public string partyId;
-        public int partySize;
-        public int partyMax;
-        public string matchSecret;
-        public string joinSecret;
-        public string spectateSecret;
-        public bool instance;
 
         internal RichPresence Copy()
         {
@@ -70,7 +53,7 @@ public static class DiscordRpc
     private static bool readyPending;
 
     /// <summary>
-    /// A copy of the last presence given while initialized; null before, after ClearPresence and after Shutdown.
+    /// A copy of the last presence given while initialized; null before and after Shutdown.
     /// </summary>
     public static RichPresence currentPresence { get; private set; }
 
@@ -96,11 +79,6 @@ public static class DiscordRpc
         {
             currentPresence = presence?.Copy();
         }
-    }
-
-    public static void ClearPresence()
-    {
-        currentPresence = null;
     }
 
     public static void Shutdown()

@@ -41,10 +41,7 @@ namespace FMOD.Studio
     public enum PLAYBACK_STATE
     {
         PLAYING,
-        SUSTAINING,
-        STOPPED,
-        STARTING,
-        STOPPING
+        STOPPED
     }
 
     public enum STOP_MODE
@@ -56,7 +53,6 @@ namespace FMOD.Studio
     public enum LOADING_STATE
     {
         UNLOADING,
-        UNLOADED,
         LOADING,
         LOADED,
         ERROR
@@ -71,8 +67,6 @@ namespace FMOD.Studio
     [Flags]
     public enum EVENT_CALLBACK_TYPE
     {
-        TIMELINE_MARKER = 0x00000800,
-        TIMELINE_BEAT = 0x00001000
     }
 
     public delegate RESULT EVENT_CALLBACK(EVENT_CALLBACK_TYPE type, IntPtr instance, IntPtr parameters);
@@ -254,12 +248,6 @@ namespace FMOD.Studio
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
         {
             return Set(d => d.parameters[name] = value);
-        }
-
-        public RESULT getParameterByName(string name, out float value)
-        {
-            value = 0f;
-            return isValid() && data.parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
 
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes)

@@ -17,9 +17,7 @@ namespace Sirenix.Serialization
 
     public enum DataFormat
     {
-        Binary,
-        JSON,
-        Nodes
+        Binary
     }
 
     /// <summary>

@@ -202,8 +202,7 @@ namespace Pathfinding
     public enum ColliderType
     {
         Sphere,
-        Capsule,
-        Ray
+        Capsule
     }
 
     public class GraphNode

@@ -121,9 +121,7 @@ public class SECTR_Portal : MonoBehaviour
     [Flags]
     public enum PortalFlags
     {
-        Closed = 1,
-        Locked = 2,
-        PassThrough = 4
+        Closed = 1
     }
 
     public SECTR_Sector FrontSector;

@@ -105,11 +105,7 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => _parameters[name] = value;
 
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is bool b && b;
-
         public void SetFloat(string name, float value) => _parameters[name] = value;
-
-        public float GetFloat(string name) => _parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
 
         /// <summary>The controller's behaviour of type T; one is made the first time it is asked for.</summary>
         public T GetBehaviour<T>() where T : StateMachineBehaviour

@@ -6,17 +6,13 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         LinuxPlayer = 13,
         LinuxEditor = 16
     }
 
     public enum ThreadPriority
     {
-        Low = 0,
         BelowNormal = 1,
         Normal = 2,
         High = 4

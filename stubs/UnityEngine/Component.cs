@@ -24,11 +24,6 @@ namespace UnityEngine
             set { gameObjectRef.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return gameObjectRef.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return gameObjectRef.GetComponent<T>();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutines and yield instructions (UnityEngine): Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitUntil/WaitWhile, CustomYieldInstruction and AsyncOperation, advanced by the player loop.
+// Stand-in for Unity's coroutines and yield instructions (UnityEngine): Coroutine, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction and AsyncOperation, advanced by the player loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -133,42 +133,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly double until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            until = Time.unscaledD + time;
-        }
-
-        public override bool keepWaiting => Time.unscaledD + 1e-6 < until;
-    }
-
     // An operation that completes in the player loop after a number of frames, running its completion first.
     public class AsyncOperation : YieldInstruction
     {
@@ -188,8 +152,6 @@ namespace UnityEngine
         public float progress => isDone ? 1f : framesLeft > 0 ? 0f : 0.9f;
 
         public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed
         {

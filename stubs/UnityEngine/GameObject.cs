@@ -45,13 +45,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy => activeFlag && !isDestroyed && ((object)transformRef.parentRef == null || transformRef.parentRef.gameObjectRef.activeInHierarchy);
 
-        public SceneManagement.Scene scene => new SceneManagement.Scene(sceneHandle);
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public void SetActive(bool value)
         {
             if (activeFlag == value)

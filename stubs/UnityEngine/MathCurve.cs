@@ -8,24 +8,12 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-
-        public Keyframe(float time, float value)
-        {
-            this.time = time;
-            this.value = value;
-        }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys;
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys;
-            Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
-        }
 
         public float Evaluate(float time)
         {

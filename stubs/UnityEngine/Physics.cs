@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         UseGlobal,
         Ignore,
-        Collide,
     }
 
     public struct RaycastHit
@@ -23,8 +22,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
 
         public Transform transform => collider != null ? collider.transform : null;
-
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics

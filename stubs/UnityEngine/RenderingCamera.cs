@@ -7,14 +7,11 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
-        Depth = 3,
-        Nothing = 4
+        Color = 2
     }
 
     public enum FogMode
     {
-        Linear = 1,
         Exponential = 2,
         ExponentialSquared = 3
     }
@@ -22,16 +19,13 @@ namespace UnityEngine
     public enum ShadowQuality
     {
         Disable,
-        HardOnly,
         All
     }
 
     public enum ShadowResolution
     {
         Low,
-        Medium,
-        High,
-        VeryHigh
+        High
     }
 
     public enum ShadowProjection
@@ -244,15 +238,12 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off,
-        On,
-        TwoSided,
-        ShadowsOnly
+        On
     }
 
     public enum ReflectionProbeMode
     {
         Baked,
-        Realtime,
         Custom
     }
 }

@@ -139,8 +139,6 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
 
         public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
-
-        public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
     }
 
     public class Shader : Object

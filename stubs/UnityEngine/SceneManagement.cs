@@ -23,11 +23,6 @@ namespace UnityEngine.SceneManagement
 
         public bool isLoaded => SceneManager.Data(sceneHandle)?.loaded ?? false;
 
-        public bool IsValid()
-        {
-            return SceneManager.Data(sceneHandle)?.valid ?? false;
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             var roots = new List<GameObject>();
@@ -158,7 +153,6 @@ namespace UnityEngine.SceneManagement
                     }
                 }
                 activeHandle = data.handle;
-                Time.LevelLoaded();
             }
             data.loaded = true;
             if (Data(activeHandle)?.valid != true)

@@ -6,7 +6,6 @@ namespace UnityEngine
         internal const float Step = 0.02f;
         internal static double timeD;
         internal static double unscaledD;
-        private static double levelLoadTime;
 
         public static float time => (float)timeD;
 
@@ -18,14 +17,9 @@ namespace UnityEngine
 
         public static float unscaledTime => (float)unscaledD;
 
-        // Simulated, like every other clock here, so that runs are repeatable.
-        public static float realtimeSinceStartup => (float)unscaledD;
-
         public static float timeScale { get; set; } = 1f;
 
         public static int frameCount { get; private set; }
-
-        public static float timeSinceLevelLoad => (float)(timeD - levelLoadTime);
 
         internal static void BeginFrame()
         {
@@ -35,16 +29,10 @@ namespace UnityEngine
             unscaledD += Step;
         }
 
-        internal static void LevelLoaded()
-        {
-            levelLoadTime = timeD;
-        }
-
         internal static void Reset()
         {
             timeD = 0;
             unscaledD = 0;
-            levelLoadTime = 0;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = Step;

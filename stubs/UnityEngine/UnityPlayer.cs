@@ -22,8 +22,6 @@ namespace UnityEngine
 
         public static bool quitRequested { get; internal set; }
 
-        public static int frameCount => Time.frameCount;
-
         // One frame: async operations, FixedUpdate and physics, Start, Update, coroutines, LateUpdate, end-of-frame
         // coroutines, then pending Destroy calls.
         public static void Step()

@@ -1,16 +1,10 @@
-using System.Runtime.InteropServices;
-
 namespace GALRANIA.Audio
 {
     /// <summary>
-    /// The user data an FMOD timeline callback fills, pinned through a GCHandle while the event
-    /// plays: the current bar and beat and the last marker passed.
+    /// The user data of an FMOD timeline callback. SoundEventData only declares a field of it, as it
+    /// registers no timeline callback, so nothing fills or reads it.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
     public class FMODEventTimelineInfo
     {
-        public int currentBar;
-        public int currentBeat;
-        public string lastMarker;
     }
 }

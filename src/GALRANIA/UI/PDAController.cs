@@ -28,7 +28,7 @@ namespace GALRANIA.UI
         /// </summary>
         private bool canOpen
         {
-            get { return Engine.GameState == GameState.active && !Engine.consoleActivated && !isOpen; }
+            get { return Engine.GameState == GameState.active && !Engine.consoleActivated; }
         }
 
         private void Start()

@@ -126,22 +126,14 @@ namespace GALRANIA.WorldGen
 
             GameObject airlock = Object.Instantiate(asset.prefab, position, Quaternion.Euler(angle.ConvertRotateAngleToEuler()), parent);
             airlock.name = $"Airlock {direction}";
-
-            IRoomPrefabConnector prefabConnector = airlock.GetComponent<IRoomPrefabConnector>();
-            if (prefabConnector != null)
-            {
-                var id = new DeterministicID();
-                id.Seed();
-                prefabConnector.Initialize(id);
-            }
+            RadialGridClusterBuilder.InitializeConnector(airlock);
 
             if (cluster == null)
             {
                 return;
             }
 
-            ClusterOffsets offsets = cluster.clusterData.clusterOffsets;
-            VectorXZ entranceTile = entranceCell - new VectorXZ(offsets.x, offsets.z);
+            VectorXZ entranceTile = cluster.GetClusterEntranceTile();
             GeneratedMapTile tile = cluster.clusterData.clusterMap.tiles[entranceTile.x, entranceTile.z];
             coreRoomConnectors.Add(new CoreRoomConnector(cluster, new MapTileConnectorData(tile, entranceTile), direction,
                 airlock.GetComponent<ILocationConnector>()));

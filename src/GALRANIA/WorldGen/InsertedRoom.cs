@@ -20,16 +20,17 @@ namespace GALRANIA.WorldGen
 		private VectorXZ _insertAt;
 		[SerializeField]
 		private VectorXZ _upperCorner;
-		[SerializeField]
-		private RoomTiles _originalTiles;
 
 		public RoomInstance room => _room;
 		public RotateAngle angle => _angle;
 		public RoomTiles placedTiles => _placedTiles;
 		public VectorXZ insertAt => _insertAt;
 		public VectorXZ upperCorner => _upperCorner;
-		public RoomTiles originalTiles => _originalTiles;
 
+		/// <summary>
+		/// originalTiles, the room data's unrotated tiles that the generators pass, is not kept:
+		/// nothing reads it.
+		/// </summary>
 		public InsertedRoom(RoomInstance room, RotateAngle angle, RoomTiles placedTiles, VectorXZ insertAt, VectorXZ upperCorner, RoomTiles originalTiles)
 		{
 			_room = room;
@@ -37,7 +38,6 @@ namespace GALRANIA.WorldGen
 			_placedTiles = placedTiles;
 			_insertAt = insertAt;
 			_upperCorner = upperCorner;
-			_originalTiles = originalTiles;
 		}
 	}
 }

@@ -10,14 +10,12 @@ namespace GALRANIA.WorldGen
     [Serializable]
     public class PathToRoom
     {
-        private const string CORE_ROOM_NAME = "Core Room";
-
         [SerializeField] private string _roomName;
         [SerializeField] private int _pathLength;
 
         public string roomName => _roomName;
         public int pathLength => _pathLength;
-        public int priority => _roomName == CORE_ROOM_NAME ? int.MaxValue : -_pathLength;
+        public int priority => _roomName == RoomDirectionsMap.CORE_ROOM_NAME ? int.MaxValue : -_pathLength;
 
         public PathToRoom(string roomName, int pathLength)
         {

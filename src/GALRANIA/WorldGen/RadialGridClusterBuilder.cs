@@ -39,8 +39,11 @@ namespace GALRANIA.WorldGen
         private Transform clusterRoot;
 
         private Dictionary<RoomInstance, RoomPrefab> roomPrefabs;
-        private Dictionary<RoomInstance, List<ConnectorData>> roomConnectors;
-        private Dictionary<RoomPrefab, List<GridDirection>> roomExitDirections;
+
+        /// <summary>
+        /// One entry per connector of the room: its grid direction and the room it leads to.
+        /// </summary>
+        private Dictionary<RoomPrefab, List<KeyValuePair<GridDirection, RoomPrefab>>> roomExits;
         private Dictionary<VectorXZ, HallwaySpawnData> hallwaysAtTiles;
         private List<GameObject> placedConnectors;
 
@@ -57,8 +60,7 @@ namespace GALRANIA.WorldGen
             gridSize = clusterData.cluster.gridSize;
             allClusterRooms = new List<RoomPrefab>();
             roomPrefabs = new Dictionary<RoomInstance, RoomPrefab>();
-            roomConnectors = new Dictionary<RoomInstance, List<ConnectorData>>();
-            roomExitDirections = new Dictionary<RoomPrefab, List<GridDirection>>();
+            roomExits = new Dictionary<RoomPrefab, List<KeyValuePair<GridDirection, RoomPrefab>>>();
             hallwaysAtTiles = new Dictionary<VectorXZ, HallwaySpawnData>();
             placedConnectors = new List<GameObject>();
         }
@@ -81,7 +83,7 @@ namespace GALRANIA.WorldGen
                 InsertedRoom room = clusterData.rooms[i];
                 // The prefab's origin sits on its pivot cell, which the prefab offset points back to.
                 VectorXZ pivotCell = room.insertAt - room.placedTiles.prefabOffset;
-                PlaceRoom(prefabCreator, room.room, room.angle, pivotCell + GetClusterOffset());
+                PlaceRoom(prefabCreator, room.room, room.angle, pivotCell);
             }
 
             PlaceHallways(prefabCreator, random);
@@ -137,8 +139,7 @@ namespace GALRANIA.WorldGen
             }
 
             roomPrefabs.Add(roomInstance, room);
-            roomConnectors.Add(roomInstance, new List<ConnectorData>());
-            roomExitDirections.Add(room, new List<GridDirection>());
+            roomExits.Add(room, new List<KeyValuePair<GridDirection, RoomPrefab>>());
             allClusterRooms.Add(room);
             return room;
         }
@@ -156,8 +157,7 @@ namespace GALRANIA.WorldGen
             for (int i = 0; i < hallwayPoints.Count; i++)
             {
                 VectorXZ point = hallwayPoints[i];
-                GeneratedMapTile tile = clusterData.clusterMap.tiles[point.x, point.z];
-                tile.SetHallwayType();
+                GeneratedMapTile tile = GetTile(point);
 
                 HallwaySpawnData hallway;
                 if (point == entranceTile && clusterData.cluster.specifyClusterEntranceHallway)
@@ -178,7 +178,7 @@ namespace GALRANIA.WorldGen
                 hallwaysAtTiles.Add(point, hallway);
                 var roomInstance = new RoomInstance(hallway.room);
                 tile.SetRoom(roomInstance);
-                RoomPrefab hallwayRoom = PlaceRoom(prefabCreator, roomInstance, tile.hallwayRotateAngle, point + GetClusterOffset());
+                RoomPrefab hallwayRoom = PlaceRoom(prefabCreator, roomInstance, tile.hallwayRotateAngle, point);
 
                 if (point == entranceTile)
                 {
@@ -235,17 +235,13 @@ namespace GALRANIA.WorldGen
                 return candidates[random.Next(candidates.Count)];
             }
 
-            int pick = random.Next(totalWeight);
+            var weighted = new WeightedRandomCollection<HallwaySpawnData>(random);
             for (int i = 0; i < candidates.Count; i++)
             {
-                pick -= candidates[i].spawnWeight;
-                if (pick < 0)
-                {
-                    return candidates[i];
-                }
+                weighted.AddEntry(candidates[i], candidates[i].spawnWeight);
             }
 
-            return candidates[candidates.Count - 1];
+            return weighted.GetRandom();
         }
 
         /// <summary>
@@ -276,14 +272,11 @@ namespace GALRANIA.WorldGen
 
                 RoomPrefab fromRoom = roomPrefabs[fromInstance];
                 RoomPrefab toRoom = roomPrefabs[toInstance];
-                IRoomPrefabConnector prefabConnector = null;
-
+                GridDirection direction = Utilities.GetDirectionToNeighbor(connection.from.pos, connection.to.pos);
                 if (connection.connectorAsset != null)
                 {
-                    Vector2 offset = connection.GetPlacementOffset();
-                    Vector3 position = GetTileWorldPosition(connection.from.pos + GetClusterOffset(), clusterData, floorHeight)
-                        + new Vector3(offset.x, 0f, offset.y) * (gridSize.cellSize + gridSize.gutterSize);
-                    prefabConnector = PlaceConnector(connection.connectorAsset, position, connection.connectorAngle);
+                    IRoomPrefabConnector prefabConnector = PlaceConnector(connection.connectorAsset, GetEdgeWorldPosition(connection.from.pos, direction),
+                        connection.connectorAngle);
 
                     if (prefabConnector != null)
                     {
@@ -292,11 +285,8 @@ namespace GALRANIA.WorldGen
                     }
                 }
 
-                GridDirection direction = Utilities.GetDirectionToNeighbor(connection.from.pos, connection.to.pos);
-                roomConnectors[fromInstance].Add(new ConnectorData(toRoom, prefabConnector));
-                roomConnectors[toInstance].Add(new ConnectorData(fromRoom, prefabConnector));
-                roomExitDirections[fromRoom].Add(direction);
-                roomExitDirections[toRoom].Add(direction.GetOppositeDirection());
+                roomExits[fromRoom].Add(new KeyValuePair<GridDirection, RoomPrefab>(direction, toRoom));
+                roomExits[toRoom].Add(new KeyValuePair<GridDirection, RoomPrefab>(direction.GetOppositeDirection(), fromRoom));
             }
         }
 
@@ -354,9 +344,7 @@ namespace GALRANIA.WorldGen
                             continue;
                         }
 
-                        Vector3 position = GetTileWorldPosition(pos + GetClusterOffset(), clusterData, floorHeight)
-                            + ConnectedTilesData.GetPlacementOffset(exit) * (gridSize.cellSize + gridSize.gutterSize);
-                        PlaceConnector(caps[random.Next(caps.Length)], position, MapRoomConnector.GetAngleForDirection(exit));
+                        PlaceConnector(caps[random.Next(caps.Length)], GetEdgeWorldPosition(pos, exit), MapRoomConnector.GetAngleForDirection(exit));
                     }
                 }
             }
@@ -367,7 +355,14 @@ namespace GALRANIA.WorldGen
             GameObject connectorObject = GameObject.Instantiate(asset.prefab, position,
                 Quaternion.Euler(angle.ConvertRotateAngleToEuler()), clusterRoot);
             placedConnectors.Add(connectorObject);
+            return InitializeConnector(connectorObject);
+        }
 
+        /// <summary>
+        /// Gives the placed object's connector, when it has one, a newly seeded id.
+        /// </summary>
+        internal static IRoomPrefabConnector InitializeConnector(GameObject connectorObject)
+        {
             IRoomPrefabConnector prefabConnector = connectorObject.GetComponent<IRoomPrefabConnector>();
             if (prefabConnector != null)
             {
@@ -438,11 +433,11 @@ namespace GALRANIA.WorldGen
         /// The edge tile next to the core room: coreRoomOffset cells from the origin in the
         /// generation direction, moved back into map coordinates by the cluster offsets.
         /// </summary>
-        private VectorXZ GetClusterEntranceTile()
+        internal VectorXZ GetClusterEntranceTile()
         {
             RGClusterGenerationParams generationParams = clusterData.generationParams;
             VectorXZ worldCell = Utilities.GetVectorFromDirection(VectorXZ.Zero, generationParams.generationDirectionFromCoreRoom, generationParams.coreRoomOffset);
-            return worldCell - GetClusterOffset();
+            return worldCell - GetClusterOffset(clusterData);
         }
 
         private GeneratedMapTile GetTile(VectorXZ pos)
@@ -450,20 +445,29 @@ namespace GALRANIA.WorldGen
             return clusterData.clusterMap.tiles[pos.x, pos.z];
         }
 
-        private VectorXZ GetClusterOffset()
+        private static VectorXZ GetClusterOffset(GeneratedRadialGridCluster clusterData)
         {
             return new VectorXZ(clusterData.clusterOffsets.x, clusterData.clusterOffsets.z);
         }
 
         /// <summary>
-        /// The centre of a cell given in offset (core room relative) coordinates, shifted as the
-        /// generation params ask.
+        /// The centre of a map cell, moved to core room relative coordinates by the cluster offsets
+        /// and shifted as the generation params ask.
         /// </summary>
         private static Vector3 GetTileWorldPosition(VectorXZ cell, GeneratedRadialGridCluster clusterData, float floorHeight)
         {
             RGClusterGenerationParams generationParams = clusterData.generationParams;
-            return clusterData.cluster.gridSize.CellToWorldPosition(cell, generationParams.generationDirectionFromCoreRoom,
+            return clusterData.cluster.gridSize.CellToWorldPosition(cell + GetClusterOffset(clusterData), generationParams.generationDirectionFromCoreRoom,
                 generationParams.shiftClusterCells, floorHeight);
+        }
+
+        /// <summary>
+        /// The middle of the map cell's edge on the given side, where connectors and caps sit.
+        /// </summary>
+        private Vector3 GetEdgeWorldPosition(VectorXZ cell, GridDirection side)
+        {
+            return GetTileWorldPosition(cell, clusterData, floorHeight)
+                + ConnectedTilesData.GetPlacementOffset(side) * (gridSize.cellSize + gridSize.gutterSize);
         }
 
         /// <summary>
@@ -472,9 +476,8 @@ namespace GALRANIA.WorldGen
         /// </summary>
         public static Bounds GetBoundsFromMapTiles(VectorXZ start, VectorXZ end, GeneratedRadialGridCluster clusterData, float floorHeight)
         {
-            VectorXZ offset = new VectorXZ(clusterData.clusterOffsets.x, clusterData.clusterOffsets.z);
-            var bounds = new Bounds(GetTileWorldPosition(start + offset, clusterData, floorHeight), Vector3.zero);
-            bounds.Encapsulate(GetTileWorldPosition(end + offset, clusterData, floorHeight));
+            var bounds = new Bounds(GetTileWorldPosition(start, clusterData, floorHeight), Vector3.zero);
+            bounds.Encapsulate(GetTileWorldPosition(end, clusterData, floorHeight));
 
             GridSizeData size = clusterData.cluster.gridSize;
             float cell = size.cellSize + size.gutterSize;
@@ -516,12 +519,12 @@ namespace GALRANIA.WorldGen
 
         public List<RoomPrefab> GetNeighborPrefabs(RoomInstance room)
         {
-            if (!roomConnectors.TryGetValue(room, out List<ConnectorData> connectors))
+            if (!roomPrefabs.TryGetValue(room, out RoomPrefab prefab))
             {
                 return new List<RoomPrefab>();
             }
 
-            return connectors.Select(c => c.connectedRoom).Distinct().ToList();
+            return roomExits[prefab].Select(e => e.Value).Distinct().ToList();
         }
 
         public List<RoomPrefab> GetNeighbors(RoomPrefab room)
@@ -535,15 +538,7 @@ namespace GALRANIA.WorldGen
         /// </summary>
         internal List<KeyValuePair<GridDirection, RoomPrefab>> GetExits(RoomPrefab room)
         {
-            List<ConnectorData> connectors = roomConnectors[room.roomInstance];
-            List<GridDirection> directions = roomExitDirections[room];
-            var exits = new List<KeyValuePair<GridDirection, RoomPrefab>>(connectors.Count);
-            for (int i = 0; i < connectors.Count; i++)
-            {
-                exits.Add(new KeyValuePair<GridDirection, RoomPrefab>(directions[i], connectors[i].connectedRoom));
-            }
-
-            return exits;
+            return roomExits[room];
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace GALRANIA.WorldGen
         /// </summary>
         private RoomPathCollection GetPathsFromRoom(RoomPrefab room)
         {
-            var best = new Dictionary<string, KeyValuePair<GridDirection, int>>();
+            var best = new Dictionary<string, KeyValuePair<GridDirection, PathToRoom>>();
             var exits = cluster.GetExits(room);
 
             for (int i = 0; i < exits.Count; i++)
@@ -64,42 +64,42 @@ namespace GALRANIA.WorldGen
                 {
                     if (IsNamedRoom(reached.Key))
                     {
-                        Keep(best, reached.Key.roomInstance.seededId, exits[i].Key, reached.Value);
+                        Keep(best, reached.Key.roomInstance.seededId, exits[i].Key,
+                            new PathToRoom(reached.Key.roomInstance.roomData.displayName, reached.Value));
                     }
                 }
 
                 if (cluster.clusterEntranceHallway != null && distances.TryGetValue(cluster.clusterEntranceHallway, out int entranceDistance))
                 {
-                    Keep(best, CORE_ROOM_NAME, exits[i].Key, entranceDistance + 1);
+                    Keep(best, CORE_ROOM_NAME, exits[i].Key, new PathToRoom(CORE_ROOM_NAME, entranceDistance + 1));
                 }
             }
 
             if (room == cluster.clusterEntranceHallway)
             {
-                Keep(best, CORE_ROOM_NAME, cluster.clusterData.generationParams.generationDirectionFromCoreRoom.GetOppositeDirection(), 1);
+                Keep(best, CORE_ROOM_NAME, cluster.clusterData.generationParams.generationDirectionFromCoreRoom.GetOppositeDirection(),
+                    new PathToRoom(CORE_ROOM_NAME, 1));
             }
 
-            var roomsById = cluster.allClusterRooms.ToDictionary(r => r.roomInstance.seededId);
             var paths = new Dictionary<GridDirection, List<PathToRoom>>();
-            foreach (KeyValuePair<string, KeyValuePair<GridDirection, int>> entry in best)
+            foreach (KeyValuePair<GridDirection, PathToRoom> entry in best.Values)
             {
-                string roomName = entry.Key == CORE_ROOM_NAME ? CORE_ROOM_NAME : roomsById[entry.Key].roomInstance.roomData.displayName;
-                if (!paths.ContainsKey(entry.Value.Key))
+                if (!paths.ContainsKey(entry.Key))
                 {
-                    paths.Add(entry.Value.Key, new List<PathToRoom>());
+                    paths.Add(entry.Key, new List<PathToRoom>());
                 }
 
-                paths[entry.Value.Key].Add(new PathToRoom(roomName, entry.Value.Value));
+                paths[entry.Key].Add(entry.Value);
             }
 
             return CreateCollection(paths);
         }
 
-        private static void Keep(Dictionary<string, KeyValuePair<GridDirection, int>> best, string key, GridDirection direction, int length)
+        private static void Keep(Dictionary<string, KeyValuePair<GridDirection, PathToRoom>> best, string key, GridDirection direction, PathToRoom path)
         {
-            if (!best.TryGetValue(key, out KeyValuePair<GridDirection, int> current) || length < current.Value)
+            if (!best.TryGetValue(key, out KeyValuePair<GridDirection, PathToRoom> current) || path.pathLength < current.Value.pathLength)
             {
-                best[key] = new KeyValuePair<GridDirection, int>(direction, length);
+                best[key] = new KeyValuePair<GridDirection, PathToRoom>(direction, path);
             }
         }
 

@@ -52,33 +52,25 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public PointerEventData(EventSystem eventSystem)
-        {
-        }
     }
 
     public interface IPointerClickHandler
     {
-        void OnPointerClick(PointerEventData eventData);
     }
 
     public interface IPointerDownHandler
     {
-        void OnPointerDown(PointerEventData eventData);
     }
 
     public interface IPointerUpHandler
     {
-        void OnPointerUp(PointerEventData eventData);
     }
 
     public interface IPointerEnterHandler
     {
-        void OnPointerEnter(PointerEventData eventData);
     }
 
     public interface IPointerExitHandler
     {
-        void OnPointerExit(PointerEventData eventData);
     }
 }

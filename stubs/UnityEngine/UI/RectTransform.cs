@@ -1,24 +1,10 @@
-// Stand-in for Unity's RectTransform and RectTransformUtility (UnityEngine): the rectangle computed from anchors, pivot and size delta within the parent's rectangle.
+// Stand-in for Unity's RectTransform and RectTransformUtility (UnityEngine): the rectangle computed from pivot and size delta, anchored at the centre of the parent's rectangle.
 namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
-        private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 _pivot = new Vector2(0.5f, 0.5f);
         private Vector2 _sizeDelta = new Vector2(100f, 100f);
-
-        public Vector2 anchorMin
-        {
-            get { return _anchorMin; }
-            set { KeepAnchoredPosition(() => _anchorMin = value); }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return _anchorMax; }
-            set { KeepAnchoredPosition(() => _anchorMax = value); }
-        }
 
         public Vector2 pivot
         {
@@ -32,7 +18,7 @@ namespace UnityEngine
             set { KeepAnchoredPosition(() => _sizeDelta = value); }
         }
 
-        // The pivot's position relative to the reference point that the anchors and pivot give in the parent's rectangle.
+        // The pivot's position relative to the centre of the parent's rectangle.
         public Vector2 anchoredPosition
         {
             get
@@ -51,10 +37,7 @@ namespace UnityEngine
         {
             get
             {
-                Rect parentRect = ParentRect();
-                float width = _sizeDelta.x + (_anchorMax.x - _anchorMin.x) * parentRect.width;
-                float height = _sizeDelta.y + (_anchorMax.y - _anchorMin.y) * parentRect.height;
-                return new Rect(-_pivot.x * width, -_pivot.y * height, width, height);
+                return new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y);
             }
         }
 
@@ -67,9 +50,7 @@ namespace UnityEngine
         private Vector2 AnchorReference()
         {
             Rect parentRect = ParentRect();
-            float x = parentRect.x + parentRect.width * Mathf.Lerp(_anchorMin.x, _anchorMax.x, _pivot.x);
-            float y = parentRect.y + parentRect.height * Mathf.Lerp(_anchorMin.y, _anchorMax.y, _pivot.y);
-            return new Vector2(x, y);
+            return new Vector2(parentRect.x + parentRect.width * 0.5f, parentRect.y + parentRect.height * 0.5f);
         }
 
         // Unity keeps anchoredPosition when the layout values change, moving the local position instead.

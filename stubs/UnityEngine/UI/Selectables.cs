@@ -37,9 +37,7 @@ namespace UnityEngine.UI
         public enum Transition
         {
             None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
         protected enum SelectionState
@@ -47,7 +45,6 @@ namespace UnityEngine.UI
             Normal,
             Highlighted,
             Pressed,
-            Selected,
             Disabled
         }
 
@@ -113,22 +110,8 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            Color tint;
-            switch (state)
-            {
-                case SelectionState.Highlighted:
-                    tint = m_Colors.highlightedColor;
-                    break;
-                case SelectionState.Pressed:
-                    tint = m_Colors.pressedColor;
-                    break;
-                case SelectionState.Disabled:
-                    tint = m_Colors.disabledColor;
-                    break;
-                default:
-                    tint = m_Colors.normalColor;
-                    break;
-            }
+            // Pointer states never arise here: only Normal and Disabled.
+            Color tint = state == SelectionState.Disabled ? m_Colors.disabledColor : m_Colors.normalColor;
             m_TargetGraphic.CrossFadeColor(tint * m_Colors.colorMultiplier, instant ? 0f : m_Colors.fadeDuration, true, true);
         }
     }
@@ -156,7 +139,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -178,14 +161,6 @@ namespace UnityEngine.UI
                 }
                 m_IsOn = value;
                 onValueChanged.Invoke(value);
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                isOn = !isOn;
             }
         }
     }
