@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using GALRANIA.Integration.Discord;
 using GALRANIA.Movement;
+using GALRANIA.Settings;
 using SickDev.DevConsole;
 using UnityEngine;
 
@@ -27,10 +28,12 @@ public static class Program
         });
         reader.IsBackground = true;
 
-        // The boot scene: the "Engine" object with Engine and its DiscordController, and a child with InputController.
+        // The boot scene: the "Engine" object with Engine, its SettingsLoader with a QualitySettingsMap asset and its
+        // DiscordController, and a child with InputController.
         var engineObject = new GameObject("Engine");
         engineObject.SetActive(false);
         var engine = engineObject.AddComponent<Engine>();
+        typeof(SettingsLoader).GetField("_settingsMap", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engineObject.AddComponent<SettingsLoader>(), ScriptableObject.CreateInstance<QualitySettingsMap>());
         var discordController = engineObject.AddComponent<DiscordController>();
         typeof(Engine).GetField("discordController", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, discordController);
         var inputObject = new GameObject("InputController");

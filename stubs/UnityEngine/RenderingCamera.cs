@@ -164,6 +164,16 @@ namespace UnityEngine
 
         public static int vSyncCount { get; set; }
 
+        public static int masterTextureLimit { get; set; }
+
+        public static float streamingMipmapsMemoryBudget { get; set; }
+
+        public static int streamingMipmapsRenderersPerFrame { get; set; }
+
+        public static int streamingMipmapsMaxLevelReduction { get; set; }
+
+        public static int streamingMipmapsMaxFileIORequests { get; set; }
+
         private static void Clear()
         {
             names = new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
@@ -176,6 +186,11 @@ namespace UnityEngine
             shadowNearPlaneOffset = 3f;
             shadowCascades = 4;
             vSyncCount = 1;
+            masterTextureLimit = 0;
+            streamingMipmapsMemoryBudget = 512f;
+            streamingMipmapsRenderersPerFrame = 512;
+            streamingMipmapsMaxLevelReduction = 2;
+            streamingMipmapsMaxFileIORequests = 1024;
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using FMODUnity;
 using GALRANIA.Movement;
@@ -20,7 +21,8 @@ public class SettingsTests : GameTest
         engine.SetActive(false);
         Engine.playerInput = engine.AddComponent<InputController>();
         Engine.settings = engine.AddComponent<SettingsLoader>();
-        Set(Engine.settings, "_settingsMap", ScriptableObject.CreateInstance<QualitySettingsMap>());
+        var lowTextures = Set(Set(new TextureQualitySettings(), "_qualityLevel", QualityLevels.low), "_textureQuality", 1);
+        Set(Engine.settings, "_settingsMap", Set(ScriptableObject.CreateInstance<QualitySettingsMap>(), "_textureLevels", new List<TextureQualitySettings> { lowTextures }));
         engine.SetActive(true);
         return Engine.settings;
     }
@@ -44,6 +46,7 @@ public class SettingsTests : GameTest
         loader.inputSettings.mouseSensitivityX = 4.5f;
         loader.videoSettings.fov = 90;
         loader.videoSettings.qualityLevelIndex = 2;
+        loader.videoSettings.textureLevel = QualityLevels.low;
         loader.SaveSettings();
         Assert.Contains("musicVolume = 0.25", File.ReadAllText(IniPath));
 
@@ -58,6 +61,7 @@ public class SettingsTests : GameTest
         Assert.Equal(4.5f, Engine.playerInput.mouseLook.mouseSensitivity.x);
         Assert.Equal(90, loader.videoSettings.fov);
         Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.Equal(1, QualitySettings.masterTextureLimit);
     }
 
     [Fact]

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace GALRANIA.Settings
 {
     /// <summary>
-    /// A texture preset chosen by quality level. Set applies none of its fields, so choosing a
-    /// texture level changes nothing in Unity.
+    /// A texture preset chosen by quality level, copied into Unity's global QualitySettings as one
+    /// set.
     /// </summary>
     [System.Serializable]
     public class TextureQualitySettings
@@ -26,7 +26,15 @@ namespace GALRANIA.Settings
 
         public void Set()
         {
+            QualitySettings.masterTextureLimit = _textureQuality;
 
+            QualitySettings.streamingMipmapsMemoryBudget = _memoryBudget;
+
+            QualitySettings.streamingMipmapsRenderersPerFrame = _renderersPerFrame;
+
+            QualitySettings.streamingMipmapsMaxLevelReduction = _maxLevelReduction;
+
+            QualitySettings.streamingMipmapsMaxFileIORequests = _maxIORequests;
         }
     }
 }
