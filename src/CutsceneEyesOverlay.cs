@@ -16,7 +16,7 @@ public class CutsceneEyesOverlay : MonoBehaviour
 
     float firstOpen = 2.5f;
 
-    float finalOpen;
+    float finalOpen = 2.5f;
 
     float closeAfterOption = 0.75f;
 
@@ -34,8 +34,8 @@ public class CutsceneEyesOverlay : MonoBehaviour
     }
 
     /// <summary>
-    /// Half opens to 0.6 alpha over 2.5 s, shuts over 0.75 s, stays shut 1.95 s, then opens.
-    /// finalOpen is never set, so that last tween takes 0 s.
+    /// Half opens to 0.6 alpha over 2.5 s, shuts over 0.75 s, stays shut 1.95 s, then opens over
+    /// 2.5 s.
     /// </summary>
     IEnumerator<float> _WakeUp(Action onPlayerWakeup)
     {

@@ -41,8 +41,7 @@ public class GameSaver : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on Awake and again on service reset, so listeners are re-added each call;
-    /// chaseInProgress is not cleared here.
+    /// Runs on Awake and again on service reset, so listeners are re-added each call.
     /// </summary>
     public void CleanupAndReset()
     {
@@ -55,6 +54,7 @@ public class GameSaver : MonoBehaviour
         Messenger.AddListener(GameEvents.ChaseSequenceEnd, OnChaseSequenceEnd);
         cutsceneInProgress = false;
         eventSequenceInProgress = false;
+        chaseInProgress = false;
         isSaving = false;
         objectsToSerialize = new List<ISerializeOnGameSave>();
         saveBlockingEvents = new List<string>();

@@ -25,7 +25,6 @@ public class HeadBobCamera : MonoBehaviour
     Rewired.Player rewiredPlayer;
 	void Awake()
     {
-        // camPos is computed each frame but is not written back to the transform here.
         camPos = transform.localPosition;
 		rewiredPlayer = ReInput.players.GetPlayer(0);
 	}
@@ -58,6 +57,7 @@ public class HeadBobCamera : MonoBehaviour
                 );
                 camPos = idleCamPosition;
             }
+            transform.localPosition = camPos;
             // Just make sure that the timer will never go over (2 * PI)
             if (timer > Mathf.PI * 2)
             {

@@ -48,6 +48,7 @@ public class PauseScreen : CanvasController
         // Destroy ourselves if this is the playground.
         if (Engine.gameType == GameType.playground)
         {
+            enabled = false;
             Destroy(gameObject);
             return;
         }

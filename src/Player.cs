@@ -152,15 +152,13 @@ public class Player : MonoBehaviour, IDamageReceiver, ISaveable
         {
             return _health;
         }
-        // Clamps to the backing field, not to the maxHealth property. If _maxHealth is still 0,
-        // any positive value is clamped to 0.
         private set
         {
             float oldValue = _health;
             _health = value;
 
-            if (_health > _maxHealth)
-                _health = _maxHealth;
+            if (_health > maxHealth)
+                _health = maxHealth;
 
             // The broadcast delta uses the unclamped value. Healing 30 at 90/100 reports +30 even
             // though health ends at 100.

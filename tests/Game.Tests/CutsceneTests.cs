@@ -71,6 +71,7 @@ public class CutsceneTests : GameTest
 
         Assert.True(UnityPlayer.StepUntil(() => broadcasts.Count == 2, 1000));
         Assert.Equal(new[] { "begin", "end" }, broadcasts);
+        Assert.InRange(Time.time, 8.8f, 8.9f); // the eyes half open, shut, stay shut and open, each over its time
         Assert.False(cutsceneCanvas.gameObject.activeSelf);
         Assert.True(hudCanvas.gameObject.activeSelf);
     }

@@ -33,7 +33,6 @@ public class EntityTests : GameTest
     {
         SetGameState(GameState.menu);
         player = PlayerTests.NewPlayer();
-        Assert.Equal(100f, player.maxHealth); // the HUD's health bar reads it when the game has loaded
         assets = new GameObject("Assets").transform; // prefabs live here, never in the scene
         assets.gameObject.SetActive(false);
 

@@ -140,7 +140,7 @@ public class GameFlowTests : GameTest
     }
 
     [Fact]
-    public void QuickLoadKeyRestartsAndRestoresTheQuicksave()
+    public void QuickLoadKeyRestartsAndRestoresTheQuicksaveEvenDuringAChase()
     {
         StartGame();
         string gameId = GameServices.gameLoader.GameParams.gameId;
@@ -150,6 +150,7 @@ public class GameFlowTests : GameTest
         Engine.player.transform.position = new Vector3(50, 0, 50);
         bool cleanedUp = false;
         Messenger.AddListener(LoadEvents.GameCleanedUp, () => cleanedUp = true);
+        Messenger.Broadcast(GameEvents.ChaseSequenceBegin); // SCP-106 is chasing the player
 
         Press("QuickLoad");
         Assert.True(UnityPlayer.StepUntil(() => GameServices.gameLoader.LoadingComplete && !GameServices.gameLoader.isNewGame, 2000));
@@ -161,6 +162,8 @@ public class GameFlowTests : GameTest
         Assert.Equal(gameId, Engine.world.gameParams.gameId);
         Assert.Equal((7f, 8f), (Engine.player.transform.position.x, Engine.player.transform.position.z));
         Assert.Single(Resources.FindObjectsOfTypeAll<Player>(), p => p.gameObject.activeInHierarchy);
+        GameServices.gameSaver.CreateQuicksave(); // the chase ended with the game it was in
+        Assert.True(GameServices.gameSaver.isSaving);
     }
 
     [Fact]
@@ -255,8 +258,11 @@ public class GameFlowTests : GameTest
         var manager = new GameObject("PlaygroundManager").AddComponent<PlaygroundManager>();
         Set(manager, "_playerPrefab", PlayerPrefab(prefabs.transform));
         BootEngine();
+        var pause = new GameObject("PauseScreen").AddComponent<PauseScreen>(); // the game scene's, unused here
 
-        Assert.True(UnityPlayer.StepUntil(() => manager.isLoaded, 200));
+        string log = CaptureLog(() => Assert.True(UnityPlayer.StepUntil(() => manager.isLoaded, 200)));
+        Assert.DoesNotContain("Exception", log);
+        Assert.True(pause == null);
 
         Assert.Equal(GameType.playground, Engine.gameType);
         Assert.Equal(GameState.active, Engine.GameState);

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using GALRANIA.Integration.Discord;
 using GALRANIA.Messages;
 using GALRANIA.Patreon;
@@ -35,22 +33,6 @@ public class MenuTests : GameTest
     private static Canvas NewCanvas(string name) => NewUI<Canvas>(name, false);
 
     private void Record(string message) => Messenger.AddListener(message, () => broadcasts.Add(message));
-
-    private static string CaptureLog(Action act)
-    {
-        TextWriter stdout = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            act();
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        return log.ToString();
-    }
 
     // Job 10: pause and resume.
 

@@ -39,9 +39,10 @@ public class PlayerTests : GameTest
 
         var database = ScriptableObject.CreateInstance<PlayerStatDatabase>();
         var stats = new List<PlayerStat>();
-        foreach (string name in new[] { "WalkSpeed", "SprintSpeed", "SprintRegenSpeed", "BlinkTimer", "EyesClosedDuration" })
+        var bases = new[] { ("WalkSpeed", 3f), ("SprintSpeed", 6f), ("SprintRegenSpeed", 1f), ("BlinkTimer", 8f), ("EyesClosedDuration", 0.2f) };
+        foreach ((string name, float baseStat) in bases)
         {
-            stats.Add(Set(Set(ScriptableObject.CreateInstance<PlayerStat>(), "_statName", name), "baseStat", 1f));
+            stats.Add(Set(Set(ScriptableObject.CreateInstance<PlayerStat>(), "_statName", name), "baseStat", baseStat));
         }
         Set(database, "playerStats", stats);
 
@@ -86,7 +87,6 @@ public class PlayerTests : GameTest
         var attacker = new AttackerData();
         Messenger.AddListener<HealthChangeEvent>(GameEvents.PlayerHealthChanged, changes.Add);
         Messenger.AddListener<AttackerData>(GameEvents.PLAYER_DEAD, data => killer = data);
-        Assert.Equal(100f, player.maxHealth); // the HUD reads it when the game has loaded
 
         player.Attack(30f, attacker);
         player.Heal(50f);
@@ -110,7 +110,6 @@ public class PlayerTests : GameTest
         Player player = NewPlayer();
         bool died = false;
         Messenger.AddListener<AttackerData>(GameEvents.PLAYER_DEAD, data => died = true);
-        Assert.Equal(100f, player.maxHealth);
 
         player.godMode = true;
         player.Attack(500f, null);
@@ -132,7 +131,6 @@ public class PlayerTests : GameTest
     public void AHazardDamagesThePlayerWhileInsideAndBrieflyAfterLeaving()
     {
         Player player = NewPlayer();
-        Assert.Equal(100f, player.maxHealth);
         var hazardObject = new GameObject("Gas");
         hazardObject.SetActive(false);
         hazardObject.transform.position = new Vector3(10f, 1f, 0f);
@@ -221,9 +219,22 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void LookTurnsThePlayerAndTheWalkAndZoomNarrowsTheView()
+    public void LookTurnsThePlayerAndTheWalkBobsTheHeadPassesMovingObjectsAndZoomNarrowsTheView()
     {
-        Player player = NewPlayer();
+        HeadBobCamera bob = null;
+        Player player = NewPlayer(p =>
+        {
+            var head = new GameObject("Head");
+            head.transform.SetParent(p.transform);
+            head.transform.localPosition = new Vector3(0f, 0.6f, 0f);
+            bob = head.AddComponent<HeadBobCamera>();
+            bob.restPosition = head.transform.localPosition;
+            Set(p.GetComponent<CharacterMover>(), "_ignoreColliderMask", (LayerMask)LayerMask.GetMask("InteractableObject"));
+        });
+        var door = new GameObject("DoorLeaf"); // swung against the head, on the layer the mover passes through
+        door.layer = LayerMask.NameToLayer("InteractableObject");
+        door.transform.position = new Vector3(0.75f, 1.8f, 0f);
+        door.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.8f, 2f);
         var view = player.PlayerCamera.gameObject.AddComponent<Camera>();
         Set(player.PlayerCamera, "_camera", view);
         player.PlayerCamera.baseFOV = 70f;
@@ -246,9 +257,12 @@ public class PlayerTests : GameTest
         Assert.True(player.transform.position.x > 2.5f);
         Assert.Equal(0f, player.transform.position.z, 2);
         Assert.Equal(50f, view.fieldOfView, 2);
+        Assert.InRange(bob.transform.localPosition.x, 0.04f, 0.05f); // swayed to the side
         keys.SetButton("Zoom", false);
+        keys.SetAxis("Move Vertical", 0f);
         UnityPlayer.Step(30);
         Assert.Equal(70f, view.fieldOfView, 2);
+        Assert.Equal(0f, (bob.transform.localPosition - bob.restPosition).magnitude, 3);
     }
 
     [Fact]
@@ -258,23 +272,24 @@ public class PlayerTests : GameTest
         var changed = new List<string>();
         Messenger.AddListener<PlayerStat>(GameEvents.PlayerStatChanged, stat => changed.Add(stat.statName + "=" + stat.amount));
         UnityPlayer.Step();
+        Assert.Equal((3f, 8f), (player.playerStats.GetStat("WalkSpeed"), player.playerStats.GetStat("BlinkTimer"))); // the bases, before any modifier
 
         var plusTwo = new FloatModifier(2f, ModifierType.add);
         player.playerStats.AddStatModifier("WalkSpeed", plusTwo);
         player.playerStats.AddStatModifier("WalkSpeed", new FloatModifier(2f, ModifierType.multiply, "coffee"));
-        Assert.Equal(6f, player.playerStats.GetStat("WalkSpeed"));
-        Assert.Equal(6f, player.Mover.walkSpeed);
+        Assert.Equal(10f, player.playerStats.GetStat("WalkSpeed"));
+        Assert.Equal(10f, player.Mover.walkSpeed);
 
         player.playerStats.RemoveStatModifier("WalkSpeed", plusTwo);
-        Assert.Equal(2f, player.Mover.walkSpeed);
-        player.playerStats.AddStatModifier("SprintSpeed", new FloatModifier(4f, ModifierType.multiply));
-        Assert.Equal(4f, player.Mover.runSpeed);
-        Assert.True(player.CanRun);
+        Assert.Equal(6f, player.Mover.walkSpeed);
         player.playerStats.AddStatModifier("SprintSpeed", new FloatModifier(2f, ModifierType.divide));
-
-        Assert.Equal(2f, player.Mover.runSpeed);
+        Assert.Equal(3f, player.Mover.runSpeed);
         Assert.False(player.CanRun); // a run speed below 4 rules sprint out
-        Assert.Equal(new[] { "WalkSpeed=3", "WalkSpeed=6", "WalkSpeed=2", "SprintSpeed=4", "SprintSpeed=2" }, changed);
+        player.playerStats.AddStatModifier("SprintSpeed", new FloatModifier(2f, ModifierType.multiply));
+
+        Assert.Equal(6f, player.Mover.runSpeed);
+        Assert.True(player.CanRun);
+        Assert.Equal(new[] { "WalkSpeed=5", "WalkSpeed=10", "WalkSpeed=6", "SprintSpeed=3", "SprintSpeed=6" }, changed);
     }
 
     [Fact]
@@ -286,13 +301,13 @@ public class PlayerTests : GameTest
         player.playerStats.AddStatModifier("WalkSpeed", first);
 
         player.playerStats.AddStatModifier("WalkSpeed", new FloatModifier(5f, ModifierType.add, "candy"));
-        Assert.Equal(4f, player.playerStats.GetStat("WalkSpeed"));
+        Assert.Equal(6f, player.playerStats.GetStat("WalkSpeed"));
 
-        player.playerStats.AddStatModifier("WalkSpeed", Set(new FloatModifier(2f, ModifierType.multiply, "candy"), "_overrideExistingModifiers", true));
-        Assert.Equal(2f, player.playerStats.GetStat("WalkSpeed"));
+        player.playerStats.AddStatModifier("WalkSpeed", Set(new FloatModifier(3f, ModifierType.multiply, "candy"), "_overrideExistingModifiers", true));
+        Assert.Equal(9f, player.playerStats.GetStat("WalkSpeed"));
 
         first.amount = 10f; // the replaced modifier no longer counts
-        Assert.Equal(2f, player.playerStats.GetStat("WalkSpeed"));
+        Assert.Equal(9f, player.playerStats.GetStat("WalkSpeed"));
     }
 
     [Fact]

@@ -16,7 +16,7 @@ public class TimerTests : GameTest
     }
 
     [Fact]
-    public void ABehaviorTimerCountsFrameTimeUntilItIsDone()
+    public void ABehaviorTimerCountsFrameTimeUntilItIsDoneAndARestartCanReset()
     {
         var owner = new GameObject("SCP-650");
         var timer = new BehaviorTimer("Time until next teleport", 1f, owner);
@@ -29,6 +29,8 @@ public class TimerTests : GameTest
         Assert.True(timer.Done());
         Assert.Equal(1.02f, timer.timeTicked, 3);
         Assert.Equal(new[] { timer }, owner.GetComponent<TimerContainer>().Timers);
+        timer.Start(true); // a restart that resets, as the blink system's interval gets
+        Assert.Equal(0f, timer.timeTicked);
     }
 
     [Fact]

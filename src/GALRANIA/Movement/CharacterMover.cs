@@ -426,7 +426,7 @@ namespace GALRANIA.Movement
 			Vector3 capsuleOffset = (controller.height * 0.5f - controller.radius) * Vector3.up;
 
 			Vector3 capsuleBottom = center - capsuleOffset;
-			Vector3 capsuleTop = capsuleBottom + capsuleOffset;
+			Vector3 capsuleTop = center + capsuleOffset;
 
 			// Non-static overlapping colliders on the mask are ignored only for the coming Move,
 			// letting the player pass through them.

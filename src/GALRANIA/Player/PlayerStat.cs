@@ -28,6 +28,7 @@ using UnityEngine;
         {
             flatModifiers = new List<FloatModifier>();
             percentModifiers = new List<FloatModifier>();
+            amount = baseStat;
         }
 
         /// <summary>

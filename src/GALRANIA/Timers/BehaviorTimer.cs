@@ -78,13 +78,14 @@ namespace GALRANIA.Timers
             _timeTicked = 0;
         }
 
-        /// <summary>
-        /// The reset argument has no effect here.
-        /// </summary>
         public void Start(bool reset = false)
 		{
             incrementTimer = true;
             isTicking = true;
+            if (reset)
+			{
+                Reset();
+			}
         }
 
         public void Stop(bool reset = false)
