@@ -185,6 +185,7 @@ public class EntityTests : GameTest
         RoamingEntity roamer = AddRoamer(entity, "SCP106", 1f);
         var scp106 = entity.AddComponent<SCP106>();
         var animancer = entity.AddComponent<Animancer.AnimancerComponent>();
+        entity.AddComponent<Seeker>();
         var pathfinder = entity.AddComponent<AIPath>();
         var walker = Set(Set(entity.AddComponent<MovingUnitAnimator>(), "_animancer", animancer), "_pathfinder", pathfinder);
         Set(scp106, "_roamingEntity", roamer);
@@ -237,6 +238,33 @@ public class EntityTests : GameTest
         Assert.True(UnityPlayer.StepUntil(() => scp106.transform.position.y == 9999f, 100));
         Assert.True(scp106.GetComponent<RoamingEntity>().isDespawned);
         Assert.Equal(new[] { GameEvents.ChaseSequenceBegin, GameEvents.ChaseSequenceEnd }, broadcasts);
+    }
+
+    [Fact]
+    public void SCP106YeetsAPlayerWhoStaysCloseButOutOfReachAndItsWaveKeepsToItsChance()
+    {
+        SCP106 scp106 = NewSCP106();
+        Set(Set(scp106, "corrosionWaveChance", 0f), "corrosionWaveRechargeTime", 0f); // in range and recharged, the wave never fires
+        player.transform.position = new Vector3(6.5f, 1f, 6.5f);
+        player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        foreach (var (center, size) in new[] { (new Vector3(5.5f, 1f, 6.5f), new Vector3(0.2f, 2f, 3.2f)), (new Vector3(7.5f, 1f, 6.5f), new Vector3(0.2f, 2f, 3.2f)),
+            (new Vector3(6.5f, 1f, 5.5f), new Vector3(3.2f, 2f, 0.2f)), (new Vector3(6.5f, 1f, 7.5f), new Vector3(3.2f, 2f, 0.2f)) })
+        {
+            var wall = new GameObject("Wall") { layer = 8 }.AddComponent<BoxCollider>(); // walls all round the player
+            wall.transform.position = center;
+            wall.size = size;
+        }
+        graph.collision.mask = 1 << 8;
+        graph.Scan();
+        var point = new GameObject("SpawnPoint").transform;
+        point.position = new Vector3(3f, 0f, 6.5f);
+        PressStart();
+
+        scp106.SpawnWithParams(Set(new EntitySpawnParams(), "_spawnLocation", point));
+        Assert.True(UnityPlayer.StepUntil(() => player.IsDead, 300));
+
+        Assert.True(Vector3.Distance(player.transform.position + player.transform.forward, scp106.transform.position) < 0.01f);
+        Assert.Equal("Despawn 106", scp106.currentBehavior.name);
     }
 
     /// <summary>A prefab of the given name in the asset caches' entity list.</summary>
@@ -424,6 +452,13 @@ public class EntityTests : GameTest
         Assert.True(Vector3.Dot(scp650.transform.forward, toPlayer.normalized) > 0.999f); // posed upright, facing them
         WalkThrough(new Vector3(0f, 1f, 4f));
         Assert.Single(map.activeEntities);
+
+        // Its high activity ends 60 s after the sighting; after 240 to 359 s of low activity a high phase of 30 to 59 s follows.
+        Assert.True(UnityPlayer.StepUntil(() => !(bool)Get(scp650, "highActivity"), 3000));
+        Assert.True(UnityPlayer.StepUntil(() => (bool)Get(scp650, "highActivity"), 18000));
+        float highSince = Time.time;
+        Assert.True(UnityPlayer.StepUntil(() => !(bool)Get(scp650, "highActivity"), 3000));
+        Assert.InRange(Time.time - highSince, 30f, 60f);
     }
 
     /// <summary>SCP-178's being: pathfinder, animations, its body collider and the trigger that notices a touch.</summary>
@@ -470,6 +505,13 @@ public class EntityTests : GameTest
 
         Assert.All(beings, being => Assert.False(being));
         Assert.Equal(new[] { "can see 178", "can't see 178" }, broadcasts);
+
+        // In a corridor with only two nodes 5 to 15 m away, three beings are asked for: the two places are taken.
+        graph.SetDimensions(12, 1, 1f);
+        graph.Scan();
+        Set(Set(controller, "minActiveEntities", 3), "maxActiveEntities", 4);
+        controller.GlassesPutOn();
+        Assert.Equal(2, map.activeEntities.FindAll(being => being).Count);
     }
 
     [Fact]

@@ -699,9 +699,8 @@ namespace GALRANIA.AI
             _teleportSound.Play();
             _yeetSound.Play();
             GameServices.musicController.StopCue(musicChaseID);
-            // This assigns the player's forward direction vector, a unit-length direction, as a
-            // world position. It places 106 near the world origin, not next to the player.
-            transform.position = target.transform.forward;
+            // 106 is placed one unit in front of the player.
+            transform.position = target.transform.position + target.transform.forward;
             DoInstakill(true);
             cheeseTimer = 0f;
 
@@ -851,11 +850,9 @@ namespace GALRANIA.AI
             float dist = Vector3.Distance(transform.position, target.position);
             bool inRange = dist >= minCannonDistance && dist <= maxCannonDistance;
 
-            // corrosionWaveChance (0.25 by default) is compared against a whole number from
-            // Random.Range(0, 100), which is 0..99. With the default, the roll passes on every
-            // value from 1 up, so the wave fires on about 99 of 100 checks once recharged and in
-            // range.
-            return recharge && inRange && corrosionWaveChance <= UnityEngine.Random.Range(0, 100);
+            // corrosionWaveChance (0.25 by default) is the share of the 100 whole-number rolls
+            // 0..99 that fire the wave.
+            return recharge && inRange && UnityEngine.Random.Range(0, 100) < corrosionWaveChance * 100;
         }
 
         private void AttackTarget()

@@ -179,7 +179,7 @@ namespace GALRANIA.AI
                     numberOfEntitiesToSpawn, 5, 15, false);
                 if (spawnPoints == null || spawnPoints.Length == 0) return;
 
-                for (var i = 0; i < numberOfEntitiesToSpawn; i++)
+                for (var i = 0; i < spawnPoints.Length; i++)
                 {
                     var spawnEntity =
                         GameServices.entityGenerator.GenerateEntity("SCP178-1", spawnPoints[i])

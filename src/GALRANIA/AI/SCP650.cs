@@ -263,10 +263,10 @@ namespace GALRANIA.AI {
                 // excludes its max. Leaving low sets 30–59 s.
                 if (highActivity) {
                     switchActivityTimer.UpdateDuration(Random.Range(240, 360));
-                    switchActivityTimer.Reset();
                 } else {
                     switchActivityTimer.UpdateDuration(Random.Range(30, 60));
                 }
+                switchActivityTimer.Reset();
 
                 highActivity = !highActivity;
             }
