@@ -405,7 +405,7 @@ public class SCPConsole : MonoBehaviour
     }
 
     /// <summary>
-    /// callSpawnFunc is accepted but not read; Spawn is always called on this path.
+    /// Spawn is called only when callSpawnFunc is set; otherwise the entity is only moved.
     /// </summary>
     private void SpawnRoamingEntityHere(string entityName, bool callSpawnFunc = false)
     {
@@ -415,7 +415,7 @@ public class SCPConsole : MonoBehaviour
         {
             if (tempRoamingEntity.gameObject.activeInHierarchy)
             {
-                tempRoamingEntity.GetComponent<RoamingEntity>().Spawn();
+                if (callSpawnFunc) tempRoamingEntity.GetComponent<RoamingEntity>().Spawn();
                 // Moved after Spawn, so this position replaces wherever Spawn placed the entity.
                 // The target is a random point on the pathfinding node nearest to one unit in
                 // front of the player.

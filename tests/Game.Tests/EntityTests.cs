@@ -169,6 +169,12 @@ public class EntityTests : GameTest
         Assert.True(roamer.canSpawn);
         Messenger.Broadcast(QuestEvents.ObjectiveCompleted, "ventRoom");
         Assert.False(roamer.canSpawn);
+        // Brought in front of the player, and spawned there only when asked to.
+        DevConsole.singleton.ExecuteCommand("SpawnRoamingEntityHere SCP106 false");
+        Assert.True(roamer.isDespawned);
+        Assert.True(Vector3.Distance(player.transform.position + player.transform.forward, roamer.transform.position) < 1.6f);
+        DevConsole.singleton.ExecuteCommand("SpawnRoamingEntityHere SCP106 true");
+        Assert.False(roamer.isDespawned);
 
         Assert.Equal(new[] { (true, false), (true, false), (true, false), (true, false), (false, false), (true, true) }, statuses);
         Assert.Equal(new[] { "SCP106", "SCP173" }, GameServices.entityGenerator.GetEntityNames());

@@ -146,4 +146,75 @@ public class FsmCreatureTests : GameTest
         Assert.Null(creature.GetComponent<Blackboard>().GetVariable("target").objectValue);
         Assert.False(player.IsDead);
     }
+
+    /// <summary>A creature prefab: pathfinder, blackboard with the given variables and the FSM graph, started.</summary>
+    private void StartCreature(Vector3 position, Quaternion rotation, params (string, object)[] variables)
+    {
+        creature = new GameObject("Creature");
+        creature.SetActive(false);
+        creature.transform.position = position;
+        creature.transform.rotation = rotation;
+        var blackboard = creature.AddComponent<Blackboard>();
+        blackboard.SetValue("self", creature.transform);
+        blackboard.SetValue("seeker", creature.AddComponent<Seeker>());
+        blackboard.SetValue("pathfinder", creature.AddComponent<AIPath>());
+        foreach (var (name, value) in variables)
+        {
+            blackboard.SetValue(name, value);
+        }
+        var owner = creature.AddComponent<FSMOwner>();
+        owner.behaviour = fsm;
+        Set(creature.AddComponent<StandardFSMEntity>(), "_fsmOwner", owner);
+        creature.SetActive(true);
+    }
+
+    [Fact]
+    public void AWandererLevelsASlightUpwardLookAtOnceAndWalksTheWholeDistanceItDrew()
+    {
+        grid.Scan();
+        fsm = new FSM();
+        var level = fsm.AddState("Level", new NormalizeLookDirection { thisTransform = Bb<Transform>("self"), normalizeSpeed = 0.5f });
+        var wander = fsm.AddState("Wander", new WanderToRandomPoint { thisTransform = Bb<Transform>("self"), moveSpeed = Bb<float>("speed"), minWanderDistance = 6f, maxWanderDistance = 8f,
+            pathseeker = Bb<Seeker>("seeker"), pathfinder = Bb<AIPath>("pathfinder"), animateMovement = false });
+        fsm.AddConnection(level, wander, null);
+        fsm.AddConnection(wander, fsm.AddState("Rest", new WaitForRandomInterval { minTime = 100f, maxTime = 100f }), null);
+        StartCreature(new Vector3(0.5f, 0f, 0.5f), Quaternion.Euler(-0.05f, 90f, 0f), ("speed", 4f)); // looking up a hair: x reads 359.95
+
+        Assert.True(UnityPlayer.StepUntil(() => fsm.currentState?.name == "Wander", 3));
+        Assert.Equal(0f, creature.transform.eulerAngles.x);
+        float walked = 0f;
+        Vector3 last = creature.transform.position;
+        Assert.True(UnityPlayer.StepUntil(() =>
+        {
+            walked += Vector3.Distance(last, last = creature.transform.position);
+            return fsm.currentState.name == "Rest";
+        }, 300));
+        Assert.True(walked > 5.7f); // 6 to 8 m drawn, one node step at a time
+    }
+
+    [Fact]
+    public void AnAttackIsHeldOffOnlyBySolidsOnItsBlockingLayers()
+    {
+        BoxCollider wall = null;
+        // Between the creature and the player: a trigger volume, a pane on a layer that blocks nothing, then a wall.
+        foreach (var (x, layer, isTrigger) in new[] { (5f, 0, true), (6f, 9, false), (7f, 8, false) })
+        {
+            wall = new GameObject("Obstacle") { layer = layer }.AddComponent<BoxCollider>();
+            wall.transform.position = new Vector3(x, 0f, 8.5f);
+            wall.size = new Vector3(0.2f, 2f, 2f);
+            wall.isTrigger = isTrigger;
+        }
+        fsm = new FSM();
+        var watch = fsm.AddState("Watch", new WaitForRandomInterval { minTime = 100f, maxTime = 100f });
+        fsm.AddConnection(watch, fsm.AddState("Kill", new DoInstakill { attackTarget = Bb<IDamageReceiver>("target"), attackerData = Bb<AttackerData>("attacker") }),
+            new CanAttackTarget { attackTarget = Bb<IDamageReceiver>("target"), attackFromPoint = Bb<Transform>("self"), checkBlockedFromPoint = Bb<Transform>("self"),
+                blockingLayers = (LayerMask)(1 << 0 | 1 << 8), attackRange = 6f });
+        StartCreature(new Vector3(3.5f, 0f, 8.5f), Quaternion.identity, ("target", player), ("attacker", new AttackerData()));
+
+        UnityPlayer.Step(5);
+        Assert.False(player.IsDead);
+        Object.Destroy(wall.gameObject);
+        Assert.True(UnityPlayer.StepUntil(() => player.IsDead, 5));
+        Assert.Equal("Kill", fsm.currentState.name);
+    }
 }

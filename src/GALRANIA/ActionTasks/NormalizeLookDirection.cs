@@ -51,8 +51,9 @@ namespace GALRANIA.ActionTasks
 
         bool IsNormalized()
         {
-            // Euler x lies in 0..360, so a slight upward tilt like 359.95 is not counted as level.
-            return Mathf.Abs(thisTransform.value.rotation.eulerAngles.x) <= 0.1f;
+            // Euler x lies in 0..360, so a slight upward tilt reads as just under 360.
+            float x = thisTransform.value.rotation.eulerAngles.x;
+            return x <= 0.1f || x >= 359.9f;
         }
 
         void Finish()

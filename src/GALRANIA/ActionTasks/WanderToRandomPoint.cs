@@ -42,9 +42,8 @@ namespace GALRANIA.ActionTasks
             ai.canMove = true;
             ai.maxSpeed = this.moveSpeed.value;
 
-            // The distance passes to RandomPath without the ×1000 scaling WanderRandomly uses, and
-            // is truncated. Example: 7.9 becomes 7.
-            var path = RandomPath.Construct(this.thisTransform.value.position, (int)Random.Range(this.minWanderDistance.value, this.maxWanderDistance.value), null);
+            // RandomPath takes an integer length scaled by 1000. Example: 7.9 becomes 7900.
+            var path = RandomPath.Construct(this.thisTransform.value.position, (int)(Random.Range(this.minWanderDistance.value, this.maxWanderDistance.value) * 1000), null);
 
             this.pathseeker.value.StartPath(path, this.OnPathFound);
 

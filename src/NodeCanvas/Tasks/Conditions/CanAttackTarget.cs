@@ -34,9 +34,8 @@ namespace NodeCanvas.Tasks.Conditions
          Vector3 theirTarget = attackTarget.value.receiverTransform.position;
          RaycastHit rayResult;
 
-         // The ray is unbounded in length and uses the default layer mask, so the blocking layers
-         // parameter plays no part here.
-         if (Physics.Raycast(new Ray(myOrigin, theirTarget - myOrigin), out rayResult))
+         // The ray is unbounded in length, meets only the blocking layers and ignores triggers.
+         if (Physics.Raycast(new Ray(myOrigin, theirTarget - myOrigin), out rayResult, Mathf.Infinity, blockingLayers.value, QueryTriggerInteraction.Ignore))
          {
             // Only a direct hit on the target's own object counts; hitting a child collider or
             // anything in between returns false.
