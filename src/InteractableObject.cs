@@ -157,14 +157,13 @@ public abstract class InteractableObject : SimpleStreamableObject, ITargetable
 
     public void DisableInteraction()
     {
-        // Moving it to Default takes it off the interaction layers; EnableInteraction always
-        // restores the main layer, even for no-collision objects.
+        // Moving it to Default takes it off the interaction layers.
         gameObject.layer = LayerMask.NameToLayer("Default");
     }
 
     public void EnableInteraction()
     {
-        gameObject.layer = LayerMask.NameToLayer(MAIN_INTERACTABLE_LAYER);
+        gameObject.layer = LayerMask.NameToLayer(_disableCollisionWithPlayer ? NO_COLLISION_INTERACTABLE_LAYER : MAIN_INTERACTABLE_LAYER);
     }
 
     public virtual InteractionData GetInteractionData()

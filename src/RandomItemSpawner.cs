@@ -80,7 +80,7 @@ public class RandomItemSpawner : SimpleStreamableObject
         {
             // mustSpawn items skip the roll. Items are handled in list order, so earlier entries
             // get slots first when space runs short.
-            if (_items[i].mustSpawn || Random.Range(0, 100) <= _items[i].SpawnChance)
+            if (_items[i].mustSpawn || Random.Range(0, 100) < _items[i].SpawnChance)
             {
                 // Once every zone is full, the remaining items are dropped, mustSpawn ones
                 // included.

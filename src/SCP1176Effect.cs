@@ -169,8 +169,7 @@ public class SCP1176Effect : ComplexEffect, IComplexConsumable
 		var hintData = GameServices.assetCaches.databaseStore.hintMessageDatabase.GetMessage(endHintMessage);
 		GameServices.ui.hud.hintDisplay.DisplayMessage(hintData);
 		auraTween = DOTween.To(() => auraEffect.HoleSmooth, x => auraEffect.HoleSmooth = x, 0, 5);
-		// The component is destroyed at once, so the fade-out tween above has no visible effect.
-		GameObject.Destroy(auraEffect);
+		GameObject.Destroy(auraEffect, 5);
 	}
 
 	/// <summary>

@@ -432,6 +432,9 @@ public class SCP914 : SimpleStreamableObject
             Timing.KillCoroutines(_conversionRoutine);
             Timing.KillCoroutines(_animationRoutine);
             Timing.KillCoroutines(_knobSoundRoutine);
+            scp914knob.EnableInteraction();
+            scp914key.EnableInteraction();
+            isRefining = false;
         }
 
         _keyTurnSound.Stop();

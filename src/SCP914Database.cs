@@ -79,9 +79,9 @@ public class SCP914Database : ScriptableObject
             matchingCycles = GetMatchingCycles(refinementLevel, ingredient);
         }
 
-        // With no standard recipe the result is always scrap, even if a cycled recipe matched.
-        if (matchingRecipes == null ||
-            matchingRecipes.Count == 0)
+        // Scrap only when neither a standard recipe nor a cycled recipe matched.
+        if ((matchingRecipes == null ||
+            matchingRecipes.Count == 0) && matchingCycles.Count == 0)
         {
             Debug.Log("No matching recipes found.");
             return GetScrapItem(inputCount);

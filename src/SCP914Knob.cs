@@ -156,8 +156,7 @@ public class SCP914Knob : DraggableObject
     }
 
     /// <summary>
-    /// Tweens the knob, sun, carrier and planets to absolute angles over half a second; the ring is
-    /// not included in this sequence.
+    /// Tweens the knob, ring, sun, carrier and planets to absolute angles over half a second.
     /// </summary>
     public void RotateTo(float angle)
     {
@@ -173,6 +172,7 @@ public class SCP914Knob : DraggableObject
 
         Sequence s = DOTween.Sequence();
         s.Insert(0, _knob.DORotate(GetAngle(_knob.rotation, angle), 0.5f));
+        s.Insert(0, _ring.DORotate(GetAngle(_ring.rotation, angle * _ringAngleRatio), 0.5f));
         s.Insert(0, _sun.DORotate(GetAngle(_sun.rotation, (angle * _sunAngleRatio)), 0.5f));
         s.Insert(0, _carrier.DORotate(GetAngle(_carrier.rotation, angle * _carrierAngleRatio), 0.5f));
 

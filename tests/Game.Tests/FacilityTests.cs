@@ -99,6 +99,7 @@ public class FacilityTests : GameTest
         UnityPlayer.Step();
 
         Assert.Equal(SCP914RefinementLevel.Fine, scp914.currentRefinement);
+        Assert.Equal(315f, ((Transform)Get(knob, "_ring")).eulerAngles.z, 2); // the ring turns against the knob to -45
         Assert.True(Time.time > 5f);
         Assert.Equal(new[] { "Coin" }, converted);
         Assert.True(coin == null);
@@ -106,6 +107,16 @@ public class FacilityTests : GameTest
         Assert.Equal("Gem", gem.name);
         Assert.InRange(gem.transform.position.x, 7f, 13f);
         Assert.InRange(gem.transform.position.z, -1f, 1f);
+
+        // The room streams out before the cycle ends and back in: knob and key work again.
+        scp914.OnStreamableDisable();
+        Assert.Equal(LayerMask.NameToLayer("InteractableObject"), knob.gameObject.layer);
+        Assert.Equal(LayerMask.NameToLayer("InteractableObject"), key.gameObject.layer);
+        scp914.OnStreamableEnable(new Room());
+        scp914.OnChunkLoaded();
+        GameServices.pickupFactory.CreateInstance(new ItemReference("coin", "Coin")).transform.position = new Vector3(0f, 0.5f, 0f);
+        key.OnClick();
+        Assert.True(UnityPlayer.StepUntil(() => converted.Count > 1, 400));
     }
 
     [Fact]
@@ -128,6 +139,7 @@ public class FacilityTests : GameTest
         Assert.Equal("Small scrap", Refine(SCP914RefinementLevel.Rough, "coin")); // the recipe has nothing for Rough
         Assert.Equal("Medium scrap", Refine(SCP914RefinementLevel.Fine, "coin", "gem"));
         Assert.Equal("Large scrap", Refine(SCP914RefinementLevel.Fine, "coin", "coin", "coin", "coin"));
+        Assert.Equal("Coin", Refine(SCP914RefinementLevel.VeryFine, "gem")); // no recipe, but the cycle
     }
 
     [Fact]
@@ -237,7 +249,7 @@ public class FacilityTests : GameTest
 
     /// <summary>
     /// The item and SCP-914 databases as their assets would hold them: coins refine to a gem on
-    /// Fine (two coins to two gems), and three sizes of scrap.
+    /// Fine (two coins to two gems), gem and coin cycle on VeryFine, and three sizes of scrap.
     /// </summary>
     private static SCP914Database NewRefineryDatabase()
     {
@@ -269,7 +281,13 @@ public class FacilityTests : GameTest
             Recipe("Coin", new[] { refs["coin"] }, new[] { refs["gem"] }),
             Recipe("Coins", new[] { refs["coin"], refs["coin"] }, new[] { refs["gem"], refs["gem"] })
         });
-        Set(database, "cycledRecipes", new List<CycledRecipe>());
+        var cycle = Set(new CycledRecipe(), "_refinementLevel", SCP914RefinementLevel.VeryFine);
+        Set(cycle, "_items", new List<CycledRecipeItem>
+        {
+            Set(Set(new CycledRecipeItem(), "_itemReference", refs["gem"]), "_weight", 1),
+            Set(Set(new CycledRecipeItem(), "_itemReference", refs["coin"]), "_weight", 1)
+        });
+        Set(database, "cycledRecipes", new List<CycledRecipe> { cycle });
 
         var store = ScriptableObject.CreateInstance<DatabaseStore>();
         Set(store, "_itemDatabase", itemDatabase);

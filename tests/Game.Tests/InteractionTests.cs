@@ -50,19 +50,35 @@ public class InteractionTests : GameTest
     }
 
     /// <summary>An interactable as a room prefab holds it: a box collider on the object, 1.5 m ahead of the eye.</summary>
-    private T Place<T>(string name, float ahead = 1.5f) where T : InteractableObject
+    private T Place<T>(string name, float ahead = 1.5f, System.Action<T> setup = null) where T : InteractableObject
     {
         var go = new GameObject(name);
+        go.SetActive(false);
         go.transform.position = new Vector3(0f, 1.6f, ahead);
         go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
-        return go.AddComponent<T>();
+        T interactable = go.AddComponent<T>();
+        setup?.Invoke(interactable);
+        go.SetActive(true);
+        return interactable;
+    }
+
+    /// <summary>A button that counts how often the view takes it as its target.</summary>
+    private class CountingButton : ClickableObject
+    {
+        public int targeted;
+
+        public override void OnTarget()
+        {
+            targeted++;
+            base.OnTarget();
+        }
     }
 
     [Fact]
     public void LookingAtAClickableTargetsAndHighlightsItAndInteractClicksIt()
     {
         int clicks = 0;
-        var button = Place<ClickableObject>("Button");
+        var button = Place<CountingButton>("Button");
         button.onClick += () => clicks++;
 
         Assert.True(UnityPlayer.StepUntil(() => handler.hasTarget, 20));
@@ -71,6 +87,13 @@ public class InteractionTests : GameTest
 
         Press("Interact");
         Assert.Equal(1, clicks);
+
+        // Turned 12 degrees, the centre ray passes it and only the wider box sweep finds it: it is
+        // targeted once more, not dropped and retargeted at every pick.
+        eye.rotation = Quaternion.Euler(0f, 12f, 0f);
+        UnityPlayer.Step(20);
+        Assert.True(handler.hasTarget);
+        Assert.Equal(2, button.targeted);
 
         // Turning away loses the target, and its highlight goes once the fade is over.
         eye.rotation = Quaternion.Euler(0f, 90f, 0f);
@@ -118,5 +141,32 @@ public class InteractionTests : GameTest
         Assert.False(handler.interactingWithScreen);
 
         Assert.Equal(new[] { "drag begin", "drag end", "zoom Screen", "zoom exit" }, broadcasts);
+    }
+
+    [Fact]
+    public void ALeverSwingsOncePerClickAndKeepsItsNoCollisionLayerWhenReenabled()
+    {
+        var toggles = new List<LeverState>();
+        var lever = Place<Lever>("Lever", 1.5f, l =>
+        {
+            Set(l, "_handle", new GameObject("Handle").transform);
+            Set(l, "_sound", new GALRANIA.Audio.SoundEventData());
+            Set(l, "_disableCollisionWithPlayer", true);
+        });
+        lever.onLeverToggled += toggles.Add;
+        int noCollision = LayerMask.NameToLayer(InteractableObject.NO_COLLISION_INTERACTABLE_LAYER);
+        Assert.Equal(noCollision, lever.gameObject.layer);
+
+        lever.DisableInteraction();
+        Assert.False(UnityPlayer.StepUntil(() => handler.hasTarget, 10));
+        lever.EnableInteraction();
+        Assert.Equal(noCollision, lever.gameObject.layer);
+        Assert.True(UnityPlayer.StepUntil(() => handler.hasTarget, 20));
+
+        Press("Interact");
+        Press("Interact"); // mid-swing: refused
+        UnityPlayer.Step(30); // the 0.5 s swing is over
+        Press("Interact");
+        Assert.Equal(new List<LeverState> { LeverState.closed, LeverState.open }, toggles);
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using GALRANIA.Audio;
 using GALRANIA.GameData;
 using GALRANIA.Items;
 using GALRANIA.Messages;
@@ -103,6 +104,14 @@ public abstract class ItemsInPlayTest : GameTest
         Set(item, "_pickupModel", model);
         database.AddPickup(item);
         return item;
+    }
+
+    /// <summary>The player's camera, where effects add their filters.</summary>
+    protected PlayerCamera PlayerView()
+    {
+        var view = new GameObject("PlayerView");
+        view.transform.SetParent(player.transform);
+        return Set(player, "playerCamera", view.AddComponent<PlayerCamera>()).PlayerCamera;
     }
 
     protected static ItemReference Reference(Item template)
@@ -237,6 +246,86 @@ public class ItemTests : ItemsInPlayTest
     }
 
     [Fact]
+    public void SCP1079BleedsLongerWithEachDoseAndStepsBackDownWhenLeftAlone()
+    {
+        var scp1079 = ScriptableObject.CreateInstance<SCP1079>();
+        var printer = new GameObject("BloodPrinter").AddComponent<LlockhamIndustries.Decals.Printer>();
+        printer.transform.SetParent(assets);
+        Set(scp1079, "bubbleBloodPrinterPrefab", printer);
+        Set(scp1079, "lightBubbleData", new SCP1079LevelData { bleedDuration = 2f, effectDuration = 20f });
+        Set(scp1079, "mediumBubbleData", new SCP1079LevelData { bleedDuration = 4f, effectDuration = 30f });
+        foreach (string sound in new[] { "_buildupFirstUse", "_buildupLowEffect", "_buildupHighEffect" })
+        {
+            Set(scp1079, sound, Set(new SoundEventData(), "eventPath", "event:/scp1079/" + sound));
+        }
+        Set(database.complexEffectDatabase, "_complexEffects", new List<ComplexEffect> { scp1079 });
+        var drink = Template<ConsumableItem>("SCP-1079");
+        var reference = new ComplexConsumableReference(scp1079.ID, "SCP-1079");
+        Set(Set(drink, "isComplex", true), "complexEffect", reference);
+        PlayerView();
+        var effect = (SCP1079)items.GetComponent<PlayerComplexEffects>().GetConsumableEffect(reference);
+        float ended = 0f;
+        Messenger.AddListener(SCPEvents.end1079Effect, () => ended = Time.time);
+        float Dose()
+        {
+            float start = Time.time;
+            ((ConsumableItem)GameServices.pickupFactory.GetItem(Reference(drink))).ConsumeItem();
+            Assert.True(UnityPlayer.StepUntil(() => ended > start, 1000));
+            return ended - start;
+        }
+
+        // 12.25 s of build-up, then the Light stage's 2 s of bleeding; the first dose has its own build-up.
+        Assert.InRange(Dose(), 14f, 15f);
+        Assert.True(((SoundEventData)Get(effect, "_buildupFirstUse")).IsPlaying());
+        Assert.False(((SoundEventData)Get(effect, "_buildupLowEffect")).IsPlaying());
+        Assert.InRange(Dose(), 16f, 17f); // the Medium stage bleeds for its own 4 s
+        Assert.Equal(SCP1079Level.Medium, Get(effect, "currentLevel"));
+
+        // Left alone, Medium holds 30 s, then Low 20 s, then it is gone.
+        UnityPlayer.Step(1450);
+        Assert.Equal(SCP1079Level.Medium, Get(effect, "currentLevel"));
+        UnityPlayer.Step(100);
+        Assert.Equal(SCP1079Level.Low, Get(effect, "currentLevel"));
+        UnityPlayer.Step(900);
+        Assert.Equal(SCP1079Level.Low, Get(effect, "currentLevel"));
+        UnityPlayer.Step(100);
+        Assert.Equal(SCP1079Level.None, Get(effect, "currentLevel"));
+    }
+
+    [Fact]
+    public void SCP1176HealsInTicksThenItsAuraFadesOutBeforeItGoes()
+    {
+        LoadVariables(new List<StateVariable<bool>> { Variable("1176active", false) }, new List<StateVariable<int>> { Variable("1176uses", 0) });
+        hints.hintMessages.Add(new HintMessageData("hint_1176", "SCP1176End", "The warmth fades.", null));
+        GameServices.musicController = new GameObject("Music").AddComponent<MusicController>();
+        var scp1176 = ScriptableObject.CreateInstance<SCP1176Effect>();
+        var printer = new GameObject("VomitPrinter").AddComponent<LlockhamIndustries.Decals.Printer>();
+        printer.transform.SetParent(assets);
+        Set(scp1176, "vomitPrinterPrefab", printer);
+        Set(Set(Set(Set(scp1176, "_standardHealInterval", 1), "_standardHealAmount", 5), "_standardHealCount", 2), "_standardHealthIncrease", 20);
+        Set(scp1176, "_firstHeal", new SoundEventData());
+        Set(scp1176, "_whispering", new SoundEventData());
+        Set(scp1176, "endHintMessage", new HintMessageReference("hint_1176", "SCP1176End"));
+        Set(database.complexEffectDatabase, "_complexEffects", new List<ComplexEffect> { scp1176 });
+        var pill = Template<ConsumableItem>("SCP-1176");
+        Set(Set(pill, "isComplex", true), "complexEffect", new ComplexConsumableReference(scp1176.ID, "SCP-1176"));
+        PlayerCamera camera = PlayerView();
+
+        ((ConsumableItem)GameServices.pickupFactory.GetItem(Reference(pill))).ConsumeItem();
+        Assert.Equal(65f, player.health); // max 120, 15 at once
+        Assert.True(UnityPlayer.StepUntil(() => hintField.text == "The warmth fades.", 200));
+        Assert.Equal(75f, player.health);
+
+        // The aura fades out over 5 s, and only then goes.
+        var aura = camera.GetComponent<CameraFilterPack_Vision_Psycho>();
+        UnityPlayer.Step(125);
+        Assert.True(aura != null);
+        Assert.InRange(aura.HoleSmooth, 0.1f, 1.4f);
+        UnityPlayer.Step(130);
+        Assert.True(aura == null);
+    }
+
+    [Fact]
     public void AMemoryAccessViolationEffectPausesBehindAFullPageErrorThatQuitsOnClick()
     {
         var canvasObject = new GameObject("MAVCanvas");
@@ -339,6 +428,7 @@ public class ItemTests : ItemsInPlayTest
     public void ARoomsRandomSpawnerFillsItsZoneOnceAndTheMapSavesTheItemsLeftLying()
     {
         var battery = Template<ConsumableItem>("Battery");
+        var radio = Template<ConsumableItem>("Radio");
         Physics.gravity = Vector3.zero; // the items lie still, as on the room's floor
         var mapData = ScriptableObject.CreateInstance<GALRANIA.World.MapData>();
         Set(mapData, "_id", new SerializedID());
@@ -349,7 +439,8 @@ public class ItemTests : ItemsInPlayTest
         Set(map, "_services", new List<IMapService>());
         Set(world, "_currentMap", map);
 
-        // A placed room holding a spawner with a 1 x 2 slot zone and two batteries that must spawn.
+        // A placed room holding a spawner with a 1 x 2 slot zone, a radio at 99 % and two batteries that
+        // must spawn, the second without physics.
         var room = new GameObject("Room");
         room.transform.position = new Vector3(10f, 0f, 0f);
         room.AddComponent<RoomPrefab>().OnPlacementComplete();
@@ -362,20 +453,30 @@ public class ItemTests : ItemsInPlayTest
         var spawner = room.AddComponent<RandomItemSpawner>(); // brings its SerializedIDComponent
         Set(spawner, "_id", room.GetComponent<SerializedIDComponent>());
         spawner._spawnZones = new List<SpawnZone> { zone };
-        spawner._items = new List<ItemSpawnData>();
+        spawner._items = new List<ItemSpawnData> { Set(new ItemSpawnData(), "_itemReference", Reference(radio)) };
+        spawner._items[0].SpawnChance = 99;
         for (int i = 0; i < 2; i++)
         {
             var spawn = Set(new ItemSpawnData(), "_itemReference", Reference(battery));
             spawn.mustSpawn = true;
+            spawn.usePhysics = i == 0;
             spawner._items.Add(spawn);
         }
 
+        int seed = 0;
+        do
+        {
+            Random.InitState(++seed);
+        }
+        while (Random.Range(0, 100) != 99);
+        Random.InitState(seed); // the radio's roll is 99: the 1 % it misses
         spawner.OnStreamableEnable(loader);
         UnityPlayer.Step(2);
         spawner.OnStreamableEnable(loader); // streamed in again: nothing more spawns
         UnityPlayer.Step(2);
 
-        Assert.Equal(2, map.spawnedItems.Count);
+        Assert.Equal(new[] { "Battery", "Battery" }, map.spawnedItems.Select(item => item.name));
+        Assert.Equal(new[] { true, false }, map.spawnedItems.Select(item => item.GetComponent<Rigidbody>() != null));
         Assert.Equal(new[] { 10f, 10.5f }, map.spawnedItems.Select(item => item.transform.position.x).OrderBy(x => x));
         Vector3 left = map.spawnedItems[1].transform.position;
         Click(map.spawnedItems[0]);

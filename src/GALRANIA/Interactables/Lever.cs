@@ -47,12 +47,14 @@ namespace GALRANIA.Interactables
         {
             base.OnClick();
 
-            // canToggle lets subclasses veto a click; the isMoving guard only works if something
-            // sets it to true, which this class does not do.
+            // canToggle lets subclasses veto a click; isMoving refuses clicks until the handle
+            // has finished its swing.
             if (isMoving || !canToggle)
             {
                 return;
             }
+
+            isMoving = true;
 
             if (playSound)
             {

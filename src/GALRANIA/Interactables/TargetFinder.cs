@@ -193,7 +193,7 @@ namespace GALRANIA.Interactables
 					return false;
 				}
 
-				indirectTarget = new InteractableTarget(newObjectToTarget, new InteractColliderData(hit.collider, _playerCamera.transform), TargetType.direct);
+				indirectTarget = new InteractableTarget(newObjectToTarget, new InteractColliderData(hit.collider, _playerCamera.transform), TargetType.indirect);
 				return true;
 			}
 			

@@ -33,13 +33,10 @@ namespace GALRANIA.Items
 			return pickupDatabase.GetItem(itemReference); 
 		}
 
-		/// <summary>
-		/// usePhysics is ignored; CreateActor always passes true.
-		/// </summary>
 		public GameObject CreateInstance(ItemReference itemReference, bool usePhysics = true)
 		{
 			var item = pickupDatabase.GetItem(itemReference);
-			return CreateActor(item);
+			return CreateActor(item, null, usePhysics);
 		}
 		
 		public GameObject CreateInstanceWithEventId(ItemReference itemReference, string eventId)
@@ -51,9 +48,9 @@ namespace GALRANIA.Items
 		/// <summary>
 		/// Every spawned actor is broadcast as ItemSpawned, whichever entry point created it.
 		/// </summary>
-		public GameObject CreateActor(Item pickup, string eventId = null)
+		public GameObject CreateActor(Item pickup, string eventId = null, bool usePhysics = true)
 		{
-			var output = ItemActor.GeneratePickupActor(pickup, eventId, true);
+			var output = ItemActor.GeneratePickupActor(pickup, eventId, usePhysics);
 			Messenger.Broadcast(GameEvents.ItemSpawned, output);
 			return output;
 		}

@@ -31,8 +31,7 @@ namespace GALRANIA.Items
             //no instance of this complex effect exists in list. Create it.
             find = GameServices.assetCaches.databaseStore.itemDatabase.complexEffectDatabase.GetEquippableEffectInstance(reference);
             find.Initialize();
-            // Equippable effects begin updating as soon as they are created. Consumables do not,
-            // so their OnUpdate timers only run after a load.
+            // Effects begin updating as soon as they are created.
             find.StartUpdate();
             complexEffects.Add(find);
             return find as IComplexEquippable;
@@ -51,6 +50,7 @@ namespace GALRANIA.Items
             //no instance of this complex effect exists in list. Create it.
             find = GameServices.assetCaches.databaseStore.itemDatabase.complexEffectDatabase.GetConsumableEffectInstance(reference);
             find.Initialize();
+            find.StartUpdate();
             complexEffects.Add(find);
             return find as IComplexConsumable;
         }

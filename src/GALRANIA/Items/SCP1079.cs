@@ -99,8 +99,8 @@ namespace GALRANIA.Items
             {
                 case SCP1079Level.None:
                     Timing.RunCoroutine(_BubbleLight());
-                    // The flag is set after the coroutine starts, but the coroutine reads it only
-                    // after its first yield, so the first use already sees true.
+                    // The flag is set after the coroutine has picked its build-up, so the first
+                    // use still sees false.
                     hasBeenUsedOnce = true;
                     break;
                 case SCP1079Level.Low:
@@ -128,18 +128,17 @@ namespace GALRANIA.Items
         }
 
         /// <summary>
-        /// Low and Medium restart their own timer, so they hold their level and never fall to None;
-        /// only Omega clears.
+        /// Steps one level down: Medium to Low (with the Low timer), Low and Omega to None.
         /// </summary>
         private void Reduce1079Level()
         {
             switch (currentLevel)
             {
                 case SCP1079Level.Low:
-                    SetLowLevelTimer();
+                    currentLevel = SCP1079Level.None;
                     break;
                 case SCP1079Level.Medium:
-                    SetMediumLevelTimer();
+                    SetLowLevelTimer();
                     break;
                 case SCP1079Level.Omega:
                     currentLevel = SCP1079Level.None;
@@ -149,13 +148,9 @@ namespace GALRANIA.Items
         
         private IEnumerator<float> _BubbleLight()
         {
-            // The first use has already set hasBeenUsedOnce, so this picks _buildupFirstUse
-            // whenever the flag is true.
-            yield return Timing.WaitUntilDone(Timing.RunCoroutine(_BubbleIntro(hasBeenUsedOnce ? _buildupFirstUse : _buildupLowEffect)));
+            yield return Timing.WaitUntilDone(Timing.RunCoroutine(_BubbleIntro(hasBeenUsedOnce ? _buildupLowEffect : _buildupFirstUse)));
             bubbleBloodPrinter.frequencyTime = 0.35f;
             bubbleBloodPrinter.enabled = true;
-            // The light bleed time is read from lightBubbleData in both the light and medium
-            // sequences.
             yield return Timing.WaitForSeconds(lightBubbleData.bleedDuration);
             bubbleBloodPrinter.enabled = false;
             Engine.player.Attack(5f, _attackerData);
@@ -175,7 +170,7 @@ namespace GALRANIA.Items
             bubbleBloodPrinter.enabled = true;
             Engine.player.Attack(5, _attackerData);
             // Total damage for this stage is 5 at the start and 10 at the end, so 15.
-            yield return Timing.WaitForSeconds(lightBubbleData.bleedDuration);
+            yield return Timing.WaitForSeconds(mediumBubbleData.bleedDuration);
             bubbleBloodPrinter.enabled = false;
             TweenEffectOff();
             Engine.player.Attack(10, _attackerData);
@@ -244,6 +239,7 @@ namespace GALRANIA.Items
         {
             currentLevel = SCP1079Level.Low;
             reduceEffectsTimer.UpdateDuration(lightBubbleData.effectDuration);
+            reduceEffectsTimer.Reset();
             reduceEffectsTimer.Start(false);      
         }
         
@@ -251,6 +247,7 @@ namespace GALRANIA.Items
         {
             currentLevel = SCP1079Level.Medium;
             reduceEffectsTimer.UpdateDuration(mediumBubbleData.effectDuration);
+            reduceEffectsTimer.Reset();
             reduceEffectsTimer.Start(false);      
         }
 
