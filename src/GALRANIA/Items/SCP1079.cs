@@ -239,16 +239,14 @@ namespace GALRANIA.Items
         {
             currentLevel = SCP1079Level.Low;
             reduceEffectsTimer.UpdateDuration(lightBubbleData.effectDuration);
-            reduceEffectsTimer.Reset();
-            reduceEffectsTimer.Start(false);      
+            reduceEffectsTimer.Start(true);      
         }
         
         private void SetMediumLevelTimer()
         {
             currentLevel = SCP1079Level.Medium;
             reduceEffectsTimer.UpdateDuration(mediumBubbleData.effectDuration);
-            reduceEffectsTimer.Reset();
-            reduceEffectsTimer.Start(false);      
+            reduceEffectsTimer.Start(true);      
         }
 
         private void TweenEffectOn(float duration = 0.25f)
