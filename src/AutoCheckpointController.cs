@@ -78,7 +78,6 @@ public class AutoCheckpointController : SimpleStreamableObject
             fans[i].DeactivateFan();
         }
 
-        // Cleared only at the end, so a stopped routine leaves the flag set.
         isSanitizing = false;
     }
 
@@ -168,6 +167,7 @@ public class AutoCheckpointController : SimpleStreamableObject
             checkpointArea.onEnterTrigger -= OnEnterCheckpoint;
             isInitialized = false;
             sanitizeRoutine.IsRunning = false;
+            isSanitizing = false;
         }
     }
 

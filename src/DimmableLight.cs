@@ -93,13 +93,10 @@ public class DimmableLight : SimpleStreamableObject
         {
             // Undoes the deactivation done by TurnOff before the light fades back in.
             mainLight.gameObject.SetActive(true);
-            if (!mainLight.enabled)
+            mainLight.enabled = true;
+            if (_hxLight != null)
             {
-                mainLight.enabled = true;
-                if (_hxLight != null)
-                {
-                    _hxLight.enabled = true;
-                }
+                _hxLight.enabled = true;
             }
 
             // Starting from zero makes SetDefaultColor fade up from dark instead of snapping on.

@@ -178,9 +178,8 @@ public class Door : SerializedMonoBehaviour, IStreamableObject
 
     public void OnStreamableDisable()
     {
-        // Stopping the routine mid-move leaves _switchingStates true, so canBeToggled stays false
-        // until the door is re-enabled.
         moveRoutine.IsRunning = false;
+        _switchingStates = false;
     }
 
     protected virtual void OnOpenDoorBegin(bool completeInstantly = false)
@@ -266,15 +265,14 @@ public class Door : SerializedMonoBehaviour, IStreamableObject
     {
         _switchingStates = true;
 
-        // Only the Begin handlers run here; completeInstantly is not passed, so sounds play even
-        // for instant moves.
+        // Only the Begin handlers run here; an instant move plays no sound.
         if (isOpen)
         {
-            OnCloseDoorBegin();
+            OnCloseDoorBegin(instantMove);
         }
         else
         {
-            OnOpenDoorBegin();
+            OnOpenDoorBegin(instantMove);
         }
 
         if (instantMove)
@@ -383,7 +381,7 @@ public class Door : SerializedMonoBehaviour, IStreamableObject
         {
             // Opens even while locked, then unlocks; this has no effect if the door is already
             // open.
-            ToggleDoor(true);
+            OpenViaScript();
             UnlockDoor();
         }  
     }

@@ -26,18 +26,8 @@ public class Flag : SimpleStreamableObject
         // 0, 2).
         if (parent.parentAngle == RotateAngle.deg90 || parent.parentAngle == RotateAngle.deg270)
         {
-            var initialAccelerationX = _initialExternalAcceleration.x;
-            // The swap changes the stored fields, so a second enable at these angles swaps them
-            // back.
-            _initialExternalAcceleration.x = _initialExternalAcceleration.z;
-            _initialExternalAcceleration.z = initialAccelerationX;
-
-            var initialRandomAccelerationX = _initialRandomAcceleration.x;
-            _initialRandomAcceleration.x = _initialRandomAcceleration.z;
-            _initialRandomAcceleration.z = initialRandomAccelerationX;
-
-            _cloth.externalAcceleration = _initialExternalAcceleration;
-            _cloth.randomAcceleration = _initialRandomAcceleration;
+            _cloth.externalAcceleration = new Vector3(_initialExternalAcceleration.z, _initialExternalAcceleration.y, _initialExternalAcceleration.x);
+            _cloth.randomAcceleration = new Vector3(_initialRandomAcceleration.z, _initialRandomAcceleration.y, _initialRandomAcceleration.x);
         }
 
         // The cloth renderer is hidden for one frame.

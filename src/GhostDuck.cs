@@ -31,10 +31,10 @@ public class GhostDuck : MonoBehaviour
 
       // The spook delay is drawn between the min and max spook times once the player has come
       // near.
-      timeBeforeSpook = new VariableBehaviorTimer("Wait to be spooky", 7.5f, minSpookTime, maxSpookTime, gameObject);
+      timeBeforeSpook = new VariableBehaviorTimer("Wait to be spooky", 7.5f, minSpookTime, maxSpookTime, gameObject, false);
       // Float duration is drawn once in Awake, between 25 and 34 seconds because the int
       // Random.Range excludes its top value.
-      floatTimer = new BehaviorTimer("Float timer", Random.Range(25, 35), this.gameObject);
+      floatTimer = new BehaviorTimer("Float timer", Random.Range(25, 35), this.gameObject, false);
       TeleportToNewSpot(transform.position);
    }
 

@@ -41,7 +41,6 @@ public class FanBlade
 
 	void SpinX()
 	{
-		// Only the X axis honours direction; Y and Z always spin the same way.
 		if (direction == FanDirection.normal)
 			blade.Rotate(Vector3.right * Time.deltaTime * currentRPM);
 		else
@@ -50,12 +49,12 @@ public class FanBlade
 
 	void SpinY()
 	{
-		blade.Rotate(Vector3.up * Time.deltaTime * currentRPM);
+		blade.Rotate((direction == FanDirection.normal ? Vector3.up : Vector3.down) * Time.deltaTime * currentRPM);
 	}
 
 	void SpinZ()
 	{
-		blade.Rotate(Vector3.forward * Time.deltaTime * currentRPM);
+		blade.Rotate((direction == FanDirection.normal ? Vector3.forward : Vector3.back) * Time.deltaTime * currentRPM);
 	}
 
 	public void Accelerate()

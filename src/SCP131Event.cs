@@ -55,8 +55,6 @@ public class SCP131Event : SimpleStreamableObject, ISpawnArea
 
     public override void OnStreamableEnable(IStreamableParent parent)
     {
-        // Not removed in OnStreamableDisable, so each enable adds another handler and the freed
-        // cue can play more than once.
         _scp131ContainmentUnlocker.onDoorUnlock += OnDoorUnlock;
 
         scp131Freed = GameServices.stateStore.GetBool("131freed");
@@ -95,6 +93,8 @@ public class SCP131Event : SimpleStreamableObject, ISpawnArea
 
     public override void OnStreamableDisable()
     {
+        _scp131ContainmentUnlocker.onDoorUnlock -= OnDoorUnlock;
+
         if (_firstSightingTrigger != null)
         {
             _firstSightingTrigger.onEnterTrigger -= OnEnterSightingTrigger;

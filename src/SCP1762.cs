@@ -234,7 +234,7 @@ public class SCP1762 : SimpleStreamableObject
 	{
 		GameServices.musicController.PlayCue(musicCuesID, _pressurizeMusic);
 		waitForSongRoutine.IsRunning = false;
-		Timing.RunCoroutine(_WaitForSongToFinish(47));
+		waitForSongRoutine = Timing.RunCoroutine(_WaitForSongToFinish(47));
 		_chamberDoor.CloseViaScript(false);
 		Messenger.Broadcast(GameEvents.EventSequenceBegin);
 	}
@@ -261,9 +261,9 @@ public class SCP1762 : SimpleStreamableObject
 
 	void OnChamberDoorToggled(LeverState newLeverState)
 	{
-		// Acts on the first close of the lever only; the flag and the disabled lever stop it
+		// Acts on the first open of the lever only; the flag and the disabled lever stop it
 		// firing twice.
-		if (!saveData.chamberDoorOpened && newLeverState == LeverState.closed)
+		if (!saveData.chamberDoorOpened && newLeverState == LeverState.open)
 		{
 			saveData.chamberDoorOpened = true;
 			GameServices.musicController.PlayCue(musicCuesID, _doorOpenMusic);

@@ -111,7 +111,8 @@ public class SecurityCamera : SimpleStreamableObject
     /// </summary>
     private void OnMapLoadComplete()
     {
-        startRotation = rotateTransform.rotation;
+        if (!gameLoaded)
+            startRotation = rotateTransform.rotation;
         Vector3 startRotationEulers = startRotation.eulerAngles;
 
         // The bounds are absolute eulers around the rotation at load time. With y at 90 and

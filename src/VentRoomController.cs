@@ -162,11 +162,14 @@ public class VentRoomController : SimpleStreamableObject
     }
     public override void OnStreamableDisable()
     {
-        // Killing the routine part way leaves the room locked and the event sequence open, and
-        // isActivated stays true.
-        if (isActivated)
+        // A sequence cut short frees the room and can be started again.
+        if (activationRoutine.IsRunning)
         {
             Timing.KillCoroutines(activationRoutine);
+            parent.UnlockRoom();
+            activateButton.EnableInteraction();
+            isActivated = false;
+            Messenger.Broadcast(GameEvents.EventSequenceEnd);
         }
     }
 

@@ -50,12 +50,13 @@ public class DoorTests : GameTest
     public void LockedDoorsOpenOnlyFromButtonsAllowedToAndLockAgainOnClose()
     {
         Door door = NewDoor("Door", false);
+        Door open = NewDoor("Open", true);
         Set(door, "doorLocked", true);
         Set(door, "lockDoorOnClose", true);
         door.OnStreamableEnable(null);
         var button = NewButton<DoorButton>(b =>
         {
-            b.doors = new List<Door> { door };
+            b.doors = new List<Door> { open, door };
             Set(b, "canOpenLockedDoors", true);
         });
 
@@ -63,8 +64,9 @@ public class DoorTests : GameTest
         UnityPlayer.Step(100);
         Assert.False(door.IsOpen);
 
-        button.OnClick();
+        button.OnClick(); // overrides the lock; the door that is already open stays open
         Assert.True(UnityPlayer.StepUntil(() => door.IsOpen, 200));
+        Assert.True(open.IsOpen);
         Assert.False(door.isLocked);
         Assert.False(Saved(door).isLocked);
 
@@ -110,6 +112,31 @@ public class DoorTests : GameTest
         Assert.False(right.IsOpen);
         lever.OnClick(); // to open: both doors open
         Assert.True(UnityPlayer.StepUntil(() => left.IsOpen && right.IsOpen, 200));
+    }
+
+    [Fact]
+    public void AStreamedDoorOpensInstantlyWithoutSoundAndWorksAgainAfterStreamingOutMidMove()
+    {
+        Door door = NewDoor("Door", false);
+        Set(door, "playSound", true);
+        Set(door, "openSound", Set(new GALRANIA.Audio.SoundEventData(), "eventPath", "event:/door"));
+        Set(door, "closeSound", Set(new GALRANIA.Audio.SoundEventData(), "eventPath", "event:/door"));
+        var button = NewButton<DoorButton>(b => b.doors = new List<Door> { door });
+
+        door.InstantOpenViaScript(); // as an airlock opens on its chunk's load
+        Assert.True(door.IsOpen);
+        Assert.Empty(FMODUnity.RuntimeManager.liveInstances);
+
+        button.OnClick();
+        UnityPlayer.Step(10);
+        Assert.NotEmpty(FMODUnity.RuntimeManager.liveInstances);
+        door.OnStreamableDisable(); // streamed out mid-move and in again
+        door.OnStreamableEnable(null);
+        Assert.True(door.IsOpen);
+        button.OnClick();
+        Assert.True(door.switchingStates);
+        Assert.True(UnityPlayer.StepUntil(() => !door.switchingStates, 200));
+        Assert.False(door.IsOpen);
     }
 
     /// <summary>

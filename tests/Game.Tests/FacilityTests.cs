@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using GALRANIA.Audio;
+using GALRANIA.GameData;
 using GALRANIA.Interactables;
+using GALRANIA.Interactables.Components;
 using GALRANIA.Items;
 using GALRANIA.Messages;
 using GALRANIA.Streaming;
+using GALRANIA.WorldGen;
 using UnityEngine;
 using Xunit;
 
@@ -133,27 +136,8 @@ public class FacilityTests : GameTest
     [Fact]
     public void TheCheckpointSanitizesWhoeverEntersThenReopens()
     {
-        SetGameState(GameState.active);
-        Messenger.Broadcast(LoadEvents.GameLoadBegin);
-        Door left = DoorTests.NewDoor("Left", false);
-        Door right = DoorTests.NewDoor("Right", false);
-        var area = new GameObject("Checkpoint area").AddComponent<EventTrigger>();
-        area.triggerLayers = 1 << LayerMask.NameToLayer("Player");
-        var fog = new GameObject("Fog").AddComponent<ParticleSystem>();
-        var checkpoint = new GameObject("Checkpoint").AddComponent<AutoCheckpointController>();
-        checkpoint.checkpointArea = area;
-        Set(checkpoint, "doors", new List<Door> { left, right });
-        Set(checkpoint, "fogs", new List<ParticleSystem> { fog });
-        Set(checkpoint, "fans", new List<RotatingFan>());
-        Set(checkpoint, "_fogSectrMember", fog.gameObject.AddComponent<SECTR_Member>());
-        Set(checkpoint, "ventSound", new SoundEventData());
-        area.OnStreamableEnable(null);
-        checkpoint.OnStreamableEnable(null);
-        checkpoint.OnChunkLoaded();
-        var player = new GameObject("Player");
-        player.layer = LayerMask.NameToLayer("Player");
-        player.transform.position = new Vector3(0f, 0f, 10f);
-        player.AddComponent<CharacterController>();
+        AutoCheckpointController checkpoint = NewCheckpoint(out Door left, out Door right, out ParticleSystem fog, new List<RotatingFan>());
+        var player = NewPlayer();
         UnityPlayer.Step(2);
         Assert.True(left.IsOpen && right.IsOpen);
 
@@ -168,6 +152,225 @@ public class FacilityTests : GameTest
     }
 
     [Fact]
+    public void TheCheckpointSanitizesAgainAfterStreamingOutMidCycleWithItsFansTurningTheirWay()
+    {
+        var blade = new GameObject("Blade").transform;
+        var fan = new GameObject("Fan").AddComponent<RotatingFan>();
+        fan.blades = new List<FanBlade> { new FanBlade { blade = blade, direction = FanDirection.reversed, axis = RotationAxis.y } };
+        fan.OnStreamableEnable(null);
+        AutoCheckpointController checkpoint = NewCheckpoint(out Door left, out Door right, out ParticleSystem fog, new List<RotatingFan> { fan });
+        var player = NewPlayer();
+        UnityPlayer.Step(2);
+        player.transform.position = Vector3.zero;
+        Assert.True(UnityPlayer.StepUntil(() => fog.isPlaying, 200));
+        Assert.InRange(blade.localEulerAngles.y, 350f, 359.9f); // spun up backwards
+
+        foreach (IStreamableObject streamed in new IStreamableObject[] { checkpoint, left, right })
+        {
+            streamed.OnStreamableDisable(); // the player runs out, the room streams out and in again
+            streamed.OnStreamableEnable(null);
+        }
+        player.transform.position = new Vector3(0f, 0f, 10f);
+        checkpoint.OnChunkLoaded();
+        UnityPlayer.Step(2);
+        Assert.True(left.IsOpen && right.IsOpen);
+        player.transform.position = Vector3.zero;
+        Assert.True(UnityPlayer.StepUntil(() => !left.IsOpen && !right.IsOpen, 200));
+    }
+
+    [Fact]
+    public void TheVentRoomSequenceFreesTheRoomWhenCutShortAndLightsItWhenDone()
+    {
+        SetGameState(GameState.active);
+        Messenger.Broadcast(LoadEvents.GameLoadBegin);
+        LoadFlags("auxVentsOnline");
+        var exitObject = new GameObject("Exit");
+        exitObject.SetActive(false);
+        GridDoor exit = Set(exitObject.AddComponent<GridDoor>(), "_memberComponent", exitObject.AddComponent<SECTR_Member>());
+        exitObject.SetActive(true);
+        var roomObject = new GameObject("Vent room");
+        roomObject.SetActive(false); // only its exits are used
+        Set(roomObject.AddComponent<RoomPrefab>(), "exitDoors", new List<GridDoor> { exit });
+        var loader = roomObject.AddComponent<PrecombineLoader>();
+        var lamp = new GameObject("Lamp");
+        var hx = lamp.AddComponent<HxVolumetricLight>();
+        var light = new GameObject("Ceiling light").AddComponent<DimmableLight>();
+        Set(light, "mainLight", lamp.AddComponent<Light>());
+        Set(light, "_hxLight", hx);
+        light.OnStreamableEnable(loader);
+        var button = DoorTests.NewButton<ActionDrivenButton>(b => b.gameObject.AddComponent<ToggleEmissiveComponent>());
+        var vent = new GameObject("Vent room controller").AddComponent<VentRoomController>();
+        vent.activateButton = button;
+        Set(vent, "_pipes", new List<SoundEventData> { new SoundEventData(), new SoundEventData(), new SoundEventData(), new SoundEventData() });
+        foreach (string sound in new[] { "_ventRoom", "_bell" })
+        {
+            Set(vent, sound, new SoundEventData());
+        }
+        Set(vent, "_announcement", Set(Set(new SoundEventData(), "eventPath", "event:/announcement"), "playbackObject", vent.gameObject));
+        Set(vent, "_emergencyLights", new List<DimmableLight>());
+        Set(vent, "_normalLights", new List<DimmableLight> { light });
+        Set(vent, "_fakeGiLights", new Light[0]);
+        Set(vent, "particleBounds", new GameObject("Gas").AddComponent<StreamedSECTR_Member>());
+        Set(vent, "pipeParticles", new List<ParticleSystem>());
+        var sequence = new List<string>();
+        Messenger.AddListener(GameEvents.EventSequenceBegin, () => sequence.Add("begin"));
+        Messenger.AddListener(GameEvents.EventSequenceEnd, () => sequence.Add("end"));
+        vent.OnStreamableEnable(loader);
+        vent.OnChunkLoaded();
+        UnityPlayer.Step(5);
+        Assert.False(lamp.activeSelf);
+
+        button.OnClick();
+        UnityPlayer.Step(250);
+        Assert.False(exit.DoorEnabled);
+        vent.OnStreamableDisable(); // the player leaves mid-sequence: the room is freed and can start again
+        Assert.True(exit.DoorEnabled);
+        Assert.Equal(LayerMask.NameToLayer(InteractableObject.MAIN_INTERACTABLE_LAYER), button.gameObject.layer);
+        Assert.Equal(new[] { "begin", "end" }, sequence);
+        vent.OnStreamableEnable(loader);
+        vent.OnChunkLoaded();
+        UnityPlayer.Step(2);
+        button.OnClick();
+        Assert.False(exit.DoorEnabled);
+        Assert.True(UnityPlayer.StepUntil(() => FMODUnity.RuntimeManager.liveInstances.Exists(i => i.path == "event:/announcement"), 2000));
+        FMODUnity.RuntimeManager.liveInstances.Find(i => i.path == "event:/announcement").stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        UnityPlayer.Step(2);
+
+        Assert.True(GameServices.stateStore.GetBool("auxVentsOnline").Get());
+        Assert.True(exit.DoorEnabled);
+        Assert.True(lamp.activeSelf && hx.enabled);
+        vent.OnStreamableDisable(); // streamed out when done: nothing is cut short
+        Assert.Equal(new[] { "begin", "end", "begin", "end" }, sequence);
+    }
+
+    [Fact]
+    public void RoomObjectsStreamedInAgainKeepTheirSetUp()
+    {
+        SetGameState(GameState.active);
+        Messenger.Broadcast(LoadEvents.GameLoadBegin);
+        LoadFlags("131freed");
+        var turned = new Room { angle = RotateAngle.deg90 };
+        var head = new GameObject("Camera head").transform;
+        head.rotation = Quaternion.Euler(0f, 90f, 0f);
+        var camera = new GameObject("Security camera").AddComponent<SecurityCamera>();
+        Set(camera, "enableCameraRendering", false);
+        Set(camera, "rotateTransform", head);
+        Set(camera, "movementSound", new SoundEventData());
+        var cloth = new GameObject("Flag").AddComponent<Cloth>();
+        var flag = cloth.gameObject.AddComponent<Flag>();
+        Set(flag, "_cloth", cloth);
+        Set(flag, "_clothRenderer", cloth.gameObject.AddComponent<SkinnedMeshRenderer>());
+        Set(flag, "_initialExternalAcceleration", new Vector3(2f, 0f, 5f));
+        var unlocker = new GameObject("SCP-131 lock").AddComponent<DoorUnlocker>();
+        var scp131 = new GameObject("SCP-131 event").AddComponent<SCP131Event>();
+        Set(scp131, "_scp131ContainmentUnlocker", unlocker);
+        Set(scp131, "_sightingCueId", WithId(scp131.gameObject));
+        Set(scp131, "_freedCue", Set(new MusicCueData(), "cuePath", "event:/131freed"));
+        Set(scp131, "_progressionParameter", "131 progression");
+        int freed = 0;
+        GameServices.stateStore.GetBool("131freed").onVariableChanged += value => freed++;
+
+        for (int load = 0; load < 2; load++)
+        {
+            foreach (SimpleStreamableObject streamed in new SimpleStreamableObject[] { camera, flag, scp131 })
+            {
+                streamed.OnStreamableEnable(turned);
+                streamed.OnChunkLoaded();
+            }
+            Assert.Equal(new Vector3(5f, 0f, 2f), cloth.externalAcceleration); // the wind turned with the room
+            UnityPlayer.Step(100); // the camera is halfway through its first sweep
+            foreach (SimpleStreamableObject streamed in new SimpleStreamableObject[] { camera, flag, scp131 })
+            {
+                streamed.OnStreamableDisable();
+            }
+        }
+        camera.OnStreamableEnable(turned);
+        camera.OnChunkLoaded();
+        scp131.OnStreamableEnable(turned);
+        UnityPlayer.Step(500); // to the left bound, a pause, and back to the right bound
+        Assert.Equal(105f, head.eulerAngles.y, 1); // its sweep still centred where it was built
+        unlocker.onDoorUnlock(); // the key opens SCP-131's cell
+        Assert.Equal(1, freed);
+    }
+
+    [Fact]
+    public void SCP1762sSongsStartWithTheChamberLeverAndPressurizingAndStopWhenThePlayerLeaves()
+    {
+        SetGameState(GameState.active);
+        Messenger.Broadcast(LoadEvents.GameLoadBegin);
+        var roomObject = new GameObject("SCP-1762's room");
+        roomObject.SetActive(false); // only its location is read
+        var room = roomObject.AddComponent<RoomPrefab>();
+        room.roomInstance = new RoomInstance(ScriptableObject.CreateInstance<RoomData>());
+        var loader = roomObject.AddComponent<PrecombineLoader>();
+        Door chamberDoor = DoorTests.NewDoor("Chamber door", false);
+        var lever = DoorTests.NewButton<DoorLever>(l =>
+        {
+            Set(l, "_targetDoors", new List<Door> { chamberDoor });
+            Set(l, "_handle", new GameObject("Handle").transform);
+            Set(l, "_sound", new SoundEventData());
+            Set(l, "_currentState", LeverState.closed);
+        });
+        lever.OnStreamableEnable(loader);
+        var box = new GameObject("Argon box").AddComponent<GALRANIA.Dynamics.ArgonBox>();
+        Set(box, "__currentState", GALRANIA.Dynamics.ArgonBoxState.ReadyToPressurize);
+        Set(box, "_chamberDoor", chamberDoor);
+        Set(box, "_pressurizeSound", new SoundEventData());
+        box.onPressureChange += pressure => { }; // as its screen follows it
+        box.onPressurizationEnd += () => { };
+        var scp1762 = new GameObject("SCP-1762").AddComponent<SCP1762>();
+        Set(scp1762, "_flock", new GameObject("Flock"));
+        Set(scp1762, "musicCuesID", "1762");
+        Set(scp1762, "_doorOpenMusic", Set(new MusicCueData(), "cuePath", "event:/1762 door"));
+        Set(scp1762, "_pressurizeMusic", Set(new MusicCueData(), "cuePath", "event:/1762 pressurize"));
+        Set(scp1762, "_argonBox", box);
+        Set(scp1762, "_chamberLever", lever);
+        Set(scp1762, "_chamberDoor", chamberDoor);
+        Set(scp1762, "_boxAnimator", scp1762.gameObject.AddComponent<Animator>());
+        scp1762.OnStreamableEnable(loader);
+        scp1762.OnChunkLoaded();
+
+        lever.OnClick(); // up: the chamber door opens to its music, once
+        Assert.True(GameServices.musicController.IsCuePlaying("1762"));
+        Assert.True(GameServices.gameSaver.cachedFile.Load<SCP1762SaveData>("scp1762data").chamberDoorOpened);
+        Messenger.Broadcast<ILocation>(GameEvents.PlayerExitedLocation, room);
+        Assert.False(GameServices.musicController.IsCuePlaying("1762"));
+        Assert.True(UnityPlayer.StepUntil(() => chamberDoor.IsOpen, 200));
+
+        box.TryToPressurize(); // the chamber door closes to the pressurizing song
+        Assert.True(GameServices.musicController.IsCuePlaying("1762"));
+        Messenger.Broadcast<ILocation>(GameEvents.PlayerExitedLocation, room);
+        Assert.False(GameServices.musicController.IsCuePlaying("1762"));
+    }
+
+    [Fact]
+    public void TheGhostDuckRisesOnlyAfterThePlayerComesNear()
+    {
+        SetGameState(GameState.active);
+        var area = new GameObject("Duck's corner").AddComponent<EventTrigger>();
+        area.triggerLayers = 1 << LayerMask.NameToLayer("Player");
+        area.OnStreamableEnable(null);
+        var duckObject = new GameObject("Ghost duck");
+        duckObject.SetActive(false);
+        var duck = duckObject.AddComponent<GhostDuck>();
+        Set(duck, "activateTrigger", area);
+        Set(duck, "_rigidbody", duckObject.AddComponent<Rigidbody>());
+        Set(duck, "spookSound", Set(Set(new SoundEventData(), "eventPath", "event:/ghost duck"), "playbackObject", duckObject));
+        duckObject.SetActive(true); // its room loads
+        var player = NewPlayer();
+
+        UnityPlayer.Step(1000);
+        Assert.Empty(FMODUnity.RuntimeManager.liveInstances);
+        player.transform.position = Vector3.zero;
+        float approached = Time.time;
+        Assert.True(UnityPlayer.StepUntil(() => FMODUnity.RuntimeManager.liveInstances.Count > 0, 1000));
+        Assert.InRange(Time.time - approached, 7.5f, 8f); // it floats, spooking
+        float rose = Time.time;
+        Assert.True(UnityPlayer.StepUntil(() => FMODUnity.RuntimeManager.liveInstances.Count == 0, 2000));
+        Assert.InRange(Time.time - rose, 25f, 35f); // for its whole float time
+    }
+
+    [Fact]
     public void ARadioPlaysItsConversationOncePerSave()
     {
         Messenger.Broadcast(LoadEvents.GameLoadBegin);
@@ -179,10 +382,7 @@ public class FacilityTests : GameTest
         Set(radio, "_conversation", Set(new SoundEventData(), "eventPath", "event:/radio"));
         Set(radio, "_trigger", area);
         radio.OnStreamableEnable(null);
-        var player = new GameObject("Player");
-        player.layer = LayerMask.NameToLayer("Player");
-        player.transform.position = new Vector3(0f, 0f, 10f);
-        player.AddComponent<CharacterController>();
+        var player = NewPlayer();
         UnityPlayer.Step(2);
         Assert.Empty(FMODUnity.RuntimeManager.liveInstances);
 
@@ -199,6 +399,86 @@ public class FacilityTests : GameTest
         player.transform.position = Vector3.zero;
         UnityPlayer.Step(2);
         Assert.Equal(conversation, Assert.Single(FMODUnity.RuntimeManager.liveInstances));
+    }
+
+    [Fact]
+    public void AControlPanelLeverOpensAndClosesItsScreen()
+    {
+        var panel = new GameObject("Control panel").AddComponent<ControlPanel>();
+        var lever = DoorTests.NewButton<ActionDrivenClickable>(l => { });
+        var renderer = panel.gameObject.AddComponent<MeshRenderer>();
+        renderer.materials = new[] { new Material((Shader)null) };
+        var closedScreen = new Texture2D();
+        var openScreen = new Texture2D();
+        Set(panel, "_lever", lever);
+        Set(panel, "_screen", Set(new IndexedMaterial(), "_renderer", renderer));
+        Set(panel, "_closedScreen", closedScreen);
+        Set(panel, "_openScreen", openScreen);
+        Set(panel, "_openPosition", new Vector3(0f, 1f, 0f));
+        Set(panel, "_canBeToggledMultipleTimes", true);
+        Set(panel, "_activationSound", new SoundEventData());
+        panel.OnStreamableEnable(null);
+        Assert.Equal(closedScreen, renderer.materials[0].GetTexture("_EmissionMap"));
+
+        lever.OnClick();
+        UnityPlayer.Step(40);
+        Assert.Equal(1f, lever.transform.localPosition.y, 3);
+        Assert.Equal(openScreen, renderer.materials[0].GetTexture("_EmissionMap"));
+        lever.OnClick(); // pulled back: it closes
+        UnityPlayer.Step(40);
+        Assert.Equal(0f, lever.transform.localPosition.y, 3);
+        Assert.Equal(closedScreen, renderer.materials[0].GetTexture("_EmissionMap"));
+    }
+
+    /// <summary>
+    /// The sanitizing airlock between two doors, with its area, fog and fans, streamed in while a game is on.
+    /// </summary>
+    private static AutoCheckpointController NewCheckpoint(out Door left, out Door right, out ParticleSystem fog, List<RotatingFan> fans)
+    {
+        SetGameState(GameState.active);
+        Messenger.Broadcast(LoadEvents.GameLoadBegin);
+        left = DoorTests.NewDoor("Left", false);
+        right = DoorTests.NewDoor("Right", false);
+        var area = new GameObject("Checkpoint area").AddComponent<EventTrigger>();
+        area.triggerLayers = 1 << LayerMask.NameToLayer("Player");
+        fog = new GameObject("Fog").AddComponent<ParticleSystem>();
+        var checkpoint = new GameObject("Checkpoint").AddComponent<AutoCheckpointController>();
+        checkpoint.checkpointArea = area;
+        Set(checkpoint, "doors", new List<Door> { left, right });
+        Set(checkpoint, "fogs", new List<ParticleSystem> { fog });
+        Set(checkpoint, "fans", fans);
+        Set(checkpoint, "_fogSectrMember", fog.gameObject.AddComponent<SECTR_Member>());
+        Set(checkpoint, "ventSound", new SoundEventData());
+        area.OnStreamableEnable(null);
+        checkpoint.OnStreamableEnable(null);
+        checkpoint.OnChunkLoaded();
+        return checkpoint;
+    }
+
+    /// <summary>The game-state database asset with these flags, all false, loaded into the store.</summary>
+    private static void LoadFlags(params string[] names)
+    {
+        var flags = new List<StateVariable<bool>>();
+        foreach (string name in names)
+        {
+            flags.Add(Set(Set(Set(new StateVariable<bool>(), "_id", new SerializedID()), "_name", name), "_value", false));
+        }
+        var variables = Set(ScriptableObject.CreateInstance<GameStateVariableDatabase>(), "_boolVariables", flags);
+        Set(variables, "_intVariables", new List<StateVariable<int>>());
+        Set(variables, "_stringVariables", new List<StateVariable<string>>());
+        Set(variables, "_floatVariables", new List<StateVariable<float>>());
+        Set(GameServices.assetCaches, "<databaseStore>k__BackingField", Set(ScriptableObject.CreateInstance<DatabaseStore>(), "_gameStateDatabase", variables));
+        Messenger.Broadcast(LoadEvents.AssetsLoaded);
+    }
+
+    /// <summary>The player's body, 10 m away.</summary>
+    private static GameObject NewPlayer()
+    {
+        var player = new GameObject("Player");
+        player.layer = LayerMask.NameToLayer("Player");
+        player.transform.position = new Vector3(0f, 0f, 10f);
+        player.AddComponent<CharacterController>();
+        return player;
     }
 
     /// <summary>
@@ -293,10 +573,11 @@ public class FacilityTests : GameTest
         return recipe;
     }
 
-    /// <summary>The room a streamed machine sits in, unturned.</summary>
+    /// <summary>The room a streamed machine sits in, unturned unless told.</summary>
     private class Room : IStreamableParent
     {
-        public RotateAngle parentAngle => RotateAngle.deg0;
+        public RotateAngle angle;
+        public RotateAngle parentAngle => angle;
         public Transform worldPosition => null;
         public SECTR_Sector parentSector => null;
         public bool isPlaced => true;

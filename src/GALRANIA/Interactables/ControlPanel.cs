@@ -39,8 +39,8 @@ namespace GALRANIA.Interactables
 
         private bool _animating;
 
-        public OnControlPanelToggled _onControlPanelOpened;
-        public OnControlPanelToggled _onControlPanelClosed;
+        public OnControlPanelToggled _onControlPanelOpened = delegate { };
+        public OnControlPanelToggled _onControlPanelClosed = delegate { };
 
         private void OnLeverClicked()
         {
@@ -76,8 +76,7 @@ namespace GALRANIA.Interactables
         private void OnOpen()
         {
             SetOpenTexture();
-            // Both toggled events are invoked with no null check, so each must have a handler
-            // assigned before the lever is used.
+            _state = ControlPanelState.open;
             _onControlPanelOpened();
             _animating = false;
         }
@@ -90,6 +89,7 @@ namespace GALRANIA.Interactables
         private void OnClose()
         {
             SetClosedTexture();
+            _state = ControlPanelState.closed;
             _onControlPanelClosed();
             _animating = false;
         }
