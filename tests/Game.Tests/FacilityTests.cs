@@ -330,7 +330,7 @@ public class FacilityTests : GameTest
         scp1762.OnStreamableEnable(loader);
         scp1762.OnChunkLoaded();
 
-        lever.OnClick(); // up: the chamber door opens to its music, once
+        lever.OnClick(); // to open: the chamber door opens to its music
         Assert.True(GameServices.musicController.IsCuePlaying("1762"));
         Assert.True(GameServices.gameSaver.cachedFile.Load<SCP1762SaveData>("scp1762data").chamberDoorOpened);
         Messenger.Broadcast<ILocation>(GameEvents.PlayerExitedLocation, room);
