@@ -51,7 +51,7 @@ public class MapNavigator : MonoBehaviour
 		// The right-click state comes from Update; looking runs in LateUpdate after movement.
 		if (rightClicked)
 		{
-			camLook.Look(cam.transform, this.transform);
+			camLook.Look(this.transform, cam.transform);
 		}
 	}
 }

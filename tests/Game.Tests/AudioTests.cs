@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using FMOD.Studio;
 using FMODUnity;
@@ -5,6 +7,7 @@ using GALRANIA.AI.Stealth;
 using GALRANIA.Audio;
 using GALRANIA.Messages;
 using GALRANIA.Movement;
+using GALRANIA.Streaming;
 using GALRANIA.WorldGen;
 using GALRANIA.WorldGen.RadialGridMap;
 using UnityEngine;
@@ -12,7 +15,7 @@ using Xunit;
 
 /// <summary>
 /// Environmental audio follows the player through EnvironmentalAudioService into AudioController's
-/// ambience layers; snapshots stop by id; footsteps sound by the surface underfoot.
+/// ambience layers; snapshots stop by id; emitters, music cues and the map's music; footsteps sound by the surface underfoot.
 /// </summary>
 public class AudioTests : GameTest
 {
@@ -32,6 +35,24 @@ public class AudioTests : GameTest
     private static EventInstance Live(string path)
     {
         return RuntimeManager.liveInstances.Single(i => i.path == path);
+    }
+
+    /// <summary>A parameter's value on the live instance of an event.</summary>
+    private static float Parameter(string path, string name)
+    {
+        return ((Dictionary<string, float>)Get(Get(Live(path), "data"), "parameters"))[name];
+    }
+
+    private static GameObject NewPlayer()
+    {
+        var player = new GameObject("Player") { layer = LayerMask.NameToLayer("Player") };
+        player.AddComponent<CharacterController>();
+        return player;
+    }
+
+    private static MusicCueData Cue(string path)
+    {
+        return Set(new MusicCueData(), "cuePath", path);
     }
 
     /// <summary>The LCZ's environmental audio service with the player placed in the core room.</summary>
@@ -69,25 +90,19 @@ public class AudioTests : GameTest
     public void EnteringAnAudioZoneChangesTheSoundscapeAndLeavingItRestoresThePreviousOne()
     {
         EnterCoreRoom(new SoundscapeData { roomtone = "event:/roomtone/core", soundscape = "event:/soundscape/core" });
-        var player = new GameObject("Player") { layer = LayerMask.NameToLayer("Player") };
-        player.AddComponent<CharacterController>();
+        GameObject player = NewPlayer();
 
-        var zone = new GameObject("VentZone");
-        zone.transform.position = new Vector3(10f, 0f, 0f);
-        zone.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
-        var eventTrigger = zone.AddComponent<EventTrigger>();
-        eventTrigger.SetDefaultLayers();
-        var audioTrigger = Set(zone.AddComponent<EnvironmentalAudioTrigger>(), "trigger", eventTrigger);
+        EventTrigger eventTrigger = EntityTests.NewTrigger(new Vector3(10f, 0f, 0f));
+        var audioTrigger = Set(eventTrigger.gameObject.AddComponent<EnvironmentalAudioTrigger>(), "trigger", eventTrigger);
         Set(audioTrigger, "soundscapeData", new SoundscapeData
         {
             reverbER = "event:/reverb/vent_er", reverbTail = "event:/reverb/vent_tail", soundscape = "event:/soundscape/vent"
         });
-        eventTrigger.OnStreamableEnable(null);
         audioTrigger.OnStreamableEnable(null);
         UnityPlayer.Step();
         Assert.Equal(new[] { "event:/roomtone/core", "event:/soundscape/core" }, Playing());
 
-        player.transform.position = zone.transform.position;
+        player.transform.position = eventTrigger.transform.position;
         UnityPlayer.Step();
         Assert.Equal(new[] { "event:/reverb/vent_er", "event:/reverb/vent_tail", "event:/soundscape/vent" }, Playing());
 
@@ -114,10 +129,11 @@ public class AudioTests : GameTest
     }
 
     [Fact]
-    public void SnapshotsStopByTheIdTheyWereGivenAndUnknownIdsAreIgnored()
+    public void SnapshotsStopByTheIdTheyWereGivenAndAZoneHoldsOneUntilLeft()
     {
-        audio.PlaySnapshot("snapshot:/Vent", out SerializedID vent);
-        audio.PlaySnapshot("snapshot:/Pause", out SerializedID pause);
+        SerializedID vent = null, pause = null;
+        audio.PlaySnapshot("snapshot:/Vent", ref vent);
+        audio.PlaySnapshot("snapshot:/Pause", ref pause);
 
         audio.StopSnapshot(new SerializedID());
         audio.StopSnapshot(null);
@@ -125,10 +141,75 @@ public class AudioTests : GameTest
 
         audio.StopSnapshot(vent);
         Assert.Equal(new[] { "snapshot:/Pause" }, Playing());
+
+        // The server room streams in with the player inside its hum zone: enabled, then entered.
+        GameObject player = NewPlayer();
+        EventTrigger zone = EntityTests.NewTrigger(Vector3.zero);
+        var hum = Set(zone.gameObject.AddComponent<MixerSnapshotTrigger>(), "trigger", zone);
+        Set(hum, "snapshotPath", "snapshot:/ServerHum");
+        hum.OnStreamableEnable(null);
+        UnityPlayer.Step(2);
+        Assert.Equal(new[] { "snapshot:/Pause", "snapshot:/ServerHum" }, Playing());
+
+        player.transform.position = new Vector3(10f, 0f, 0f);
+        UnityPlayer.Step();
+        Assert.Equal(new[] { "snapshot:/Pause" }, Playing());
     }
 
     [Fact]
-    public void AFootstepPlaysTheSoundOfTheSurfaceUnderfootOrTheDefaultForAnUnknownSurface()
+    public void AnIntervalEmitterPlaysAgainOnceItsDelayHasPassed()
+    {
+        GameServices.gameSaver = Set(audio.gameObject.AddComponent<GameSaver>(), "<cachedFile>k__BackingField", new ES3File());
+        GameObject player = NewPlayer();
+        EventTrigger zone = EntityTests.NewTrigger(new Vector3(10f, 0f, 0f));
+        var emitter = zone.gameObject.AddComponent<SoundEmitterUniversal>();
+        Set(emitter, "_id", zone.gameObject.AddComponent<SerializedIDComponent>());
+        Set(emitter, "_soundEvent", Set(new SoundEventData(), "eventPath", "event:/sfx/drip"));
+        Set(emitter, "trigger", zone);
+        Set(emitter, "dontRestartIfAlreadyPlaying", false);
+        Set(emitter, "minDelay", 1f);
+        foreach ((string field, string value) in new[] { ("type", "triggered"), ("repetitionBehaviour", "waitForSetInterval") })
+        {
+            Set(emitter, field, Enum.Parse(Get(emitter, field).GetType(), value));
+        }
+        emitter.OnStreamableEnable(null);
+        var plays = new List<EventInstance>();
+        foreach (int wait in new[] { 0, 20, 40 })
+        {
+            UnityPlayer.Step(wait);
+            player.transform.position = zone.transform.position;
+            UnityPlayer.Step();
+            plays.Add(Live("event:/sfx/drip"));
+            player.transform.position = Vector3.zero;
+            UnityPlayer.Step();
+        }
+
+        // In at once, again 0.4 s later (too soon: the first play goes on) and 1.3 s later (played anew).
+        Assert.Equal(new[] { false, false, true }, plays.Select(p => p.isValid()));
+    }
+
+    [Fact]
+    public void MusicKeepsItsStartParametersAndTheMapsMusicStopsAtGameOverAndUnload()
+    {
+        MusicController music = GameServices.musicController = audio.gameObject.AddComponent<MusicController>();
+        music.PlayCue("173scare", Cue("event:/music/173scare"), new List<ParamRef> { new ParamRef { Name = "173_distance", Value = 5f } });
+        Assert.Equal(5f, Parameter("event:/music/173scare", "173_distance"));
+
+        var lcz = Set(new AmbientMusicControllerLCZ(), "_ambientMusic", Cue("event:/music/lcz"));
+        var map = new Map();
+        map.Initialize(Set(ScriptableObject.CreateInstance<GALRANIA.World.MapData>(), "_mapLighting", new MapLighting()));
+        Set(map, "_services", new List<IMapService> { lcz });
+        lcz.OnPlayerPlaced();
+        Messenger.Broadcast(GameEvents.PLAYER_DEAD, new AttackerData());
+        Assert.Equal(new[] { "event:/music/173scare" }, Playing());
+
+        lcz.OnPlayerPlaced();
+        Messenger.Broadcast(LoadEvents.GameCleanedUp);
+        Assert.Equal(new[] { "event:/music/173scare" }, Playing());
+    }
+
+    [Fact]
+    public void FootstepsSoundByTheSurfaceUnderfootAndTurningFeedsItsSpeed()
     {
         var steps = ScriptableObject.CreateInstance<MappedAudio>();
         foreach (string surface in new[] { "concrete", "metal" })
@@ -143,7 +224,7 @@ public class AudioTests : GameTest
         player.SetActive(false);
         player.AddComponent<CharacterController>();
         player.AddComponent<CharacterMover>();
-        AddFoley(player, steps);
+        Set(Set(Get(AddFoley(player, steps), "turnSound"), "eventPath", "event:/foley/turn"), "playbackObject", player);
         player.SetActive(true);
         var floor = new GameObject("Floor") { layer = 20 };
         floor.transform.position = new Vector3(0f, -1f, 0f);
@@ -158,5 +239,12 @@ public class AudioTests : GameTest
         surfaceTag.surface = "carpet";
         player.SendMessage("OnRightFoot");
         Assert.Equal("event:/footsteps/concrete", RuntimeManager.liveInstances.Last().path);
+
+        // A turn from 359 to 1 degrees of yaw is a turn of 2 degrees.
+        player.transform.eulerAngles = new Vector3(0f, 359f, 0f);
+        UnityPlayer.Step();
+        player.transform.eulerAngles = new Vector3(0f, 1f, 0f);
+        UnityPlayer.Step();
+        Assert.Equal(2f, Parameter("event:/foley/turn", "ply_turnspeed"), 3);
     }
 }

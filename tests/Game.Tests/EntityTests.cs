@@ -213,9 +213,9 @@ public class EntityTests : GameTest
         PressStart();
 
         Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "Spawn 106", 60));
-        Assert.True(Vector3.Distance(player.transform.position, scp106.transform.position) < 4f);
+        Assert.True(Vector3.Distance(player.transform.position, scp106.transform.position) < 6.5f * 1.42f);
         Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Hunt", 60));
-        Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Attack", 100));
+        Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Attack", 200));
         scp106.gameObject.SendMessage("OnAttackAnimationDamageEvent"); // the attack clip's event
 
         Assert.InRange(player.health, 65f, 75f);
@@ -249,7 +249,7 @@ public class EntityTests : GameTest
     }
 
     /// <summary>A 2 m box trigger on the player's layers at the given place, streamed in with its room.</summary>
-    private static EventTrigger NewTrigger(Vector3 position)
+    internal static EventTrigger NewTrigger(Vector3 position)
     {
         var trigger = new GameObject("Trigger").AddComponent<EventTrigger>();
         trigger.transform.position = position;
@@ -489,5 +489,32 @@ public class EntityTests : GameTest
 
         Assert.True(being);
         Assert.InRange(player.health, 71f, 80f);
+    }
+
+    /// <summary>The A* grid's nodes within the given distance of the player are blocked, the others open.</summary>
+    private void BlockGroundAround(float distance)
+    {
+        foreach (GraphNode node in graph.GetNodesInRegion(new Bounds(Vector3.zero, Vector3.one * 100f)))
+        {
+            node.Walkable = Vector3.Distance((Vector3)node.position, player.transform.position) > distance;
+        }
+    }
+
+    [Fact]
+    public void CreaturesRiseAsFarFromThePlayerAsTheirSearchesReach()
+    {
+        // SCP-106 searches 6 m each way: with the ground blocked to 4.5 m, it rises beyond that.
+        BlockGroundAround(4.5f);
+        SCP106 scp106 = NewSCP106();
+        PressStart();
+        Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "Spawn 106", 60));
+        Assert.InRange(Vector3.Distance(player.transform.position, scp106.transform.position), 4.5f - 0.71f, 6.5f * 1.42f);
+
+        // SCP-178's beings search 15 m: with the ground blocked to 11 m, they show beyond that.
+        BlockGroundAround(11f);
+        NewSCP178Controller().GlassesPutOn();
+        List<GameObject> beings = map.activeEntities.FindAll(e => e.GetComponent<SCP178Entity>());
+        Assert.NotEmpty(beings);
+        Assert.All(beings, being => Assert.InRange(Vector3.Distance(player.transform.position, being.transform.position), 11f - 0.71f, 15f + 0.71f));
     }
 }

@@ -62,7 +62,7 @@ public class GameFlowTests : GameTest
     [Fact]
     public void CustomGameTakesTheTypedNameSeedAndLoreChoiceWithDefaultsForBlanks()
     {
-        GameServices.gameLoader = new GameObject("Engine").AddComponent<GameLoader>();
+        Boot();
         var screen = new GameObject("CustomGame");
         screen.SetActive(false);
         var custom = screen.AddComponent<CustomGame>();
@@ -78,6 +78,8 @@ public class GameFlowTests : GameTest
         custom.loreFriendlyToggle.isOn = false;
         custom.PlayButtonClicked();
         GameParams typed = GameServices.gameLoader.GameParams;
+        Assert.True(UnityPlayer.StepUntil(() => GameServices.gameLoader.LoadingComplete, 1000));
+        Assert.Equal(typed.gameSeedHash, ((OneRoomMap)Engine.world.currentMap.generatedMap).seedHash);
         custom.playerNameInput.text = "  ";
         custom.mapSeedInput.text = "";
         custom.PlayButtonClicked();
@@ -448,11 +450,12 @@ public class GameFlowTests : GameTest
         }
     }
 
+    /// <summary>A one-room layout that keeps the seed it is generated from.</summary>
     public class OneRoomGenerator : MapGenerator
     {
         public override void Generate(int seedHash)
         {
-            generatedMap = new OneRoomMap { placer = placer };
+            generatedMap = new OneRoomMap { placer = placer, seedHash = seedHash };
         }
 
         public override List<IMapService> GetServiceInstances()
@@ -463,6 +466,8 @@ public class GameFlowTests : GameTest
 
     public class OneRoomMap : GeneratedMap
     {
+        public int seedHash;
+
         public override IEnumerator<float> _HandleStreamingContent()
         {
             yield break;

@@ -56,9 +56,12 @@ public class MapViewerTests : GameTest
         Input.SetKey(KeyCode.Space, true);
         Input.SetKey(KeyCode.Mouse1, true);
         ReInput.players.GetPlayer(0).SetAxis("Look Horizontal", 50f, ControllerType.Mouse);
+        ReInput.players.GetPlayer(0).SetAxis("Look Vertical", 20f, ControllerType.Mouse);
         UnityPlayer.Step();
         Assert.Equal(Vector3.zero, navigator.transform.position);
-        Assert.Equal(10f, navigator.cam.transform.eulerAngles.y, 3);
+        // The navigator turns; the camera pitches on it, without roll.
+        Assert.Equal(0f, Vector3.Distance(new Vector3(0f, 10f, 0f), navigator.transform.eulerAngles), 3);
+        Assert.Equal(0f, Vector3.Distance(new Vector3(356f, 0f, 0f), navigator.cam.transform.localEulerAngles), 3);
 
         Engine.UnloadMapViewer();
 

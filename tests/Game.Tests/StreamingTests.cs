@@ -37,11 +37,12 @@ public class StreamingTests : GameTest
         UnityPlayer.Step(2);
         Assert.Equal("Unknown Location", service.GetPlayerLocationName());
 
-        player.transform.position = new Vector3(0f, 1f, 0f);
+        // Near the office's corner, then just over into the hallway.
+        player.transform.position = new Vector3(8f, 1f, 8f);
         UnityPlayer.Step(2);
         Assert.Same(office, service.playerLocation);
         Assert.True(service.playerInSafeArea);
-        player.transform.position = new Vector3(20f, 1f, 0f);
+        player.transform.position = new Vector3(12f, 1f, 0f);
         UnityPlayer.Step(2);
 
         Assert.Equal(new[] { "room Office", "safe", "unsafe", "room Hallway" }, broadcasts);

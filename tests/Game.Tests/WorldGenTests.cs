@@ -48,6 +48,11 @@ public class WorldGenTests : GameTest
                 Assert.Same(cluster, floor.GetClusterContainingRoom(room) ?? map.floors[1].GetClusterContainingRoom(room));
             }
             Assert.NotNull(cluster.clusterEntranceHallway);
+            foreach (RoomPrefab room in cluster.allClusterRooms)
+            {
+                // The room's location spans its cell, to a metre from its edges.
+                Assert.True(room.locationBounds.Contains(room.transform.position + new Vector3(9f, 1f, -9f)), room.name);
+            }
         }
 
         Transform entrance = floor.rightCluster.clusterEntranceHallway.transform;
@@ -167,7 +172,7 @@ public class WorldGenTests : GameTest
     }
 
     /// <summary>
-    /// A one-cell room whose only exit faces down, as room tiles are drawn.
+    /// A one-cell room whose only exit faces down, as room tiles are drawn, its sector filling the cell.
     /// </summary>
     private static RoomData Room(string name, RoomType type, HallwayType hallwayType, GridSizeData gridSize)
     {
@@ -180,6 +185,8 @@ public class WorldGenTests : GameTest
         Set(room, "_hallwayType", hallwayType);
         Set(room, "_gridSizeData", gridSize);
         Set(room, "_roomTiles", new RoomTiles(new MapTile[,] { { tile } }, VectorXZ.Zero));
+        float cell = gridSize.cellSize + gridSize.gutterSize;
+        room.UpdateSectorBounds(new Bounds(new Vector3(0f, 3f, 0f), new Vector3(cell, 6f, cell)));
         return room;
     }
 

@@ -1029,9 +1029,9 @@ namespace GALRANIA.AI
 
         private GraphNode GetNodeToSpawnAt(Vector3 pos, float maxDistanceFromPlayer = 6f)
         {
-            // The search box is 6 by 3 by 6 units centred on the player. Bounds takes full size,
-            // so the reach is 3 units each way horizontally and 1.5 vertically.
-            Vector3 spawnBounds = new Vector3(maxDistanceFromPlayer, 3f, maxDistanceFromPlayer);
+            // The search box is 12 by 3 by 12 units centred on the player. Bounds takes full size,
+            // so the reach is 6 units each way horizontally and 1.5 vertically.
+            Vector3 spawnBounds = new Vector3(maxDistanceFromPlayer * 2, 3f, maxDistanceFromPlayer * 2);
 
             return GALRANIA.Utils.PathfindingUtilities.GetRandomWalkableNode(Engine.world.currentMap.GetMapService<GALRANIA.WorldGen.PathfindingGridService>().playerGraph.GetNodesInRegion(new Bounds(pos, spawnBounds)));
         }

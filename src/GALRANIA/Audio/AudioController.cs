@@ -67,11 +67,16 @@ namespace GALRANIA.Audio
         }
 
         /// <summary>
-        /// Starts the snapshot and hands out the id that stops it. A snapshot that is not found
-        /// still gets an id, which StopSnapshot then ignores.
+        /// Starts the snapshot and hands out the id that stops it; a caller whose id still holds a
+        /// playing snapshot keeps it and starts no second one. A snapshot that is not found still
+        /// gets an id, which StopSnapshot then ignores.
         /// </summary>
-        public void PlaySnapshot(string snapshotPath, out SerializedID snapshotId)
+        public void PlaySnapshot(string snapshotPath, ref SerializedID snapshotId)
         {
+            if (snapshotId != null && snapshots.ContainsKey(snapshotId.id))
+            {
+                return;
+            }
             snapshotId = new SerializedID();
             EventInstance snapshot = StartEvent(snapshotPath, null);
             if (snapshot.isValid())

@@ -449,7 +449,7 @@ namespace GALRANIA.Audio
                 }
                 else
                 {
-                    Stop(false);
+                    Stop(false, false);
                 }
             }
             else
@@ -461,7 +461,7 @@ namespace GALRANIA.Audio
                 }
                 else
                 {
-                    Stop();
+                    Stop(true, false);
                 }
             }
 

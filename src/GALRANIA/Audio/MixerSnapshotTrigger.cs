@@ -66,7 +66,7 @@ namespace GALRANIA.Audio
             // Only paths in the snapshot: form are played; other event paths are ignored.
             if (snapshotPath.StartsWith("snapshot:"))
             {
-                GameServices.audioController.PlaySnapshot(snapshotPath, out snapshotID);
+                GameServices.audioController.PlaySnapshot(snapshotPath, ref snapshotID);
             }
 
         }

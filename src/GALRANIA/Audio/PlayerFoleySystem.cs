@@ -196,9 +196,8 @@ namespace GALRANIA.Audio
 
 		private void CheckTurn()
 		{
-			// Distance between Euler triples, so wrapping from 359 to 1 degrees gives about 358
-			// rather than 2 and reads as a fast turn.
-			float d = Vector3.Distance(controller.transform.rotation.eulerAngles, lastPlayerRot);
+			// The angle between the rotations, so wrapping from 359 to 1 degrees gives 2.
+			float d = Quaternion.Angle(controller.transform.rotation, Quaternion.Euler(lastPlayerRot));
 			turnSound.SetParameter("ply_turnspeed", d);
 			lastPlayerRot = controller.transform.rotation.eulerAngles;
 		}

@@ -88,11 +88,7 @@ namespace GALRANIA.Audio
         /// </summary>
         private float volumeInPercent => (volumeInDecibels + 80f) / 80f;
         private bool isTriggered => type == EmitterType.triggered;
-        /// <summary>
-        /// Every mode except alwaysTrigger counts as "once", so triggeringMultiple is true only for
-        /// alwaysTrigger. The interval modes therefore never re-fire after the first time.
-        /// </summary>
-        private bool triggeringOnce => repetitionBehaviour != TriggerRepetition.alwaysTrigger;
+        private bool triggeringOnce => repetitionBehaviour == TriggerRepetition.triggerOnce;
         private bool triggeringAlways => repetitionBehaviour == TriggerRepetition.alwaysTrigger;
         private bool triggeringSetInterval => repetitionBehaviour == TriggerRepetition.waitForSetInterval;
         private bool triggeringRandomInterval => repetitionBehaviour == TriggerRepetition.waitForRandomInterval;
@@ -206,7 +202,7 @@ namespace GALRANIA.Audio
         {
             if (triggerEvent == SoundTriggerType.triggerOnEnter)
             {
-                // Fires on the first trigger, or again only for alwaysTrigger once more than
+                // Fires on the first trigger, or again, unless it triggers once, once more than
                 // nextTriggerDelay seconds have passed since the last play.
                 if (!hasTriggered || (triggeringMultiple && Time.time - lastTriggerTime > nextTriggerDelay))
                 {

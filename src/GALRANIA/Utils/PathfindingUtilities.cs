@@ -81,9 +81,9 @@ namespace GALRANIA.Utils
         #region
         public static List<GraphNode> GetNodesNearTarget(Transform target, GridGraph graph, float radius)
         {
-            // Bounds takes a full size, so the box reaches only radius / 2 from the target on each
-            // axis. A radius of 20 covers plus or minus 10.
-            var box = new Bounds(target.position, Vector3.one * radius);
+            // Bounds takes a full size, so the box is twice the radius: a radius of 20 covers plus
+            // or minus 20 on each axis.
+            var box = new Bounds(target.position, Vector3.one * radius * 2);
             var nodes = graph.GetNodesInRegion(box);
             return nodes;
         }

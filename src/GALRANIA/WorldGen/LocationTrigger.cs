@@ -46,8 +46,7 @@ namespace GALRANIA.WorldGen
 
         protected void SetTriggerBounds(Bounds b)
         {
-            // Passes extents as the new size, so the trigger is half the size of b in each axis.
-            _trigger.SetBounds(new Bounds(b.center, b.extents));
+            _trigger.SetBounds(b);
         }
 
         protected void SetTriggerLayers(InstanceEventTrigger trigger)

@@ -98,11 +98,13 @@ namespace GALRANIA.WorldGen
 			}
 			_activeEntities = new List<GameObject>();
 			_spawnedItems = new List<GameObject>();
-			// These listeners stay registered until Unload; a map that is never unloaded keeps
-			// receiving item events.
+			// The item listeners stay registered until Unload, which runs when the game is cleaned
+			// up; the player's death tells the services that the game is over.
 			Messenger.AddListener<GameObject>(GameEvents.ItemSpawned, OnItemSpawn);
 			Messenger.AddListener<ItemActor>(GameEvents.ItemPickedUp, OnItemPickup);
 			Messenger.AddListener<GameObject>(SCPEvents.SCP914ItemConverted, OnItemConverted);
+			Messenger.AddListener(LoadEvents.GameCleanedUp, Unload);
+			Messenger.AddListener<AttackerData>(GameEvents.PLAYER_DEAD, attackerData => _services.ForEach(s => s.OnGameOver()));
 		}
 
 		/// <summary>
@@ -194,11 +196,12 @@ namespace GALRANIA.WorldGen
 		}
 
 		/// <summary>
-		/// Removes the listeners added in Initialize and hands lighting back; the root objects are
-		/// not destroyed here.
+		/// Removes the item listeners added in Initialize, tells the services and hands lighting
+		/// back; the root objects are not destroyed here.
 		/// </summary>
 		public void Unload()
 		{
+			_services.ForEach(s => s.OnMapUnload());
 			Messenger.RemoveListener<GameObject>(GameEvents.ItemSpawned, OnItemSpawn);
 			Messenger.RemoveListener<ItemActor>(GameEvents.ItemPickedUp, OnItemPickup);
 			Messenger.RemoveListener<GameObject>(SCPEvents.SCP914ItemConverted, OnItemConverted);
