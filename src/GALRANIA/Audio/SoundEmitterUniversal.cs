@@ -202,7 +202,7 @@ namespace GALRANIA.Audio
         {
             if (triggerEvent == SoundTriggerType.triggerOnEnter)
             {
-                // Fires on the first trigger, or again, unless it triggers once, once more than
+                // Fires on the first trigger and, unless set to trigger once, again once more than
                 // nextTriggerDelay seconds have passed since the last play.
                 if (!hasTriggered || (triggeringMultiple && Time.time - lastTriggerTime > nextTriggerDelay))
                 {
