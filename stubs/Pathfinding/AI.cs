@@ -18,8 +18,10 @@ namespace Pathfinding
         void SearchPath();
     }
 
-    // While canSearch, a changed destination is searched on the next frame (through the Seeker on this GameObject when
-    // there is one, else as a straight line). Paths the Seeker completes are followed, and their end becomes the destination.
+    // While canSearch, a changed destination is searched on the next frame through the Seeker on this GameObject; the
+    // search is pending until the Seeker completes it. Paths the Seeker completes are followed from where the agent stands,
+    // and their end becomes the destination.
+    [RequireComponent(typeof(Seeker))]
     public class AIBase : MonoBehaviour, IAstarAI
     {
         public float maxSpeed { get; set; } = 1f;
@@ -40,10 +42,7 @@ namespace Pathfinding
         private Vector3 searchedDestination = NoDestination;
         private Seeker seeker;
 
-        public bool pathPending
-        {
-            get { return false; }
-        }
+        public bool pathPending { get; private set; }
 
         public Vector3 position
         {
@@ -114,22 +113,15 @@ namespace Pathfinding
                 return;
             }
             searchedDestination = destination;
-            if (seeker != null)
-            {
-                seeker.StartPath(ABPath.Construct(position, destination, null));
-                return;
-            }
-            path.Clear();
-            path.Add(position);
-            path.Add(destination);
-            waypoint = 0;
-            hasPath = true;
+            pathPending = true;
+            seeker.StartPath(ABPath.Construct(position, destination, null));
         }
 
         private void OnPathComplete(Path p)
         {
+            pathPending = false;
             path.Clear();
-            waypoint = 0;
+            waypoint = 1;
             hasPath = !p.error && p.vectorPath.Count > 0;
             if (hasPath)
             {

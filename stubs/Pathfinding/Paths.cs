@@ -1,4 +1,4 @@
-// Stand-in for A* Pathfinding Project paths and the Seeker (Pathfinding): paths computed at once over the graphs, with callbacks.
+// Stand-in for A* Pathfinding Project paths and the Seeker (Pathfinding): paths searched over the graphs' connections, with callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -34,7 +34,8 @@ namespace Pathfinding
         }
     }
 
-    // A straight line from start to end, or an error when the end is not reachable from the start over the graph.
+    // A breadth-first search over the walkable nodes' connections, from the start's nearest node to the walkable node nearest
+    // the end, which the path ends on at the end's closest point; an error when that node cannot be reached.
     public class ABPath : Path
     {
         private Vector3 start;
@@ -52,13 +53,33 @@ namespace Pathfinding
             {
                 return;
             }
-            if (!PathUtilities.IsPathPossible(from, AstarPath.active.GetNearest(end).node))
+            var to = AstarPath.active.GetNearest(end);
+            var previous = new Dictionary<GraphNode, GraphNode> { { from, from } };
+            var open = new Queue<GraphNode>();
+            open.Enqueue(from);
+            while (open.Count > 0 && !previous.ContainsKey(to.node))
+            {
+                var node = open.Dequeue();
+                foreach (var next in node.graph.Neighbours(node))
+                {
+                    if (!previous.ContainsKey(next))
+                    {
+                        previous.Add(next, node);
+                        open.Enqueue(next);
+                    }
+                }
+            }
+            if (!previous.ContainsKey(to.node))
             {
                 Fail("Searched all reachable nodes, but could not find target");
                 return;
             }
             vectorPath.Add(start);
-            vectorPath.Add(end);
+            vectorPath.Add(to.position);
+            for (var node = previous[to.node]; node != from; node = previous[node])
+            {
+                vectorPath.Insert(1, (Vector3)node.position);
+            }
         }
     }
 
@@ -107,13 +128,27 @@ namespace Pathfinding
         // Called for every path this seeker completes; an AIBase on the same GameObject follows them.
         public OnPathDelegate pathCallback;
 
+        private Path path;
+
+        // The path is searched on this seeker's next Update, as A* queues it; a newer path replaces one not yet searched.
         public Path StartPath(Path p, OnPathDelegate callback = null)
         {
+            p.callback += callback;
+            path = p;
+            return p;
+        }
+
+        private void Update()
+        {
+            var p = path;
+            if (p == null)
+            {
+                return;
+            }
+            path = null;
             p.Calculate();
             p.callback?.Invoke(p);
-            callback?.Invoke(p);
             pathCallback?.Invoke(p);
-            return p;
         }
     }
 }
