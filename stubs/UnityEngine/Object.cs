@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
+using Sirenix.OdinInspector;
 
 namespace UnityEngine
 {
@@ -142,7 +143,9 @@ namespace UnityEngine
 
     // Unity's serialization copy: the fields Unity serializes (public or [SerializeField] or Odin's [OdinSerialize], all
     // fields of the engine's own types), with references into the copied hierarchy re-pointed to the copies and
-    // serializable class instances, arrays, lists and dictionaries copied rather than shared.
+    // serializable class instances, arrays, lists and dictionaries copied rather than shared. Odin serializes the fields
+    // of a SerializedMonoBehaviour or SerializedScriptableObject and of [OdinSerialize] values whatever their type, and so
+    // does the copy, down to the values inside them.
     internal static class ObjectCloner
     {
         private sealed class ReferenceComparer : IEqualityComparer<object>
@@ -303,8 +306,9 @@ namespace UnityEngine
             }
         }
 
-        private static void CopyFields(object from, object to, Dictionary<object, object> map)
+        private static void CopyFields(object from, object to, Dictionary<object, object> map, bool deep = false)
         {
+            deep |= from is SerializedMonoBehaviour || from is SerializedScriptableObject;
             var receiver = from as ISerializationCallbackReceiver;
             if (receiver != null)
             {
@@ -312,7 +316,7 @@ namespace UnityEngine
             }
             foreach (KeyValuePair<FieldInfo, bool> field in SerializedFields(from.GetType()))
             {
-                object value = CopyValue(field.Key.GetValue(from), map, field.Value);
+                object value = CopyValue(field.Key.GetValue(from), map, field.Value || deep);
                 if (value != Skip)
                 {
                     field.Key.SetValue(to, value);
@@ -379,7 +383,7 @@ namespace UnityEngine
                     return value;
                 }
                 object boxed = RuntimeHelpers.GetObjectValue(value);
-                CopyFields(value, boxed, map);
+                CopyFields(value, boxed, map, deep);
                 return boxed;
             }
             object mapped;
@@ -463,7 +467,7 @@ namespace UnityEngine
             }
             object instance = CreateRaw(type);
             map[value] = instance;
-            CopyFields(value, instance, map);
+            CopyFields(value, instance, map, deep);
             return instance;
         }
 

@@ -1,19 +1,28 @@
 using System.Collections.Generic;
 using System.Linq;
+using GALRANIA.Audio;
 using GALRANIA.Streaming;
+using GALRANIA.Streaming.RadialGridMap;
+using GALRANIA.World;
 using GALRANIA.WorldGen;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The facility is generated from the game's seed: RadialMapGenerator runs a floor generator per
-/// floor asset, the cluster generators lay rooms and hallways on their tile maps, and the floors
-/// place them through the cluster builders.
+/// The facility is generated from the game's seed by the map's copy of its RadialMapGenerator, which keeps the LCZ
+/// services: it runs a floor generator per floor asset, the cluster generators lay rooms and hallways on their tile
+/// maps, and the floors place them through the cluster builders.
 /// </summary>
 public class WorldGenTests : GameTest
 {
     private RoomPrefabCreator prefabCreator;
     private readonly List<RoomData> uniqueRooms = new List<RoomData>();
+    private List<IMapService> services;
+    private readonly IMapService[] lczServices =
+    {
+        new RoomStreamer(), new RadialGridMapLocationService(), new RadialGridMapGridService(), new EnvironmentalAudioService(),
+        new AmbientMusicControllerLCZ(), new RoomSignService(), new PatreonOfficeService(), new CoreRoomDiscoveryEventService()
+    };
 
     [Fact]
     public void GeneratesTheFacilityFromASeed()
@@ -27,6 +36,7 @@ public class WorldGenTests : GameTest
             f.PlaceFloorPrefabs(prefabCreator, new System.Random(1234), root);
         }
 
+        Assert.Equal(lczServices.Select(s => s.GetType()), services.Select(s => s?.GetType()));
         Assert.Equal(2, map.floors.Count);
         Assert.NotNull(floor.rightCluster);
         Assert.NotNull(floor.upCluster);
@@ -126,10 +136,19 @@ public class WorldGenTests : GameTest
         Set(generator, "_data", gridSize);
         Set(generator, "_prefabCreator", prefabCreator);
         Set(generator, "_generationParams", generationParams);
+        var mapServices = new LCZMapServices();
+        string[] fields = { "_roomStreamer", "_locationService", "_gridService", "_envAudioService", "_ambMusicService", "_roomSignService", "_patreonOfficeService", "_coreRoomEventService" };
+        for (int i = 0; i < fields.Length; i++)
+        {
+            Set(mapServices, fields[i], lczServices[i]);
+        }
+        Set(generator, "_mapServices", mapServices);
 
-        generator.Generate(seed);
-        Assert.True(UnityPlayer.StepUntil(() => generator.isGenerated, 10));
-        return (GeneratedRadialGridMap)generator.generatedMap;
+        MapGenerator instance = Set(ScriptableObject.CreateInstance<MapData>(), "_mapGenerator", generator).GetMapGeneratorInstance();
+        instance.Generate(seed);
+        Assert.True(UnityPlayer.StepUntil(() => instance.isGenerated, 10));
+        services = instance.GetServiceInstances();
+        return (GeneratedRadialGridMap)instance.generatedMap;
     }
 
     /// <summary>
