@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using GALRANIA.Integration.Discord;
 using GALRANIA.Movement;
+using Rewired;
 using SickDev.DevConsole;
 using UnityEngine;
 
@@ -36,6 +37,8 @@ public static class Program
         var inputObject = new GameObject("InputController");
         inputObject.transform.SetParent(engineObject.transform);
         inputObject.AddComponent<InputController>();
+        // The input manager's data that the console reads: "Console" (action 17) on the back quote key.
+        ReInput.players.GetPlayer(0).controllers.maps.AddButtonMap(ControllerType.Keyboard, "Console", 17, KeyCode.BackQuote);
         engineObject.SetActive(true);
 
         reader.Start();

@@ -156,13 +156,15 @@ namespace Rewired
             public MapHelper maps { get; } = new MapHelper();
         }
 
-        // The keyboard map that Rewired's input data would hold; "Console" is action 17 on the back quote key.
+        // The button maps of Rewired's input data: empty until the host or a test adds what the boot scene's input manager holds.
         public class MapHelper
         {
-            private readonly List<ActionElementMap> buttonMaps = new List<ActionElementMap>
+            private readonly List<ActionElementMap> buttonMaps = new List<ActionElementMap>();
+
+            public void AddButtonMap(ControllerType controllerType, string actionName, int actionId, KeyCode keyCode)
             {
-                new ActionElementMap { controllerType = ControllerType.Keyboard, actionName = "Console", actionId = 17, keyCode = KeyCode.BackQuote }
-            };
+                buttonMaps.Add(new ActionElementMap { controllerType = controllerType, actionName = actionName, actionId = actionId, keyCode = keyCode });
+            }
 
             public IEnumerable<ActionElementMap> ButtonMapsWithAction(ControllerType controllerType, string actionName, bool skipDisabledMaps)
             {

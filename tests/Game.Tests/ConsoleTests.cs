@@ -23,6 +23,7 @@ public class ConsoleTests : GameTest
     [Fact]
     public void TypedCommandsRunOnTheGameOnceItHasLoaded()
     {
+        BindConsoleKey();
         new GameObject("Engine").AddComponent<SCPConsole>();
         var playerObject = new GameObject("Player");
         playerObject.SetActive(false);

@@ -15,6 +15,7 @@ public class DoorTests : GameTest
 
     public DoorTests()
     {
+        BindConsoleKey();
         GameServices.Initialize(new GameObject("Engine"));
         Messenger.Broadcast(LoadEvents.GameLoadBegin);
     }

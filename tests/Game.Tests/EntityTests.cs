@@ -146,6 +146,7 @@ public class EntityTests : GameTest
         Set(roamer, "_resetTimerOnCompletingObjective", true);
         var statuses = new List<(bool, bool)>();
         roamer.onStatusChange += (enabled, canSpawn) => statuses.Add((enabled, canSpawn));
+        BindConsoleKey();
         GameServices.console = new GameObject("Console").AddComponent<SCPConsole>();
         UnityPlayer.Step(2);
         Messenger.Broadcast(LoadEvents.GameLoadComplete);

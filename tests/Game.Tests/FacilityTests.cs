@@ -15,6 +15,7 @@ public class FacilityTests : GameTest
 {
     public FacilityTests()
     {
+        BindConsoleKey();
         GameServices.Initialize(new GameObject("Engine"));
     }
 

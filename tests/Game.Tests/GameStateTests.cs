@@ -23,6 +23,7 @@ public class GameStateTests : ItemsInPlayTest
         var loaderObject = new GameObject("GameLoader");
         loaderObject.SetActive(false);
         GameServices.gameLoader = Set(loaderObject.AddComponent<GALRANIA.SaveLoad.GameLoader>(), "gameParams", new GameParams());
+        BindConsoleKey();
         GameServices.console = new GameObject("Console").AddComponent<SCPConsole>();
         UnityPlayer.Step(2);
         Messenger.Broadcast(LoadEvents.GameLoadComplete);

@@ -27,6 +27,7 @@ public class MapViewerTests : GameTest
         var engine = engineObject.AddComponent<Engine>();
         Set(engine, "discordController", engineObject.AddComponent<DiscordController>());
         new GameObject("InputController").AddComponent<InputController>().transform.SetParent(engineObject.transform);
+        BindConsoleKey();
         engineObject.SetActive(true);
         Assert.True(UnityPlayer.StepUntil(() => SceneManager.GetActiveScene().name == SceneLoader.GAME_SCENE, 100));
 

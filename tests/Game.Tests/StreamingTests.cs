@@ -15,6 +15,7 @@ public class StreamingTests : GameTest
 {
     public StreamingTests()
     {
+        BindConsoleKey();
         GameServices.Initialize(new GameObject("Engine"));
         Messenger.Broadcast(LoadEvents.GameLoadBegin);
     }
