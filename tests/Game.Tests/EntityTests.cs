@@ -176,8 +176,8 @@ public class EntityTests : GameTest
     }
 
     /// <summary>
-    /// SCP-106's prefab: its roamer (respawning after 1 s), pathfinder, animations (a 1 s spawn clip), collider and
-    /// corrosion printers.
+    /// SCP-106's prefab: its roamer (respawning after 1 s), pathfinder, animations (a 1 s spawn clip), collider, attack
+    /// point and corrosion printers.
     /// </summary>
     private static SCP106 NewSCP106()
     {
@@ -197,7 +197,9 @@ public class EntityTests : GameTest
         {
             Set(scp106, clip + "Animation", new Animancer.ClipState.Transition { Clip = new AnimationClip { length = 1f } });
         }
-        scp106.attackPoint = entity.transform;
+        scp106.attackPoint = new GameObject("AttackPoint").transform; // its hand, at the height of the player's centre
+        scp106.attackPoint.SetParent(entity.transform);
+        scp106.attackPoint.localPosition = Vector3.up;
         scp106.despawnTimer = new BetterTimerReference { timerContainer = entity.GetComponent<BetterTimerContainer>(), timerName = "Despawn" };
         scp106.spawnCorrosionPrinter = entity.AddComponent<LlockhamIndustries.Decals.Printer>();
         scp106.attackCorrosionPrinter = entity.AddComponent<LlockhamIndustries.Decals.Printer>();
@@ -216,7 +218,7 @@ public class EntityTests : GameTest
         Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "Spawn 106", 60));
         Assert.True(Vector3.Distance(player.transform.position, scp106.transform.position) < 4f);
         Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Hunt", 60));
-        Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Attack", 100));
+        Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Attack", 150)); // round the grid's nodes
         scp106.gameObject.SendMessage("OnAttackAnimationDamageEvent"); // the attack clip's event
 
         Assert.InRange(player.health, 65f, 75f);
