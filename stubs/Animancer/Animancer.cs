@@ -104,7 +104,6 @@ namespace Animancer
     {
         private float time;
         private bool endFired;
-        private bool midFired;
         private float fadeTarget;
         private float fadeSpeed;
         internal readonly List<AnimationEventReceiver> receivers = new List<AnimationEventReceiver>();
@@ -123,7 +122,6 @@ namespace Animancer
             {
                 time = value;
                 endFired &= value >= Length;
-                midFired &= value >= Length * 0.5f;
             }
         }
 
@@ -158,7 +156,8 @@ namespace Animancer
             fadeSpeed = Mathf.Abs(targetWeight - Weight) / fadeDuration;
         }
 
-        // The callbacks set on event receivers fire at mid-clip (clips carry no event times); the end event once per play.
+        // The callbacks set on event receivers fire for each of the clip's events whose time this step passes; the end event
+        // once per play.
         internal void Advance(float deltaTime)
         {
             if (fadeSpeed > 0f)
@@ -174,17 +173,19 @@ namespace Animancer
             {
                 return;
             }
+            var before = time;
             time += deltaTime * Speed;
-            var length = Length;
-            if (!midFired && time >= length * 0.5f)
+            foreach (var animationEvent in (this as ClipState)?.Clip?.events ?? new AnimationEvent[0])
             {
-                midFired = true;
-                foreach (var receiver in receivers.ToArray())
+                if (before <= animationEvent.time && animationEvent.time < time)
                 {
-                    receiver.Fire(this);
+                    foreach (var receiver in receivers.ToArray())
+                    {
+                        receiver.Fire(this, animationEvent);
+                    }
                 }
             }
-            if (!endFired && time >= length)
+            if (!endFired && time >= Length)
             {
                 endFired = true;
                 Events.OnEnd?.Invoke();
@@ -259,11 +260,11 @@ namespace Animancer
             state.receivers.Add(this);
         }
 
-        internal void Fire(AnimancerState source)
+        internal void Fire(AnimancerState source, AnimationEvent animationEvent)
         {
             if (source == state && callback != null)
             {
-                callback(new AnimationEvent());
+                callback(animationEvent);
             }
         }
     }

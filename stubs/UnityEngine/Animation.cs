@@ -8,10 +8,15 @@ namespace UnityEngine
     {
         /// <summary>Seconds; set by whoever builds the clip, as the imported asset would hold it.</summary>
         public float length { get; set; } = 1f;
+
+        /// <summary>The clip's animation events, set by whoever builds the clip.</summary>
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
     }
 
     public class AnimationEvent
     {
+        /// <summary>Seconds into the clip at which the event fires.</summary>
+        public float time { get; set; }
     }
 
     public class RuntimeAnimatorController : Object

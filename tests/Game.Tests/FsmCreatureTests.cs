@@ -1,5 +1,6 @@
 using GALRANIA.AI;
 using GALRANIA.AI.Stealth;
+using GALRANIA.Animations;
 using GALRANIA.ActionTasks;
 using GALRANIA.ConditionTasks;
 using GALRANIA.Messages;
@@ -14,7 +15,7 @@ using Xunit;
 /// <summary>
 /// A patrolling creature as its prefab and FSM graph asset would hold it: StandardFSMEntity starts the FSMOwner, whose
 /// states run the project's tasks (choose a patrol point, walk to it, wait; on a heard noise take the noise's source as
-/// target, chase it and kill it), joined by the project's FSMConnection.
+/// target, chase it, strike it at its attack clip's event and kill it), joined by the project's FSMConnection.
 /// </summary>
 public class FsmCreatureTests : GameTest
 {
@@ -42,6 +43,7 @@ public class FsmCreatureTests : GameTest
         noise.damageReceiverTransform = playerObject.transform;
         noise.walkNoiseDistance = 30f;
         playerObject.SetActive(true);
+        Assert.Equal(100f, player.maxHealth); // the HUD's health bar reads it when the game has loaded
     }
 
     private static BBParameter<T> Bb<T>(string variable)
@@ -49,7 +51,8 @@ public class FsmCreatureTests : GameTest
         return new BBParameter<T> { name = variable };
     }
 
-    /// <summary>The creature prefab: pathfinder, body, ears, patrol route, blackboard and the FSM graph.</summary>
+    /// <summary>The creature prefab: pathfinder, body, ears, patrol route, attack (30 damage at 0.8 s of a 1 s clip),
+    /// blackboard and the FSM graph.</summary>
     private void SpawnCreature(bool checkPathToTarget)
     {
         creature = new GameObject("Creature");
@@ -62,6 +65,9 @@ public class FsmCreatureTests : GameTest
         var ears = Set(creature.AddComponent<NoiseDetector>(), "maxDetectionDistance", 30f);
         var patrol = creature.AddComponent<PatrolPoints>();
         patrol.SetPatrolRoute(route);
+        var animancer = creature.AddComponent<Animancer.AnimancerComponent>();
+        var strike = new AnimationClip { length = 1f, events = new[] { new AnimationEvent { time = 0.8f } } };
+        var attacker = Set(Set(creature.AddComponent<AttackingUnit>(), "_attackDamage", 30f), "_attackRange", 1f);
         var blackboard = creature.AddComponent<Blackboard>();
         blackboard.SetValue("self", creature.transform);
         blackboard.SetValue("pathfinder", pathfinder);
@@ -79,6 +85,14 @@ public class FsmCreatureTests : GameTest
         var wait = fsm.AddState("Wait", new WaitForRandomInterval { minTime = 0.1f, maxTime = 0.3f });
         var hear = fsm.AddState("Hear", new GetTargetFromNoise { noiseDetector = Bb<NoiseDetector>("ears"), attackTarget = Bb<IDamageReceiver>("target"), checkPathToTarget = Bb<bool>("checkPath"), thisTransform = Bb<Transform>("self") });
         var chase = fsm.AddState("Chase", new MoveToTarget { thisTransform = Bb<Transform>("self"), moveSpeed = Bb<float>("speed"), target = Bb<IDamageReceiver>("target"), pathfinder = Bb<IAstarAI>("pathfinder") });
+        var attack = fsm.AddState("Attack", new PlayAttackAnimation
+        {
+            animancerController = new BBParameter<Animancer.AnimancerComponent>(animancer), attacker = new BBParameter<AttackingUnit>(attacker),
+            animationEventReceiver = new BBParameter<Animancer.SimpleEventReceiver>(creature.AddComponent<Animancer.SimpleEventReceiver>()),
+            attackAnimation = new BBParameter<AnimationData>(Set(new AnimationData(), "_clip", strike)),
+            idleAnimation = new BBParameter<AnimationData>(Set(new AnimationData(), "_clip", new AnimationClip())),
+            attackTarget = Bb<IDamageReceiver>("target"), attackPoint = Bb<Transform>("self")
+        });
         var kill = fsm.AddState("Kill", new DoInstakill { attackTarget = Bb<IDamageReceiver>("target"), attackerData = Bb<AttackerData>("attacker") });
         foreach (var patrolling in new[] { choose, walk, wait })
         {
@@ -89,7 +103,8 @@ public class FsmCreatureTests : GameTest
         fsm.AddConnection(wait, choose, null);
         fsm.AddConnection(hear, chase, new CheckHasTarget { target = Bb<IDamageReceiver>("target") });
         fsm.AddConnection(hear, choose, null);
-        fsm.AddConnection(chase, kill, null);
+        fsm.AddConnection(chase, attack, null);
+        fsm.AddConnection(attack, kill, null);
 
         var owner = creature.AddComponent<FSMOwner>();
         owner.behaviour = fsm;
@@ -118,7 +133,12 @@ public class FsmCreatureTests : GameTest
         Assert.True(UnityPlayer.StepUntil(() => fsm.currentState.name == "Wait", 50));
 
         noise.BroadcastNoise(0.5f, NoiseLevel.walk);
-        Assert.True(UnityPlayer.StepUntil(() => player.IsDead, 300));
+        Assert.True(UnityPlayer.StepUntil(() => fsm.currentState.name == "Attack", 300));
+        float attackBegan = Time.time;
+        Assert.True(UnityPlayer.StepUntil(() => player.health < 100f, 60));
+        Assert.InRange(Time.time - attackBegan, 0.78f, 0.84f);
+        Assert.Equal(70f, player.health);
+        Assert.True(UnityPlayer.StepUntil(() => player.IsDead, 20));
 
         Assert.Equal("Kill", fsm.currentState.name);
         Assert.Equal("Creature", killer.attackerName);
