@@ -63,10 +63,6 @@ namespace UnityEngine.Experimental.Rendering
 {
 }
 
-namespace UnityEngine.PostProcessing
-{
-}
-
 namespace Unity.Collections
 {
 }

@@ -1,4 +1,4 @@
-// Stand-in for third-party namespaces that src imports and uses nothing from (MK Toon, Final IK, Pigeon Coop trails, COZY, TerrainComposer2, ModelShark, Easy Decal, Dynamic Decals' extras, CameraFilterPack's, Unity's Collections and Mathematics): empty.
+// Stand-in for third-party namespaces that src imports and uses nothing from (MK Toon, Final IK, Pigeon Coop trails, COZY, TerrainComposer2, ModelShark, Easy Decal, Dynamic Decals' extras, CameraFilterPack's): empty.
 namespace MK.Toon
 {
 }
@@ -40,13 +40,5 @@ namespace CameraFilterPack.Blur
 }
 
 namespace CameraFilterPack.TV
-{
-}
-
-namespace Unity.Collections
-{
-}
-
-namespace Unity.Mathematics
 {
 }
