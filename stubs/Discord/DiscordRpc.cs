@@ -27,9 +27,7 @@ public static class DiscordRpc
 
     public struct DiscordUser
     {
-        public string userId;
         public string username;
-        public string discriminator;
     }
 
     public struct JoinRequest
@@ -68,7 +66,7 @@ public static class DiscordRpc
         if (readyPending && handlers.HasValue)
         {
             readyPending = false;
-            var user = new DiscordUser { userId = "0", username = Environment.UserName, discriminator = "0000" };
+            var user = new DiscordUser { username = Environment.UserName };
             handlers.Value.readyCallback?.Invoke(ref user);
         }
     }

@@ -1,6 +1,5 @@
-// Stand-in for the FMOD Studio API (FMOD, FMOD.Studio): a state model with no sound; instances, parameters and bus volumes are kept and read back.
+// Stand-in for the FMOD Studio API (FMOD, FMOD.Studio): a state model with no sound; instances' playback and pause state, global parameters and bus volumes are kept and read back.
 using System;
-using System.Collections.Generic;
 using FMODUnity;
 
 namespace FMOD
@@ -174,12 +173,6 @@ namespace FMOD.Studio
             public PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
             public bool paused;
             public bool released;
-            public float volume = 1f;
-            public int cuesTriggered;
-            public ATTRIBUTES_3D attributes;
-            public UnityEngine.Transform attachedTo;
-            public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
-            public readonly Dictionary<EVENT_PROPERTY, float> properties = new Dictionary<EVENT_PROPERTY, float>();
         }
 
         internal Data data;
@@ -247,27 +240,27 @@ namespace FMOD.Studio
 
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
         {
-            return Set(d => d.parameters[name] = value);
+            return Set(d => { });
         }
 
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
         {
-            return Set(d => d.attributes = attributes);
+            return Set(d => { });
         }
 
         public RESULT setProperty(EVENT_PROPERTY index, float value)
         {
-            return Set(d => d.properties[index] = value);
+            return Set(d => { });
         }
 
         public RESULT setVolume(float volume)
         {
-            return Set(d => d.volume = volume);
+            return Set(d => { });
         }
 
         public RESULT triggerCue()
         {
-            return Set(d => d.cuesTriggered++);
+            return Set(d => { });
         }
     }
 

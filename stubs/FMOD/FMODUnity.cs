@@ -35,9 +35,8 @@ namespace FMODUnity
     // There are no banks: every path under "event:/" or "snapshot:/" is a known event, any other path is not found.
     public static class RuntimeManager
     {
-        // Read-back for tests: the instances created and not yet released, and the paths played as one-shots.
+        // Read-back for tests: the instances created and not yet released.
         public static readonly List<EventInstance> liveInstances = new List<EventInstance>();
-        public static readonly List<string> playedOneShots = new List<string>();
         internal static readonly Dictionary<string, float> busVolumes = new Dictionary<string, float>();
         internal static readonly Dictionary<string, float> globalParameters = new Dictionary<string, float>();
         private static readonly Dictionary<GUID, string> paths = new Dictionary<GUID, string>();
@@ -47,7 +46,6 @@ namespace FMODUnity
             UnityPlayer.onReset += () =>
             {
                 liveInstances.Clear();
-                playedOneShots.Clear();
                 busVolumes.Clear();
                 globalParameters.Clear();
             };
@@ -106,7 +104,6 @@ namespace FMODUnity
                 instance.set3DAttributes(RuntimeUtils.To3DAttributes(position));
                 instance.start();
                 instance.release();
-                playedOneShots.Add(path);
             }
             catch (EventNotFoundException)
             {
@@ -121,10 +118,6 @@ namespace FMODUnity
 
         public static void AttachInstanceToGameObject(EventInstance instance, Transform transform, Rigidbody rigidBody)
         {
-            if (instance.isValid())
-            {
-                instance.data.attachedTo = transform;
-            }
         }
 
         public static void AttachInstanceToGameObject(EventInstance instance, Transform transform, Rigidbody2D rigidBody2D)

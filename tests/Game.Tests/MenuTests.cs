@@ -10,7 +10,6 @@ using GALRANIA.UI;
 using GALRANIA.UI.Components;
 using GALRANIA.WorldGen;
 using I2.Loc;
-using SimpleJSON;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -259,10 +258,12 @@ public class MenuTests : GameTest
 
     // Job 18: patron offices.
 
+    /// <summary>A patron as the patron database asset holds it.</summary>
     private static Patron NewPatron(string userId, string name, float pledge, string key)
     {
-        return new Patron(JSONNode.Parse("{\"id\": \"p-" + userId + "\", \"userId\": \"" + userId + "\", \"full_name\": \"" + name + "\", \"currentPledge\": " + pledge
-            + ", \"maxPledge\": " + pledge + ", \"totalPledge\": " + pledge + ", \"office_key\": \"" + key + "\"}"));
+        var patron = (Patron)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Patron));
+        Set(Set(Set(patron, "_userId", userId), "_name", name), "_officeKey", key);
+        return Set(Set(patron, "_pledgeAmount", pledge), "_highestAmountPledged", pledge);
     }
 
     private static PatronOffice NewOffice(Patron patron, bool allowToSpawn, bool loreFriendly)
