@@ -18,6 +18,7 @@ public class FacilityTests : GameTest
 {
     public FacilityTests()
     {
+        BindConsoleKey();
         GameServices.Initialize(new GameObject("Engine"));
     }
 
