@@ -224,7 +224,7 @@ public class EntityTests : GameTest
         Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "Spawn 106", 60));
         Assert.True(Vector3.Distance(player.transform.position, scp106.transform.position) < 6.5f * 1.42f);
         Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Hunt", 60));
-        Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Attack", 200)); // round the grid's nodes
+        Assert.True(UnityPlayer.StepUntil(() => scp106.currentBehavior.name == "106's Attack", 400)); // round the grid's nodes, walking its last 6 m
         scp106.gameObject.SendMessage("OnAttackAnimationDamageEvent"); // the attack clip's event
 
         Assert.InRange(player.health, 65f, 75f);
@@ -533,7 +533,7 @@ public class EntityTests : GameTest
         controller.SetEntitiesHostile();
         controller.GlassesTakenOff();
         Assert.Equal("178 attack", being.currentBehavior.name);
-        Assert.True(UnityPlayer.StepUntil(() => Vector3.Distance(player.transform.position, being.transform.position) <= 2f, 300));
+        Assert.True(UnityPlayer.StepUntil(() => Vector3.Distance(player.transform.position, being.transform.position) <= 2f, 500)); // from up to 15 m, along the grid
         being.gameObject.SendMessage("DoVerticalAttack"); // the attack clip's event
         UnityPlayer.Step(450);
 

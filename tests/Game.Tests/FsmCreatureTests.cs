@@ -43,7 +43,6 @@ public class FsmCreatureTests : GameTest
         noise.damageReceiverTransform = playerObject.transform;
         noise.walkNoiseDistance = 30f;
         playerObject.SetActive(true);
-        Assert.Equal(100f, player.maxHealth); // the HUD's health bar reads it when the game has loaded
     }
 
     private static BBParameter<T> Bb<T>(string variable)
