@@ -116,6 +116,32 @@ public class DoorTests : GameTest
     }
 
     [Fact]
+    public void ALeverStreamedInAgainMovesItsDoorOncePerPull()
+    {
+        Door door = NewDoor("Door", false);
+        var lever = NewButton<DoorLever>(l =>
+        {
+            Set(l, "_targetDoors", new List<Door> { door });
+            Set(l, "_handle", new GameObject("Handle").transform);
+            Set(l, "_sound", new GALRANIA.Audio.SoundEventData());
+            Set(l, "_currentState", LeverState.closed);
+        });
+        for (int i = 0; i < 3; i++)
+        {
+            lever.OnStreamableEnable(null);
+            lever.OnStreamableDisable();
+        }
+        lever.OnStreamableEnable(null);
+        int ends = 0;
+        Messenger.AddListener<Door>(GameEvents.DoorStateChangeEnd, d => ends++);
+
+        lever.OnClick(); // to open
+        Assert.True(UnityPlayer.StepUntil(() => door.IsOpen && !door.switchingStates, 200));
+        UnityPlayer.Step(100);
+        Assert.Equal(1, ends);
+    }
+
+    [Fact]
     public void AStreamedDoorOpensInstantlyWithoutSoundAndWorksAgainAfterStreamingOutMidMove()
     {
         Door door = NewDoor("Door", false);

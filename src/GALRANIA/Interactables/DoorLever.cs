@@ -30,8 +30,13 @@ namespace GALRANIA.Interactables
         public override void OnStreamableEnable(Streaming.IStreamableParent parent)
         {
             base.OnStreamableEnable(parent);
-            // Subscribed on every enable, with no matching removal here.
             onLeverToggled += OnLeverToggled;
+        }
+
+        public override void OnStreamableDisable()
+        {
+            base.OnStreamableDisable();
+            onLeverToggled -= OnLeverToggled;
         }
 
 
