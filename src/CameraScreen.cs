@@ -53,6 +53,10 @@ public class CameraScreen : SimpleStreamableObject
 	public override void OnStreamableDisable()
 	{
 		Messenger.RemoveListener<RoomPrefab>(GameEvents.PlayerRoomChanged, OnPlayerRoomChange);
+		if (targetCamera != null)
+		{
+			targetCamera.onCameraRenderBegin -= OnCameraRenderBegin;
+		}
 		// The map-load listener is only added when the chunk loaded before the game was in
 		// progress, so it is only removed in that case.
 		if (!initializedAfterMapLoad)
