@@ -76,7 +76,7 @@ public class DimmableLight : SimpleStreamableObject
                 targetColor.r = 0;
                 targetColor.b = 0;
                 targetColor.g = 0;
-                DOTween.To(() => emissiveMaterial.GetColor("_EmissionColor"), x => emissiveMaterial.SetColor("_EmissionColor", x), targetColor, time).OnComplete(() =>
+                DOTween.To(() => emissiveMaterial.GetColor("_EmissionColor"), x => emissiveMaterial.SetColor("_EmissionColor", x), targetColor, time).SetTarget(emissiveMaterial).OnComplete(() =>
                 {
                     // The keyword is turned off only after the tween has reached black, so there
                     // is no visible jump.
@@ -91,6 +91,13 @@ public class DimmableLight : SimpleStreamableObject
     {
         if (!isOn)
         {
+            // Stops any fade-out still running from TurnOff so it cannot finish after this.
+            mainLight.DOKill();
+            if (emissiveMaterial != null)
+            {
+                DOTween.Kill(emissiveMaterial);
+            }
+
             // Undoes the deactivation done by TurnOff before the light fades back in.
             mainLight.gameObject.SetActive(true);
             mainLight.enabled = true;
@@ -127,6 +134,9 @@ public class DimmableLight : SimpleStreamableObject
 
         // The default intensity is captured at each enable, so it must be read while the light is
         // lit.
-        defaultLightIntensity = mainLight.intensity;
+        if (isOn)
+        {
+            defaultLightIntensity = mainLight.intensity;
+        }
     }
 }

@@ -149,13 +149,13 @@ namespace DG.Tweening
             return new Sequence();
         }
 
-        /// <summary>Kills every tween whose id equals targetOrId; returns how many.</summary>
+        /// <summary>Kills every tween whose id or target equals targetOrId; returns how many.</summary>
         public static int Kill(object targetOrId, bool complete = false)
         {
             int count = 0;
             foreach (var t in tweens.ToArray())
             {
-                if (t.active && t.sequenceParent == null && Equals(t.id, targetOrId))
+                if (t.active && t.sequenceParent == null && (Equals(t.id, targetOrId) || Equals(t.target, targetOrId)))
                 {
                     t.DoKill(complete);
                     count++;
@@ -209,6 +209,7 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal object id;
+        internal object target;
         internal float duration;
         internal float delay;
         internal int loops = 1;

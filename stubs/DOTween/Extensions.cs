@@ -56,6 +56,15 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t != null)
+            {
+                t.target = target;
+            }
+            return t;
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null)
@@ -131,13 +140,19 @@ namespace DG.Tweening
 
         private static float Lerp(float a, float b, float t) => a + (b - a) * t;
 
+        /// <summary>Kills every tween whose target is this component; returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
             return new Tweener(duration, () =>
             {
                 Vector3 start = target.position;
                 return e => target.position = Lerp(start, endValue, e);
-            });
+            }).SetTarget(target);
         }
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
@@ -155,7 +170,7 @@ namespace DG.Tweening
                     }
                     target.position = p;
                 };
-            });
+            }).SetTarget(target);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
@@ -164,7 +179,7 @@ namespace DG.Tweening
             {
                 Vector3 start = target.localPosition;
                 return e => target.localPosition = Lerp(start, endValue, e);
-            });
+            }).SetTarget(target);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
@@ -178,7 +193,7 @@ namespace DG.Tweening
                     p.y = Lerp(start, endValue, e);
                     target.localPosition = p;
                 };
-            });
+            }).SetTarget(target);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -187,7 +202,7 @@ namespace DG.Tweening
             {
                 Vector3 start = target.localScale;
                 return e => target.localScale = Lerp(start, endValue, e);
-            });
+            }).SetTarget(target);
         }
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
@@ -227,7 +242,7 @@ namespace DG.Tweening
                 Vector3 start = startRotation.eulerAngles;
                 Vector3 end = new Vector3(ShortWay(start.x, endValue.x), ShortWay(start.y, endValue.y), ShortWay(start.z, endValue.z));
                 return e => set(Quaternion.Euler(Lerp(start, end, e)));
-            });
+            }).SetTarget(target);
         }
 
         private static float ShortWay(float from, float to)
@@ -250,17 +265,17 @@ namespace DG.Tweening
             {
                 Quaternion start = target.localRotation;
                 return e => target.localRotation = Quaternion.Slerp(start, endValue, e);
-            });
+            }).SetTarget(target);
         }
 
         public static Tweener DOIntensity(this Light target, float endValue, float duration)
         {
-            return DOTween.To(() => target.intensity, x => target.intensity = x, endValue, duration);
+            return DOTween.To(() => target.intensity, x => target.intensity = x, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOColor(this Light target, Color endValue, float duration)
         {
-            return DOTween.To(() => target.color, x => target.color = x, endValue, duration);
+            return DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOOffset(this Material target, Vector2 endValue, string property, float duration)
@@ -269,7 +284,7 @@ namespace DG.Tweening
             {
                 Vector2 start = target.GetTextureOffset(property);
                 return e => target.SetTextureOffset(property, start + (endValue - start) * e);
-            });
+            }).SetTarget(target);
         }
     }
 
@@ -277,12 +292,12 @@ namespace DG.Tweening
     {
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
-            return DOTween.To(() => target.color, x => target.color = x, endValue, duration);
+            return DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return DOTween.ToAlpha(() => target.color, x => target.color = x, endValue, duration);
+            return DOTween.ToAlpha(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration)
@@ -296,7 +311,7 @@ namespace DG.Tweening
                     p.x = start + (endValue - start) * e;
                     target.anchoredPosition = p;
                 };
-            });
+            }).SetTarget(target);
         }
     }
 }
