@@ -42,4 +42,10 @@ public class DisableOnPause : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        Messenger.RemoveListener(GameEvents.GamePaused, OnGamePause);
+        Messenger.RemoveListener(GameEvents.GameUnpaused, OnGameUnpause);
+    }
+
 }
