@@ -252,10 +252,11 @@ public class Door : SerializedMonoBehaviour, IStreamableObject
 
     protected void DoorToggleMethod(bool completeInstantly = false)
     {
-        // This only logs; the new routine still starts alongside the running one.
+        // A move already in progress is stopped before the new routine starts.
         if (_switchingStates)
         {
             Debug.LogError("Door is already switching states");
+            moveRoutine.IsRunning = false;
         }
         
         moveRoutine = Timing.RunCoroutine(_DoMove(completeInstantly));
