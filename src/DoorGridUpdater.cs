@@ -74,6 +74,7 @@ public class DoorGridUpdater : SimpleStreamableObject
         }
         UpdateGraph();
         // While the door moves, the graph is refreshed every 0.25 seconds.
+        updateRoutine.IsRunning = false;
         updateRoutine = Timing.RunCoroutine(_AsyncUpdateGraph(0.25f));
     }
 
