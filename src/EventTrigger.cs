@@ -46,8 +46,7 @@ public class EventTrigger : SimpleStreamableObject
     bool overrideTriggerLayer;
 
     /// <summary>
-    /// Starts at ten slots, but the PlayerInCollider overloads swap it for a new array sized to
-    /// their hit count, so ContainsCollider only sees as many hits as the last array holds.
+    /// Ten-slot buffer used by ContainsCollider, so it sees at most ten hits per query.
     /// </summary>
     Collider[] objectsInsideTrigger = new Collider[10];
 
@@ -217,7 +216,7 @@ public class EventTrigger : SimpleStreamableObject
 
     public bool PlayerInCollider(out Collider playerCollider) //Returns the first collider inside the trigger that belongs to the player.
     {
-        objectsInsideTrigger = Physics.OverlapBox(_collider.bounds.center, _collider.bounds.extents, Quaternion.identity, triggerLayers, QueryTriggerInteraction.Ignore);
+        Collider[] objectsInsideTrigger = Physics.OverlapBox(_collider.bounds.center, _collider.bounds.extents, Quaternion.identity, triggerLayers, QueryTriggerInteraction.Ignore);
 
         if(objectsInsideTrigger.Length == 0)
         {
@@ -240,7 +239,7 @@ public class EventTrigger : SimpleStreamableObject
 
     public bool PlayerInCollider() //Returns if the player is in the collider.
     {
-        objectsInsideTrigger = Physics.OverlapBox(_collider.bounds.center, _collider.bounds.extents, Quaternion.identity, triggerLayers, QueryTriggerInteraction.Ignore);
+        Collider[] objectsInsideTrigger = Physics.OverlapBox(_collider.bounds.center, _collider.bounds.extents, Quaternion.identity, triggerLayers, QueryTriggerInteraction.Ignore);
 
         if (objectsInsideTrigger.Length == 0)
         {
