@@ -38,6 +38,12 @@ namespace GALRANIA.AI.Components {
 			HideIcon();
 		}
 
+		private void OnDestroy() {
+			Messenger.RemoveListener(SaveEvents.GameSaveBegin, OnGameSaveBegin);
+			Messenger.RemoveListener(SaveEvents.GameSaveEnd, OnGameSaveEnd);
+			Messenger.RemoveListener(SaveEvents.QuicksaveFailedEvent, OnQuicksaveFail);
+		}
+
 		private void OnGameSaveBegin() {
 			// Cancels a pending failure fade so it cannot hide the icon during a running save.
 			fadeFailureRoutine.IsRunning = false;
