@@ -134,9 +134,14 @@ namespace GALRANIA.AI
         private IEnumerator<float> _InitializeContainmentArea()
         {
             isInitializing = true;
-            // GetContainmentRoom returns null on a failed lookup, which makes the next lines
-            // throw.
+            // GetContainmentRoom returns null on a failed lookup, in which case initialisation
+            // stops.
             var room = GetContainmentRoom();
+            if (room == null)
+            {
+                isInitializing = false;
+                yield break;
+            }
             currentActiveLocation = room;
             var containmentObject = room.gameObject;
             eventController = containmentObject.GetComponentInChildren<SCP131Event>();
