@@ -90,6 +90,7 @@ namespace GALRANIA.AI
             if (activeEntities.Count == 0)
                 TrySpawn();
 
+            spawnRoutine.IsRunning = false;
             spawnRoutine = Timing.RunCoroutine(_SpawnRoutine());
             despawnAllRoutine.IsRunning = false;
             NotifyEntitiesOnEquip();
