@@ -17,11 +17,17 @@ namespace GALRANIA.AI
         public static SCP650Controller S;
 
         private void Awake() {
-            Messenger.AddListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
             if (S == null) {
                 S = this;
+                Messenger.AddListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
             } else {
                 Destroy(this);
+            }
+        }
+
+        private void OnDestroy() {
+            if (S == this) {
+                Messenger.RemoveListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
             }
         }
 
