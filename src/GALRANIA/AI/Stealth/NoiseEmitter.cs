@@ -38,6 +38,13 @@ namespace GALRANIA.AI.Stealth {
             noiseRoutine = StartCoroutine(EnableNoiseTrigger(duration, strength));
         }
 
+        void OnDisable() {
+            // A disabled object stops its coroutines, so the active noise ends here.
+            if (_noiseTrigger != null) {
+                _noiseTrigger.enabled = false;
+            }
+        }
+
         NoiseDetectionEvent GetNoiseEvent(float distance, StealthEmitter target) { 
             if (isEmitting) {
                 return new NoiseDetectionEvent(_noiseLevel, distance, target);
@@ -50,7 +57,7 @@ namespace GALRANIA.AI.Stealth {
             
             NoiseDetector listener = other.gameObject.GetComponent<NoiseDetector>();
 
-            if (listener != null) {
+            if (listener != null && isEmitting) {
                 // The distance is between the two transforms, not the collider surfaces.
                 listener.HearEvent(GetNoiseEvent(Vector3.Distance(transform.position, other.transform.position), this));
             }
