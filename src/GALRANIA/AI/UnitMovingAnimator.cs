@@ -142,7 +142,8 @@ namespace GALRANIA.AI
             if (isActive && playIdle)
             {
                 Debug.Log("MovingUnitAnimator: Starting fade to idle");
-                currentState.stateMixer.StartFade(0.0f, 0.25f);
+                currentState.stateMixer.Parameter = 0.0f;
+                currentState.stateMixer.Speed = currentState.idleAnimation.speed;
             }
 
             isActive = false;
