@@ -24,7 +24,7 @@ public class AstarPath : MonoBehaviour
 
     public NNInfo GetNearest(Vector3 position)
     {
-        return GetNearest(position, NNConstraint.Default);
+        return GetNearest(position, NNConstraint.None);
     }
 
     // The closest node over all graphs that meets the constraint (walkable for NNConstraint.Default).

@@ -22,7 +22,7 @@ namespace GALRANIA.ActionTasks
             var nearbyPoint = Utilities.GetRandomPointInArcNearTarget(thisTransform.value.position, targetTransform.value.position, rangeNearTarget.value.x, rangeNearTarget.value.y);
             // Snaps the arc point onto the nearest pathfinding node so the transform lands on a
             // walkable surface.
-            thisTransform.value.position = AstarPath.active.GetNearest(nearbyPoint).node.RandomPointOnSurface();  
+            thisTransform.value.position = AstarPath.active.GetNearest(nearbyPoint, NNConstraint.Default).node.RandomPointOnSurface();  
             EndAction();
         }
     }
