@@ -85,9 +85,9 @@ namespace GALRANIA.ActionTasks
             // get a random point outside of the circle but within the target area
 
             this.targetPoint = Utilities.GetRandomPointInArcNearTarget(this.thisTransform.value.position, this.target.value.position, 1f, this.targetRadius.value);
-            // Snaps the arc point onto the nearest graph node's surface so the destination is
+            // Snaps the arc point onto the nearest walkable graph node's surface so the destination is
             // reachable.
-            this.targetPoint = AstarPath.active.GetNearest(this.targetPoint).node.RandomPointOnSurface();
+            this.targetPoint = AstarPath.active.GetNearest(this.targetPoint, NNConstraint.Default).node.RandomPointOnSurface();
 
             var path = this.pathfinder.value;
 
