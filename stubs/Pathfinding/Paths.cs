@@ -19,7 +19,7 @@ namespace Pathfinding
 
         protected GraphNode StartNode(Vector3 start)
         {
-            var node = AstarPath.active != null ? AstarPath.active.GetNearest(start).node : null;
+            var node = AstarPath.active != null ? AstarPath.active.GetNearest(start, NNConstraint.Default).node : null;
             if (node == null)
             {
                 Fail("Couldn't find a walkable node close to the start point");
@@ -53,7 +53,7 @@ namespace Pathfinding
             {
                 return;
             }
-            var to = AstarPath.active.GetNearest(end);
+            var to = AstarPath.active.GetNearest(end, NNConstraint.Default);
             var previous = new Dictionary<GraphNode, GraphNode> { { from, from } };
             var open = new Queue<GraphNode>();
             open.Enqueue(from);
@@ -136,6 +136,12 @@ namespace Pathfinding
             p.callback += callback;
             path = p;
             return p;
+        }
+
+        // True when no path waits to be searched.
+        public bool IsDone()
+        {
+            return path == null;
         }
 
         private void Update()

@@ -46,7 +46,7 @@ namespace GALRANIA.ActionTasks
             {
                 this.GetPath();
             }
-            else if (this.pathfinder.value.hasPath == false)
+            else if (this.pathfinder.value.hasPath == false && this.seeker.value.IsDone())
             {
                 this.GetPath();
             }
