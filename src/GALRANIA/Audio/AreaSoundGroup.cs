@@ -34,7 +34,7 @@ namespace GALRANIA.Audio
                 trigger.onExitTrigger += OnExitTrigger;
             }
             // Handles a player who is already inside when the zone streams in.
-            if (trigger.PlayerInCollider())
+            if (trigger != null && trigger.PlayerInCollider())
             {
                 HandleEnter();
             }
