@@ -130,8 +130,8 @@ namespace GALRANIA.Audio
             if (Engine.player != null)
             {
                 float distance = (Engine.player.gameObject.transform.position - gameObject.transform.position).magnitude;
-                // Beyond MaxDistance the sound is set fully occluded (1).
-                if (distance <= sourcePoints.MaxDistance)
+                // With the max distance option on, beyond MaxDistance the sound is set fully occluded (1).
+                if (!sourcePoints.HasMaxDistance || distance <= sourcePoints.MaxDistance)
                 {
                     if (firstOccRun)
                     {
@@ -246,14 +246,15 @@ namespace GALRANIA.Audio
         }
 
             /// <summary>
-            /// True whenever the player is within MaxDistance, whether the sound plays or not.
+            /// True whenever the player is within MaxDistance, or the max distance option is off,
+            /// whether the sound plays or not.
             /// </summary>
             public bool CanOcclude()
         {
             if (Engine.player != null)
             {
                 float distance = (Engine.player.gameObject.transform.position - gameObject.transform.position).magnitude;
-                if (distance <= sourcePoints.MaxDistance)
+                if (!sourcePoints.HasMaxDistance || distance <= sourcePoints.MaxDistance)
                 {
                     if (soundData.IsPlaying())
                     {
@@ -278,7 +279,7 @@ namespace GALRANIA.Audio
             if (Engine.player != null)
             {
                 float distance = (Engine.player.gameObject.transform.position - gameObject.transform.position).magnitude;
-                if (distance <= sourcePoints.MaxDistance)
+                if (!sourcePoints.HasMaxDistance || distance <= sourcePoints.MaxDistance)
                     return false;
                 else
                     return true;
