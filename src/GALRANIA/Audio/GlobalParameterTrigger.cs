@@ -35,6 +35,7 @@ namespace GALRANIA.Audio
         private bool ignoreSeekSpeedOnReset;
 
         float originalValue;
+        bool entered;
         public override void OnStreamableEnable(IStreamableParent parent)
         {
             if (trigger != null)
@@ -42,7 +43,7 @@ namespace GALRANIA.Audio
                 trigger.onEnterTrigger += OnEnterTrigger;
                 trigger.onExitTrigger += OnExitTrigger;
             }
-            if (trigger.PlayerInCollider())
+            if (trigger != null && trigger.PlayerInCollider())
             {
                 HandleEnter();
             }
@@ -53,6 +54,10 @@ namespace GALRANIA.Audio
             {
                 trigger.onEnterTrigger -= OnEnterTrigger;
                 trigger.onExitTrigger -= OnExitTrigger;
+            }
+            if (entered)
+            {
+                HandleExit();
             }
         }
 
@@ -66,12 +71,16 @@ namespace GALRANIA.Audio
         }
         void HandleEnter()
         {
-            // The value is saved on each enter, so a second enter without an exit would record the
-            // trigger's own value as the one to restore.
-            RuntimeManager.StudioSystem.getParameterByName(parameter, out originalValue);
+            // The value is saved only on the first enter, so a second enter without an exit, as
+            // when the zone streams in around the player, keeps the value to restore.
+            if (!entered)
+            {
+                RuntimeManager.StudioSystem.getParameterByName(parameter, out originalValue);
+            }
             // The last argument tells FMOD to skip the parameter's seek speed, so the value
             // changes at once.
             RuntimeManager.StudioSystem.setParameterByName(parameter, value, ignoreSeekSpeed);
+            entered = true;
         }
         void OnExitTrigger(Collider collider)
         {
@@ -83,6 +92,7 @@ namespace GALRANIA.Audio
         void HandleExit()
         {
             RuntimeManager.StudioSystem.setParameterByName(parameter, originalValue, ignoreSeekSpeedOnReset);
+            entered = false;
         }
         void OnDrawGizmos()
         {
