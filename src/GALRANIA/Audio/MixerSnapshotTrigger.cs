@@ -41,7 +41,7 @@ namespace GALRANIA.Audio
                 trigger.onEnterTrigger += OnEnterTrigger;
                 trigger.onExitTrigger += OnExitTrigger;
             }
-            if (trigger.PlayerInCollider())
+            if (trigger != null && trigger.PlayerInCollider())
             {
                 HandleEnter();
             }
@@ -53,6 +53,7 @@ namespace GALRANIA.Audio
                 trigger.onEnterTrigger -= OnEnterTrigger;
                 trigger.onExitTrigger -= OnExitTrigger;
             }
+            HandleExit();
         }
         void OnEnterTrigger(Collider other)
         {
