@@ -91,13 +91,13 @@ namespace GALRANIA.Audio
 
 		/// <summary>
 		/// Looks up by the serialized name each time; if that name is not in the map,
-		/// GetAudioMapForMaterial returns this property again and recurses without end.
+		/// this yields null.
 		/// </summary>
 		private FootstepMaterialMap defaultAudio
 		{
 			get
 			{
-				return GetAudioMapForMaterial(_defaultAudio);
+				return _mappedAudio.audioMaterialMaps.Find((FootstepMaterialMap x) => x.materialName.Equals(_defaultAudio));
 			}
 		}
 
