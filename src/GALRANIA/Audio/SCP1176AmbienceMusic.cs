@@ -29,9 +29,9 @@ namespace GALRANIA.Audio
 				trigger.onEnterTrigger += OnEnterMainTrigger;
 				trigger.onExitTrigger += OnExitMainTrigger;
 			}
-			// Starts music if the player is already inside when streamed in; trigger must be
-			// assigned.
-			if (trigger.PlayerInCollider())
+			// Starts music if the player is already inside when streamed in; an unassigned
+			// trigger is skipped.
+			if (trigger != null && trigger.PlayerInCollider())
 			{
 				HandleEnterMainTrigger();
 			}
@@ -39,7 +39,7 @@ namespace GALRANIA.Audio
 			{
 				leftAreaTrigger.onEnterTrigger += OnEnterLeftTrigger;
 			}
-			if (leftAreaTrigger.PlayerInCollider())
+			if (leftAreaTrigger != null && leftAreaTrigger.PlayerInCollider())
 			{
 				HandleEnterLeftTrigger();
 			}
@@ -49,8 +49,8 @@ namespace GALRANIA.Audio
 				{
 					item.onEnterTrigger += OnEnterAreaTrigger;
 				}
-				// Runs for null entries too, which would throw; every list entry must be assigned.
-				if (item.PlayerInCollider())
+				// Null entries are skipped.
+				if (item != null && item.PlayerInCollider())
 				{
 					HandleEnterAreaTrigger();
 				}
