@@ -62,6 +62,7 @@ namespace GALRANIA.Audio
 
         private bool atBeginning;
         private bool working;
+        private float lastTime;
 
         bool hasPlaybackObject => _soundEvent.PlaybackObject != null;
         void Awake()
@@ -97,9 +98,16 @@ namespace GALRANIA.Audio
                 }
 
                 // True during the whole first second of each cycle. For example, with a 5 s
-                // duration, times 10.0 to 10.99 match. A duration below 1 makes this divide by
-                // zero.
-                if ((int)particleSystem.time % (int)particleSystem.main.duration == 0)
+                // duration, times 10.0 to 10.99 match. A duration below 1 always matches, and a
+                // new cycle is found when the time wraps back.
+                float time = particleSystem.time;
+                int loopSeconds = (int)particleSystem.main.duration;
+                if (loopSeconds == 0 && time < lastTime)
+                {
+                    atBeginning = false;
+                }
+                lastTime = time;
+                if (loopSeconds == 0 || (int)time % loopSeconds == 0)
                 {
                     // atBeginning makes sure only one Play happens in each matching window.
                     if (atBeginning == false)
