@@ -9,8 +9,9 @@ namespace GALRANIA.Decals {
 
         void OnEnable() {
             // Spawns at the parent's local origin, and does so again on every enable, replacing
-            // the reference to the previous instance.
-            _instance = Instantiate(_particlePrefab, Vector3.zero, Quaternion.identity, transform);
+            // the previous instance.
+            if (_instance != null) Destroy(_instance);
+            _instance = Instantiate(_particlePrefab, transform.position, Quaternion.identity, transform);
         }
     }
 }
