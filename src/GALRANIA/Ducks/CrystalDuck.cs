@@ -50,6 +50,7 @@ namespace GALRANIA.Ducks {
 
         bool isPlaying = false;
         float initialIntensity;
+        CoroutineHandle sequenceHandle;
 
         /// <summary>
         /// The duck light's intensity is captured here so StopEffect can return to it. The click
@@ -61,6 +62,7 @@ namespace GALRANIA.Ducks {
         }
 
         public override void OnStreamableDisable() {
+            Timing.KillCoroutines(sequenceHandle);
             StopEffect();
         }
 
@@ -68,7 +70,7 @@ namespace GALRANIA.Ducks {
             if (isPlaying) return;
             isPlaying = true;
             _clickable.DisableInteraction();
-            Timing.RunCoroutine(_DoSequence());
+            sequenceHandle = Timing.RunCoroutine(_DoSequence());
         }
 
         /// <summary>
@@ -93,11 +95,13 @@ namespace GALRANIA.Ducks {
                 _sparkleLights[i].StartEffect(fadeInLength);
             }
             yield return Timing.WaitForSeconds(fadeInLength);
+            if (this == null) yield break;
             crystalSystem.play();
 
             // Subtracting the fade-in keeps the total run at sequenceLength; with the defaults
             // that is 0.6 plus 29.4, making 30 seconds.
             yield return Timing.WaitForSeconds(sequenceLength-fadeInLength);
+            if (this == null) yield break;
             StopEffect();
         }
     }
