@@ -88,11 +88,23 @@ namespace GALRANIA.Ducks {
         }
 
         /// <summary>
-        /// This only stops the coroutine, so tweens that are already running and isPartying stay as
-        /// they are.
+        /// Stops the coroutine and, if a party is running, ends its tweens, settles the duck at its
+        /// rest height and lets it be clicked again.
         /// </summary>
         public override void OnStreamableDisable() {
             partyRoutine.IsRunning = false;
+            if (isPartying) {
+                lightsSequence?.Kill();
+                duckDanceMovement?.Kill();
+                duckDanceRotation?.Kill();
+                _modelTransform.DOKill();
+                var restPosition = _modelTransform.localPosition;
+                restPosition.y = defaultHeight;
+                _modelTransform.localPosition = restPosition;
+                DisableLights();
+                isPartying = false;
+                _clickable.EnableInteraction();
+            }
         }
 
         Sequence DoStandardLightsRotation() {
