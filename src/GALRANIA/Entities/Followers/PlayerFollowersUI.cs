@@ -74,23 +74,24 @@ namespace GALRANIA.Entities.Followers {
       // Check to see if the number of current followers is different
       int currentFollowersCount = playerFollowersController.currentFollowers.Count;
 
-      // Icons are matched to followers by index, so only the tail beyond the new count is cleared
+      // Icons are matched to followers by index, so the tail beyond the new count is cleared
       // and hidden.
       if (activeIcons > currentFollowersCount) {
         for (int i = activeIcons - 1; i >= currentFollowersCount; i--) {
           icons[i].Clear();
           icons[i].gameObject.SetActive(false);
         }
-      } else if (activeIcons < currentFollowersCount) {
+      }
+      if (activeIcons != currentFollowersCount) {
         if (currentFollowersCount > icons.Count) {
           for (int i = icons.Count; i < currentFollowersCount; i++) {
             InstantiateNewIcon();
           }
         }
 
-        // Only icons from the old count upward get new data; lower icons keep theirs, so a removal
-        // below the end is not reflected here.
-        for (int i = activeIcons; i < currentFollowersCount; i++) {
+        // Every icon up to the new count gets fresh data, so a removal below the end is reflected
+        // here.
+        for (int i = 0; i < currentFollowersCount; i++) {
           icons[i].gameObject.SetActive(true);
           icons[i].SetData(playerFollowersController.currentFollowers[i].followerData);
         }
