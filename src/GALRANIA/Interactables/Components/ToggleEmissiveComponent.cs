@@ -27,7 +27,7 @@ namespace GALRANIA.Interactables.Components
 				emissiveRenderer = GetComponent<Renderer>();
 			}
 
-			startingEmissive = emissiveRenderer.material;
+			startingEmissive = emissiveRenderer.materials[emissiveMaterialPosition];
 
 			if (usePointLight)
 			{
