@@ -353,11 +353,12 @@ namespace GALRANIA.Interactables
 
             Vector3 viewPos = playerCamera.WorldToViewportPoint(target.targetInteractable.overrideIconPosition ? target.targetInteractable.iconPositionOverride.position : target.targetObject.transform.position);
 
-            // Points behind the camera come back mirrored; flipping the sign puts the icon on the
+            // Points behind the camera come back mirrored; mirroring about the view centre puts the icon on the
             // side facing the object.
             if (viewPos.z < 0)
             {
-                viewPos *= -1;
+                viewPos.x = 1f - viewPos.x;
+                viewPos.y = 1f - viewPos.y;
             }
 
             // Keeps the icon inside the middle 80% of the view, e.g. x 1.4 becomes 0.9.
