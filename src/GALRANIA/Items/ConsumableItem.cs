@@ -155,9 +155,17 @@ namespace GALRANIA.Items
         {
             base.HandleLoad(defaultItem);
             ConsumableItem consumableDefault = defaultItem as ConsumableItem;
-            // These are the template's uncloned effect assets, because OnInstantiate runs before
-            // this copy.
+            // OnInstantiate runs before this copy, so the template's effect assets are cloned here
+            // for non-complex items.
             consumeEffects = consumableDefault.consumeEffects;
+            if (!consumableDefault.isComplex)
+            {
+                consumeEffects = new List<EffectAction>();
+                for (int i = 0; i < consumableDefault.consumeEffects.Count; i++)
+                {
+                    consumeEffects.Add(UnityEngine.Object.Instantiate(consumableDefault.consumeEffects[i]));
+                }
+            }
             _consumeSound = consumableDefault._consumeSound;
             complexEffect = consumableDefault.complexEffect;
             isComplex = consumableDefault.isComplex;
