@@ -47,8 +47,14 @@ namespace GALRANIA.Items
             }
             else
             {
-                Messenger.AddListener(LoadEvents.GameLoadComplete, HookUpSingleton);
+                Messenger.AddListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
             }
+        }
+
+        private void OnGameLoadComplete()
+        {
+            Messenger.RemoveListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
+            HookUpSingleton();
         }
 
         private void HookUpSingleton()
