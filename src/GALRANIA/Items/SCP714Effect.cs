@@ -266,7 +266,9 @@ namespace GALRANIA.Items
                 // rebuilt.
                 Messenger.AddListener(LoadEvents.PlayerPressedStart, delegate
                 {
+                    var loadedTimeWorn = timeWorn;
                     CreateEffect();
+                    timeWorn = loadedTimeWorn;
                     GameServices.musicController.PlayCue("714ambience", scp714Ambience, null, true);
                 });
             }
