@@ -71,13 +71,42 @@ namespace GALRANIA.Movement
 		//Use this instead of Awake in all scripts for engine re-initialization after level deletion and switch on during gameplay
 		public void Reset()
 		{
-			// Adds listeners again without removing any; calling after OnEnable may subscribe
-			// twice.
+			// Removes any listeners already added before adding them again.
+			RemoveMessageListeners();
 			AddMessageListeners();
+		}
+
+		private void OnDisable()
+		{
+			RemoveMessageListeners();
+		}
+
+		bool listenersAdded;
+
+		private void RemoveMessageListeners()
+		{
+			if (!listenersAdded)
+			{
+				return;
+			}
+			listenersAdded = false;
+			Messenger.RemoveListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
+			Messenger.RemoveListener(GALRANIA.Messages.UIEvents.PDAOpened, OnPDAOpened);
+			Messenger.RemoveListener(GALRANIA.Messages.UIEvents.PDAClosed, OnPDAClosed);
+			Messenger.RemoveListener<AttackerData>(GameEvents.PLAYER_DEAD, OnPlayerDeath);
+			Messenger.RemoveListener(WorldEvents.BeginDimensionSwitch, OnDimensionSwitchBegin);
+			Messenger.RemoveListener(WorldEvents.EndDimensionSwitch, OnDimensionSwitchEnd);
+
+			Messenger.RemoveListener(GameEvents.OnPlayerAnimationBegin, OnPlayerAnimationBegin);
+			Messenger.RemoveListener(GameEvents.OnPlayerAnimationEnd, OnPlayerAnimationEnd);
+
+			Messenger.RemoveListener<Interactables.ZoomableObject>(GameEvents.OnInteractableZoomBegin, OnScreenInteractBegin);
+			Messenger.RemoveListener(GameEvents.OnInteractableZoomExitEnd, OnScreenInteractEnd);
 		}
 
 		private void AddMessageListeners()
 		{
+			listenersAdded = true;
 			Messenger.AddListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
 			Messenger.AddListener(GALRANIA.Messages.UIEvents.PDAOpened, OnPDAOpened);
 			Messenger.AddListener(GALRANIA.Messages.UIEvents.PDAClosed, OnPDAClosed);
