@@ -42,6 +42,7 @@ namespace GALRANIA.Patreon {
 			Debug.Log("Initializing Office Database");
 						
 			officeForSpecificKey = null;
+			hasPatronKey = false;
 			officePool = new List<PatronOffice>();
 			officePool.AddRange(offices.Where(x => x.allowOfficeToSpawn).ToList());
 		}
