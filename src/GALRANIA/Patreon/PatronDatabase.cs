@@ -65,8 +65,8 @@ namespace GALRANIA.Patreon {
 		}
 
 		public Patron GetPatronForOfficeKey(string keyToCheck) {
-			// A patron with a null office key makes Equals throw here.
-			return this._patrons.FirstOrDefault(x => x.officeKey.Equals(keyToCheck));
+			// Patrons with a null office key are skipped rather than compared.
+			return this._patrons.FirstOrDefault(x => x.officeKey != null && x.officeKey.Equals(keyToCheck));
 		}
 		
 		
