@@ -92,6 +92,7 @@ namespace GALRANIA.Patreon
         public PatronRoomData(Patron patron)
         {
             _patron = new PatronReference(patron.id, patron.name);
+            _lastAddDate = DateTime.Now.ToString("o");
         }
     }
 }
