@@ -88,14 +88,18 @@ namespace GALRANIA.Settings
             Debug.Log("Trying to load settings.ini");
             try
             {
-                // Only a missing file is caught here. Any other exception from loading the file
-                // reaches Awake.
+                // A missing or unreadable file falls back to the default configuration.
                 config = Configuration.LoadFromFile(settingsFolder + "settings.ini");
                 LoadSettings();
             }
             catch (FileNotFoundException)
             {
                 Debug.LogWarning("File not found, creating default settings.ini");
+                CreateDefaultConfiguration();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogError(e);
                 CreateDefaultConfiguration();
             }
 
