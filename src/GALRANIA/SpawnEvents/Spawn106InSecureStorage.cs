@@ -54,8 +54,9 @@ namespace GALRANIA.SpawnEvents
             {
                FMODUnity.RuntimeManager.PlayOneShot(itemToInstantiate.pickupAudio);
             }
-            // hasSpawned is only set after the delay, so zooming again during the delay gives the
-            // item again and starts another spawn.
+            // hasSpawned is set before the delay, so zooming again during the delay neither gives
+            // the item again nor starts another spawn.
+            hasSpawned = true;
             Timing.RunCoroutine(_SpawnEntityWithDelay(_spawnDelay));
          }
       }
