@@ -138,6 +138,7 @@ namespace GALRANIA.Streaming
             for (int i = 0; i < buffer.Count; i++)
             {
                 buffer[i].Load();
+                currentlyLoadingRooms.Add(buffer[i]);
             }
             buffer.Clear();
         }
