@@ -35,6 +35,8 @@ namespace GALRANIA.Streaming
 
         private CoroutineHandle lightsRoutine;
 
+        private CoroutineHandle activateRoutine;
+
         private Transform precombineRoot;
 
         private IStreamableParent parent;
@@ -77,7 +79,7 @@ namespace GALRANIA.Streaming
             
             // Runs on the realtime segment, so activation keeps advancing while game time is
             // paused or scaled.
-            Timing.RunCoroutine(_ActivatePrecombine(), Segment.RealtimeUpdate);
+            activateRoutine = Timing.RunCoroutine(_ActivatePrecombine(), Segment.RealtimeUpdate);
         }
 
         private IEnumerator<float> _ActivatePrecombine()
@@ -186,6 +188,7 @@ namespace GALRANIA.Streaming
             }
             // Stopping the routine here prevents initialization from touching a precombine that
             // has just been cleaned up.
+            activateRoutine.IsRunning = false;
             lightsRoutine.IsRunning = false;
 
             precombine.Cleanup();
@@ -202,6 +205,7 @@ namespace GALRANIA.Streaming
         /// </summary>
         public void Cancel()
         {
+            activateRoutine.IsRunning = false;
             lightsRoutine.IsRunning = false;
 
             precombine.Cleanup();
