@@ -193,12 +193,17 @@ namespace GALRANIA.Streaming
                 return;
             }
 
-            // The handler is only disabled and cleared when it is enabled; in any other state it
-            // is kept.
+            // The handler is disabled and cleared when it is enabled; in any other state except
+            // unloading it is cancelled and cleared.
             if (precombineHandler.currentState == LoadedPrecombineState.enabled)
             {
                 Debug.LogError($"On Unload: Removing Precombine Handler for {name}");
                 precombineHandler.Disable();
+                precombineHandler = null;
+            }
+            else if (precombineHandler != null && precombineHandler.currentState != LoadedPrecombineState.unloading)
+            {
+                precombineHandler.Cancel();
                 precombineHandler = null;
             }
 
