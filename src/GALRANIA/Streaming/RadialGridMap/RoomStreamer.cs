@@ -439,7 +439,7 @@ namespace GALRANIA.Streaming.RadialGridMap
             if (!canStream || room == currentRoom) return;
                
             // Make sure we can find the room we just got to... if not wtf is happening?
-            if(_currentClusterMeshMap != null && !_currentClusterMeshMap.ContainsRoom(room))
+            if(_currentClusterMeshMap == null || !_currentClusterMeshMap.ContainsRoom(room))
             {
                 Debug.LogWarning("Room not in current cluster; cannot stream");
                 return;
