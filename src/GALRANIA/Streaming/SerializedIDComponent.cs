@@ -220,12 +220,12 @@ namespace GALRANIA.Streaming {
         IEnumerator<float> _Initialize() {
             isInitialized = false;
 
-            // Re-added on every initialize, including after CleanupAndReset.
+            // Re-added on every initialize: Engine clears the messenger before CleanupAndReset.
             Messages.Messenger.AddListener(Messages.LoadEvents.GameLoadBegin, OnGameLoadBegin);
 
             // A second initialize first unloads everything loaded before, so bundles are not
             // opened twice.
-            if (assetsLoaded) {
+            if (assetsLoaded || initialShadersBundle != null) {
                 yield return MEC.Timing.WaitUntilDone(MEC.Timing.RunCoroutine(_Reset()));
             }
 
