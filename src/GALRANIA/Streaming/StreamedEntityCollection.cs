@@ -79,7 +79,8 @@ namespace GALRANIA.Streaming
                     // poll.
                     yield return float.NegativeInfinity;
                 }
-                loadedInstances.Add(Instantiate(_entityReferences[i].loadedAsset));
+                if (_entityReferences[i].loadedAsset != null)
+                    loadedInstances.Add(Instantiate(_entityReferences[i].loadedAsset));
 
             }
 
@@ -100,7 +101,11 @@ namespace GALRANIA.Streaming
                 _entityReferences[i].Unload();
 
             }
-            // The instantiated copies are only removed from the list, not destroyed.
+            // The instantiated copies are destroyed and removed from the list.
+            for (int i = 0; i < loadedInstances.Count; i++)
+            {
+                Destroy(loadedInstances[i]);
+            }
             loadedInstances.Clear();
             isLoaded = false;
             isReady = false;
