@@ -63,8 +63,13 @@ namespace GALRANIA.Streaming
 
         public void CleanupAndReset()
         {
-	        // This drops the lists without unloading any bundle, so bundles opened earlier stay in
-	        // memory.
+	        // This unloads every open bundle, keeping objects already loaded from them, and then
+	        // drops the lists.
+	        foreach (StreamedBundle openBundle in _loadedBundles)
+	        {
+		        if (openBundle.bundle != null)
+			        openBundle.bundle.Unload(false);
+	        }
 	        _loadedBundles = new List<StreamedBundle>();
 	        _currentlyLoadingBundles = new List<string>();
         }
@@ -127,6 +132,12 @@ namespace GALRANIA.Streaming
                 loadOp.OnLoadComplete(asset);
 	            success?.Invoke(asset);
             };
+
+            Action onFailure = () =>
+            {
+                loadOp.OnLoadFail();
+                failure?.Invoke();
+            };
             
             loadOp.OnLoadBegin();
             if (map != null)
@@ -135,15 +146,15 @@ namespace GALRANIA.Streaming
                 if (loadedBundle != null)
                 {
                     //bundle is already loaded, just load asset
-                    loadedBundle.Load(map.assetGUID, map.assetPath, onSuccess, failure);
+                    loadedBundle.Load(map.assetGUID, map.assetPath, onSuccess, onFailure);
                 }
                 else if (_currentlyLoadingBundles.Contains(map.assetBundleName))
                 {
-                    Timing.RunCoroutine(_WaitForBundleAndLoad(map, onSuccess, failure), Segment.RealtimeUpdate);
+                    Timing.RunCoroutine(_WaitForBundleAndLoad(map, onSuccess, onFailure), Segment.RealtimeUpdate);
                 }
                 else
                 {
-                    Timing.RunCoroutine(_Load(map, onSuccess, failure), Segment.RealtimeUpdate);
+                    Timing.RunCoroutine(_Load(map, onSuccess, onFailure), Segment.RealtimeUpdate);
                 }
             }
             else
@@ -182,27 +193,36 @@ namespace GALRANIA.Streaming
                     individualOp.OnLoadComplete(loadedAsset);
                     onIndividualAssetLoad?.Invoke(loadedAsset);
                 };
+                Action onIndividualFailure = () =>
+                {
+                    individualOp.OnLoadFail();
+                    failure?.Invoke();
+                };
                 
                 Debug.Log($"Trying to find cached bundle '{asset.assetBundleName}' for asset '{asset.assetPath}'");
                 StreamedBundle loadedBundle = GetBundleWithName(asset.assetBundleName);
                 if (loadedBundle != null)
                 {
                     //bundle is already loaded, just load asset
-                    loadedBundle.Load(asset.assetGUID, asset.assetPath, onIndividualSuccess, failure);
+                    loadedBundle.Load(asset.assetGUID, asset.assetPath, onIndividualSuccess, onIndividualFailure);
                 }
                 else if (_currentlyLoadingBundles.Contains(asset.assetBundleName))
                 {
-                    Timing.RunCoroutine(_WaitForBundleAndLoad(asset, onIndividualSuccess, failure), Segment.RealtimeUpdate);
+                    Timing.RunCoroutine(_WaitForBundleAndLoad(asset, onIndividualSuccess, onIndividualFailure), Segment.RealtimeUpdate);
                 }
                 else
                 {
-                    Timing.RunCoroutine(_Load(asset, onIndividualSuccess, failure), Segment.RealtimeUpdate);
+                    Timing.RunCoroutine(_Load(asset, onIndividualSuccess, onIndividualFailure), Segment.RealtimeUpdate);
                 }
-                // This loop only ends on success; a failed load leaves isLoaded false, so this
-                // never exits.
-                while (!individualOp.isLoaded)
+                // This loop ends once the asset has either loaded or failed.
+                while (!individualOp.isLoaded && !individualOp.error)
                 {
                     yield return Timing.WaitForOneFrame;
+                }
+                if (individualOp.error)
+                {
+                    collectionLoadOp.OnLoadFail();
+                    yield break;
                 }
                 Debug.Log("Loaded " + individualOp.asset.name);
                 loadedAssets.Add(individualOp.asset);
@@ -326,11 +346,16 @@ namespace GALRANIA.Streaming
                 Debug.Log("Asset loaded inside bundle");
                 onSuccess?.Invoke(asset);
                 Debug.Log("Keeping the bundle loaded");
-                // The bundle is only registered and unmarked on success; on failure it stays
-                // marked as loading, so anyone waiting on it waits forever.
+                // The bundle is registered and unmarked once the asset load has finished, whether
+                // it succeeded or failed.
                 _loadedBundles.Add(rootBundle);
                 _currentlyLoadingBundles.Remove(map.assetBundleName);
-            }, onFailure);
+            }, () =>
+            {
+                _loadedBundles.Add(rootBundle);
+                _currentlyLoadingBundles.Remove(map.assetBundleName);
+                onFailure?.Invoke();
+            });
         }
 
         private IEnumerator<float> _WaitForBundleAndLoad<T>(MappedAsset mapped, Action<T> onSuccess, Action onFailure) where T : Object
