@@ -129,9 +129,9 @@ namespace GALRANIA.Utils
             {
                 for (int z = 0; z < bufferedTiles.GetLength(1); z++)
                 {
-                    // Cells away from the outer edge are skipped so the copied base tiles are not
+                    // Cells inside the buffer ring are skipped so the copied base tiles are not
                     // overwritten.
-                    if (x >= 1 && x < bufferedTiles.GetLength(0) - 1 && z >= 1 && z < bufferedTiles.GetLength(1) - 1) continue;
+                    if (x >= buffer && x < bufferedTiles.GetLength(0) - buffer && z >= buffer && z < bufferedTiles.GetLength(1) - buffer) continue;
 
                     bufferedTiles[x, z] = new MapTile(TileType.buffer);
                     baseTiles.GetLength(0);
