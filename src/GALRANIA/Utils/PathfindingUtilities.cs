@@ -130,7 +130,7 @@ namespace GALRANIA.Utils
             var node1 = AstarPath.active.GetNearest(point1, NNConstraint.Default).node;
             var node2 = AstarPath.active.GetNearest(point2, NNConstraint.Default).node;
 
-            var pathPossible = PathUtilities.IsPathPossible(node1, node2);
+            var pathPossible = node1 != null && node2 != null && PathUtilities.IsPathPossible(node1, node2);
 
             // Exactly one of the two callbacks runs.
             if (pathPossible)
