@@ -866,8 +866,8 @@ namespace GALRANIA.Utils
                     var dir = directions[0];
                     if (dir == GridDirection.up) return RotateAngle.deg180;
                     if (dir == GridDirection.down) return RotateAngle.deg0;
-                    if (dir == GridDirection.left) return RotateAngle.deg270;
-                    if (dir == GridDirection.right) return RotateAngle.deg90;
+                    if (dir == GridDirection.left) return RotateAngle.deg90;
+                    if (dir == GridDirection.right) return RotateAngle.deg270;
                     break;
                 case HallwayType.hallway2c:
                     var direction1 = directions[0];
