@@ -241,12 +241,13 @@ namespace GALRANIA.WorldGen
         }
 
         /// <summary>
-        /// Does not count the core room, and inherits the null-floor throw from
-        /// GetRoomContainingTransform.
+        /// Does not count the core room, and returns false when no floor contains the
+        /// transform.
         /// </summary>
         public bool IsTransformInMap(Transform transform)
         {
-            return GetRoomContainingTransform(transform) != null;
+            GeneratedRGFloor floor = GetFloorContainingTransform(transform);
+            return floor != null && floor.GetRoomContainingTransform(transform) != null;
         }
 
         public GeneratedRGFloor GetFloorContainingTransform(Transform transform)
