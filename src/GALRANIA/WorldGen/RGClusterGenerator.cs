@@ -72,6 +72,7 @@ namespace GALRANIA.WorldGen
 			generatedCluster = new RadialGridClusterBuilder(new GeneratedRadialGridCluster(cluster, clusterMap, generationParams, neighborBakedMap, placedRooms, offsets));
 
 			isGenerating = false;
+			isGenerated = true;
 
 			if(onClusterGenerated != null)
 				onClusterGenerated.Invoke(generatedCluster);
