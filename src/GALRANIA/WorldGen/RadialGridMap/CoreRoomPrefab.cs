@@ -116,9 +116,10 @@ namespace GALRANIA.WorldGen.RadialGridMap {
         void InitializeClusterSigns() {
             var signs = coreRoomPrefab.GetComponentsInChildren<CoreRoomSignController>();
             for (int i = 0; i < signs.Length; i++) {
-                // The sign's floor index reads the list directly, so an index beyond the floor
-                // count throws rather than reaching the null check.
-                var generatedFloor = this.generatedMap.floors[signs[i].floor];
+                // The sign's floor index is range-checked, so an index beyond the floor count
+                // reaches the null check.
+                var signFloor = signs[i].floor;
+                var generatedFloor = signFloor >= 0 && signFloor < this.generatedMap.floors.Count ? this.generatedMap.floors[signFloor] : null;
                 if(generatedFloor == null) {
                     Debug.LogError($"Sign's floor does not map to an existing floor");
                     continue;
@@ -130,8 +131,9 @@ namespace GALRANIA.WorldGen.RadialGridMap {
         void InitializeClusterEntryProps() {
             var aligners = coreRoomPrefab.GetComponentsInChildren<CoreRoomEntrancePropAligner>();
             for (int i = 0; i < aligners.Length; i++) {
-                // An aligner's floor index is used unchecked in the same way as a sign's.
-                var generatedFloor = this.generatedMap.floors[aligners[i].floor];
+                // An aligner's floor index is range-checked in the same way as a sign's.
+                var alignerFloor = aligners[i].floor;
+                var generatedFloor = alignerFloor >= 0 && alignerFloor < this.generatedMap.floors.Count ? this.generatedMap.floors[alignerFloor] : null;
                 if(generatedFloor == null) {
                     Debug.LogError($"Aligner's floor does not map to an existing floor");
                     continue;
