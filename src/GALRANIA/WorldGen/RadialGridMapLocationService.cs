@@ -28,6 +28,7 @@ namespace GALRANIA.WorldGen
             if (!Engine.world.gameParams.hasBeenSaved)
             {
                 SetPlayerLocation(thisMap.GetLocationContainingTransform(Engine.player.transform));
+                currentLocationType = playerLocation is CoreRoomPrefab ? RadialGridLocationType.coreRoom : RadialGridLocationType.room;
             }
         }
 
@@ -77,8 +78,9 @@ namespace GALRANIA.WorldGen
 
         public override void SaveMapService(string saveFileName)
         {
-            // Needs a non-null playerLocation; the key must match the one in LoadMapService.
-            ES3.Save<PlayerLocationData>("playerRoom", new PlayerLocationData(playerLocation.locationName, playerLocation.locationId), saveFileName);
+            // Falls back to lastValidPlayerLocation when playerLocation is null; the key must match the one in LoadMapService.
+            var saveLocation = playerLocation ?? lastValidPlayerLocation;
+            ES3.Save<PlayerLocationData>("playerRoom", new PlayerLocationData(saveLocation.locationName, saveLocation.locationId), saveFileName);
         }
 
         public override void LoadMapService(string saveFileName)
