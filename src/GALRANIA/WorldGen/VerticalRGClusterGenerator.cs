@@ -524,9 +524,8 @@ namespace GALRANIA.WorldGen
 
         private InsertedRoom InsertRoomVertically(RoomData room, RoomTiles roomTiles, RotateAngle angle, VectorXZ insertAt)
         {
-            // Height overflow is handled by growing 10 rows just once, so a room that needs more
-            // than 10 extra rows still goes past the top.
-            if (insertAt.z + roomTiles.tiles.GetLength(1) > clusterMap.height)
+            // Height overflow is handled by growing 10 rows at a time until the room fits.
+            while (insertAt.z + roomTiles.tiles.GetLength(1) > clusterMap.height)
             {
                 clusterMap.GrowMap(0, 10);
             }
