@@ -113,6 +113,7 @@ public class GridDoor : Door, IRoomPrefabConnector, ISectorConnector, ILocationC
     /// </summary>
     void IRoomPrefabConnector.Initialize(DeterministicID deterministicId)
     {
+        this.deterministicId = deterministicId;
         _serializedId.InjectKey(deterministicId.id);
         LoadInitialState();
         SetInitialState();
