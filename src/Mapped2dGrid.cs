@@ -156,6 +156,17 @@ public class Mapped2dGrid<T>: IEnumerable where T:class {
 			return VectorXZ.Zero;
 		}
 
+		bool found = false;
+		for(int x = Mathf.Max(min, 0); x < Mathf.Min(max, this.size) && !found; x++){
+			for(int z = Mathf.Max(min, 0); z < Mathf.Min(max, this.size) && !found; z++){
+				found = (grid[x, z] == null) == empty;
+			}
+		}
+		if(!found && min < max){
+			Debug.LogError("Error, cannot find random position of the wanted kind within the given bounds");
+			return VectorXZ.Zero;
+		}
+
 		bool done = false;
 		VectorXZ thePos = VectorXZ.Zero;
 
