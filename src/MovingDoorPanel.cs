@@ -52,18 +52,19 @@ public class MovingDoorPanel : DoorPanel
     }
 
     /// <summary>
-    /// Sets the state and position without a move; _targetPos keeps its old value until the next
-    /// SwitchState.
+    /// Sets the state, target and position without a move.
     /// </summary>
     public override void InstantOpen()
     {
         _targetPanelState = DoorPanelState.open;
+        _targetPos = openPos;
         mesh.transform.localPosition = openPos;
     }
 
     public override void InstantClose()
     {
         _targetPanelState = DoorPanelState.closed;
+        _targetPos = closedPos;
         mesh.transform.localPosition = closedPos;
     }
 }
