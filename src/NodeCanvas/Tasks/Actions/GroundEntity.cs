@@ -35,8 +35,9 @@ namespace NodeCanvas.Tasks.Actions
         private bool ValidateNodeDistance(GraphNode node)
         {
             var entityPos = thisTransform.value.position;
-            // This is a full 3D distance to the node's centre, with height included.
-            var distXZ = Vector3.Distance((Vector3)node.position, entityPos);
+            // This is a horizontal distance to the node's centre, with height excluded.
+            var nodePos = (Vector3)node.position;
+            var distXZ = Vector2.Distance(new Vector2(nodePos.x, nodePos.z), new Vector2(entityPos.x, entityPos.z));
             var validXZ = distXZ <= maxNodeXZDistance.value;
             var distY = Mathf.Abs(thisTransform.value.position.y - node.RandomPointOnSurface().y);
             var validY = distY <= maxNodeYDistance.value;
