@@ -76,6 +76,11 @@ public class PlayerBlink : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
+        Messenger.RemoveListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
+        Messenger.RemoveListener<ZoomableObject>(GameEvents.OnInteractableZoomBegin, OnInteractableScreenEnter);
+        Messenger.RemoveListener(GameEvents.OnInteractableZoomExitEnd, OnInteractableScreenExit);
+        Messenger.RemoveListener(SCPEvents.SCP173SpottedByPlayer, OnSCP173Spotted);
+        Messenger.RemoveListener<AttackerData>(GameEvents.PLAYER_DEAD, OnPlayerDeath);
         Cleanup();
         Destroy(darkenCornersEffect);
     }
@@ -234,7 +239,10 @@ public class PlayerBlink : MonoBehaviour
         eyesShut = false;
         Messenger.Broadcast(GameEvents.PLAYER_OPENED_EYES);
         blinkDuration.StopAndReset();
-        blinkInterval.Start();
+        if (!blinkPausedExternally)
+        {
+            blinkInterval.Start();
+        }
     }
 
     /// <summary>
@@ -274,10 +282,12 @@ public class PlayerBlink : MonoBehaviour
 
     public void ResumeBlinking()
     {
+        // Cleared even while inactive, so a pause that outlived the system cannot stop the
+        // interval when it activates again.
+        blinkPausedExternally = false;
         if (blinkSystemActive)
         {
             blinkInterval.Start();
-            blinkPausedExternally = false;
         }
     }
 
