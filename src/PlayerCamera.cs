@@ -229,6 +229,21 @@ public class PlayerCamera : MonoBehaviour
         Messenger.AddListener(GameEvents.OnInteractableZoomExitButton, OnScreenInteractEnd);
     }
 
+    private void OnDestroy()
+    {
+        Messenger.RemoveListener(LoadEvents.GameLoadComplete, OnGameLoadComplete);
+        Messenger.RemoveListener<AttackerData>(GALRANIA.Messages.GameEvents.PLAYER_DEAD, OnPlayerDeath);
+        Messenger.RemoveListener(GALRANIA.Messages.GameEvents.PlayerSprintStart, OnPlayerSprintStart);
+        Messenger.RemoveListener(GALRANIA.Messages.GameEvents.PlayerSprintEnd, OnPlayerSprintEnd);
+        Messenger.RemoveListener(LoadEvents.PlayerPressedStart, OnPlayerPressStart);
+        Messenger.RemoveListener(WorldEvents.BeginDimensionSwitch, OnBeginDimensionSwitch);
+        Messenger.RemoveListener(WorldEvents.EndDimensionSwitch, OnEndDimensionSwitch);
+        Messenger.RemoveListener(GameEvents.OnPlayerAnimationBegin, OnPlayerAnimationBegin);
+        Messenger.RemoveListener(GameEvents.OnPlayerAnimationEnd, OnPlayerAnimationEnd);
+        Messenger.RemoveListener<GALRANIA.Interactables.ZoomableObject>(GameEvents.OnInteractableZoomBegin, OnScreenInteractBegin);
+        Messenger.RemoveListener(GameEvents.OnInteractableZoomExitButton, OnScreenInteractEnd);
+    }
+
     private void OnGameLoadComplete()
     {
         camera.allowHDR = true;
