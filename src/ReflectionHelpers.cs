@@ -183,10 +183,10 @@ public static class ReflectionHelpers
     /// <param name="type">Type.</param>
     public static bool IsActuallyPrimitive(this System.Type type)
 	{
-		if(type.IsPrimitive)
+		if(type.IsPrimitive || type.IsEnum)
 				return true;
-		// Comparison is by exact type, so typeof(Enum) matches only Enum itself, not concrete enum
-		// types, which land in the non-primitive branch.
+		// Comparison is by exact type, so typeof(Enum) matches only Enum itself; concrete enum
+		// types are caught by the check above.
 		var prims = new System.Type[]{    // The primitive types.
 	        typeof(float),
 	        typeof(Enum),         // All enums.
@@ -240,8 +240,8 @@ public static class ReflectionHelpers
 		{
 			if (ReflectionHelpers.IsActuallyPrimitive (field.FieldType)
 				&& (o.GetType().FullName + "/" + field.Name).Equals (fieldName)) {
-				// Throws NullReferenceException when the matching field holds null.
-				return field.GetValue (o).ToString();
+				// Returns null when the matching field holds null.
+				return field.GetValue (o)?.ToString();
 			}
 		}
 
@@ -261,7 +261,7 @@ public static class ReflectionHelpers
 
 		foreach (var prop in propInfos)
 		{
-			if(!ReflectionHelpers.IsActuallyPrimitive(prop.PropertyType))
+			if(!ReflectionHelpers.IsActuallyPrimitive(prop.PropertyType) && prop.GetIndexParameters().Length == 0)
 			{
 				var value = GetPrimitiveFieldValue(prop.GetValue(o, null), fieldName, depth -1);
 				if(value != null)
@@ -303,11 +303,11 @@ public static class ReflectionHelpers
 					Type targetType = Type.GetType(names[0]);
 					string targetName = names [names.Length - 1];
 
-					if(o.GetType().IsSubclassOf(targetType) || o.GetType().Equals(targetType))
+					if(targetType != null ? (o.GetType().IsSubclassOf(targetType) || o.GetType().Equals(targetType)) : IsOrDerivesFrom(o.GetType(), names[0]))
 					{
 						if(prop.Name.Equals(targetName))
 						{
-							return prop.GetValue (o, null).ToString ();
+							return prop.GetValue (o, null)?.ToString ();
 						}
 					}
 				}
@@ -484,6 +484,16 @@ public static class ReflectionHelpers
 		BindingFlags.Public |
 		BindingFlags.NonPublic |
 		BindingFlags.Instance;
+
+	private static bool IsOrDerivesFrom(Type t, string fullName)
+	{
+		for (; t != null; t = t.BaseType)
+		{
+			if (t.FullName == fullName)
+				return true;
+		}
+		return false;
+	}
 
     /// <summary>
     /// Comparer class for FieldInfo members. Used to avoid duplicate fields.
