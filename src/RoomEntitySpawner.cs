@@ -74,6 +74,8 @@ public class RoomEntitySpawner : SimpleStreamableObject
 
     private bool isInitialized;
 
+    private CoroutineHandle _enableEntitiesHandle;
+
     string INSTANCE_SAVE_KEY
     {
         get
@@ -122,13 +124,14 @@ public class RoomEntitySpawner : SimpleStreamableObject
 
         //Delay the enabling of the entities so that they don't start wandering only to see
         //a hole in the ground/not fully generated hallways. 
+        Timing.KillCoroutines(_enableEntitiesHandle);
         if (allEntitiesLoaded)
         {
             EnableEntities();
             return;
         }
 
-        Timing.RunCoroutine(_EnableEntitiesWithDelay());
+        _enableEntitiesHandle = Timing.RunCoroutine(_EnableEntitiesWithDelay());
 
     }
 
@@ -237,6 +240,7 @@ public class RoomEntitySpawner : SimpleStreamableObject
 
     public override void OnStreamableDisable()
     {
+        Timing.KillCoroutines(_enableEntitiesHandle);
         for (int i = 0; i < spawnedEntities.Count; i++)
         {
             spawnedEntities[i].gameObject.SetActive(false);
