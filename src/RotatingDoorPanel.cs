@@ -33,7 +33,8 @@ public class RotatingDoorPanel : DoorPanel
         // Set before the tween starts and cleared only by its completion callback, so
         // DoneSwitching stays false while the tween runs.
         _isRotating = true;
-        // A new switch does not kill the previous tween; both act on the hinge until one finishes.
+        // A new switch kills the previous tween so only one acts on the hinge.
+        rotateTween?.Kill();
         rotateTween = doorHinge.transform.DOLocalRotate(_targetRotation, rotateTime).OnComplete(() => { _isRotating = false; });
     }
 
