@@ -29,6 +29,7 @@ public class SCP106Decal : MonoBehaviour
 
     private ModifyStatEffect walkAction;
     private ModifyStatEffect sprintAction;
+    private int insideCount;
 
     [SerializeField]
     private FloatModifier walkStatModifier;
@@ -79,6 +80,11 @@ public class SCP106Decal : MonoBehaviour
 
     private void OnDecayComplete()
     {
+        for (; insideCount > 0; insideCount--)
+        {
+            walkAction.Stop();
+            sprintAction.Stop();
+        }
         Destroy(gameObject);
     }
 
@@ -87,12 +93,14 @@ public class SCP106Decal : MonoBehaviour
     /// </summary>
     private void OnPlayerEnterDecal(Collider collider)
     {
+        insideCount++;
         walkAction.Start();
         sprintAction.Start();
     }
 
     private void OnPlayerExitDecal(Collider collider)
     {
+        insideCount--;
         walkAction.Stop();
         sprintAction.Stop();
     }
