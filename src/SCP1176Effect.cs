@@ -208,20 +208,21 @@ public class SCP1176Effect : ComplexEffect, IComplexConsumable
 	private IEnumerator<float> _AddCameraDarkenCornerEffect(float smooth, float initialSize, float finalSize, float delay, float initialTween, float finalTween)
 	{
 		var playerCamera = Engine.player.PlayerCamera.gameObject;
-		darkenCornersEffect = playerCamera.AddComponent<CameraFilterPack_TV_WideScreenCircle>();
+		var cornersEffect = playerCamera.AddComponent<CameraFilterPack_TV_WideScreenCircle>();
+		darkenCornersEffect = cornersEffect;
 
-		darkenCornersEffect.Smooth = smooth;
-		darkenCornersEffect.Size = initialSize;
+		cornersEffect.Smooth = smooth;
+		cornersEffect.Size = initialSize;
 
-		DOTween.To(() => darkenCornersEffect.Size, x => darkenCornersEffect.Size = x, finalSize, initialTween);
+		DOTween.To(() => cornersEffect.Size, x => cornersEffect.Size = x, finalSize, initialTween);
 
 		yield return Timing.WaitForSeconds(delay + initialTween);
 
-		DOTween.To(() => darkenCornersEffect.Size, x => darkenCornersEffect.Size = x, initialSize, finalTween);
+		DOTween.To(() => cornersEffect.Size, x => cornersEffect.Size = x, initialSize, finalTween);
 
 		yield return Timing.WaitForSeconds(finalTween);
 
-		GameObject.Destroy(darkenCornersEffect);
+		GameObject.Destroy(cornersEffect);
 	}
 
 	private IEnumerator<float> _AddCameraBlurEffect(float factor, float initialRadius, float finalRadius, float delay, float initialTween, float finalTween)
