@@ -75,16 +75,22 @@ public class SCP553 : SimpleStreamableObject
     // Deactivate flock
     void OnExitEnableZone(Collider entity)
     {
+        if (enableNotifier.GetNumObjectsInCollider() > 0)
+        {
+            return;
+        }
         if (irritated)
         {
             // Stops the chase or return routine so it cannot move the flock again after it snaps
             // back below.
             currentMoveRoutine.IsRunning = false;
+            attacking = false;
         }
         // Leaving the enable zone teleports the flock home instead of flying it back.
         flockTransform.position = startPoint;
         SetIdleMode();
         butterFlock.gameObject.SetActive(false);
+        flyingSound.Stop();
     }
 
     // If in attack mode and player is no longer to blame, stop attack
