@@ -22,6 +22,7 @@ public class ScalingDoorPanel : DoorPanel
         // Cleared only by the tween's OnComplete, so the panel reads as switching for the whole
         // duration.
         moving = true;
+        scaleTweener?.Kill();
 
         if (_targetPanelState == DoorPanelState.closed)
         {
