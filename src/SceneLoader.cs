@@ -75,7 +75,8 @@ public class SceneLoader
         SceneManager.UnloadSceneAsync(GAME_SCENE);
         SceneManager.UnloadSceneAsync(MENU_SCENE);
         SceneManager.UnloadSceneAsync(OPTIONS_SCENE);
-        SceneManager.LoadSceneAsync("MapViewer", LoadSceneMode.Additive);
+        var mapViewerLoad = SceneManager.LoadSceneAsync("MapViewer", LoadSceneMode.Additive);
+        mapViewerLoad.completed += _ => onComplete?.Invoke();
     }
 
     public void LoadPlayground()
@@ -95,9 +96,8 @@ public class SceneLoader
 
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        // Counts scenes that are still loading too, because CheckScenesLoaded matches on name
-        // only.
-        if (CheckScenesLoaded())
+        // Counts only scenes that have finished loading, not ones that are merely listed by name.
+        if (CheckSceneLoaded(MENU_SCENE) && CheckSceneLoaded(GAME_SCENE) && CheckSceneLoaded(OPTIONS_SCENE))
         {
             Debug.LogWarning("All scenes loaded");
             SceneManager.sceneLoaded -= OnSceneLoaded;
@@ -182,8 +182,8 @@ public class SceneLoader
         Debug.Log("Options scene loaded? " + optionsSceneLoaded);
         Debug.Log("Menu scene loaded? " + menuSceneLoaded);
 
-        // True only when none of the three scenes remains loaded.
-        return !(gameSceneLoaded || optionsSceneLoaded || menuSceneLoaded);
+        // True only when neither the game nor the options scene remains loaded; the menu stays.
+        return !(gameSceneLoaded || optionsSceneLoaded);
     }
 
     private void OnOldSceneUnloaded(Scene scene)
