@@ -230,6 +230,9 @@ public class SecurityCamera : SimpleStreamableObject
         // not run for static cameras.
         moveRoutine.IsRunning = false;
         setupRoutine.IsRunning = false;
+
+        if (moveTween != null)
+            moveTween.Kill();
     }
 
     private void ToggleHX()
