@@ -395,6 +395,7 @@ public class SecurityControlScreen : MonoBehaviour, IStreamableDependent
         // and the gate flag stays set.
         if (OverrideActivatedCredientialPopup)
         {
+            overrideToggle.toggle.isOn = !hasManualOverride();
             ManualOverrrideToggle();
             OverrideActivatedCredientialPopup = false;
         }
