@@ -12,14 +12,14 @@ public class SpawnWall : MonoBehaviour
     public GridDirection direction;
 
     /// <summary>
-    /// Only filled by OnDrawGizmosSelected, so BoundsIntersects uses a zero-size box until the
-    /// gizmo has been drawn in the editor.
+    /// Filled from the direction and sizes by BoundsIntersects and OnDrawGizmosSelected.
     /// </summary>
     Vector3 wallExtents;
     Vector3 spawnDirection;
     
     public bool BoundsIntersects(Bounds bounds)
     {
+        wallExtents = (direction == GridDirection.left || direction == GridDirection.right) ? new Vector3(0, height, width) : new Vector3(width, height, 0);
         return bounds.Intersects(new Bounds(transform.position, wallExtents));
     }
 
@@ -91,7 +91,7 @@ public class SpawnWall : MonoBehaviour
                 break;
             case GridDirection.right:
                 Debug.Log("Spawning right");
-                spawnPos += new Vector3(animationOffset, 0, randomPos);
+                spawnPos += new Vector3(-animationOffset, 0, randomPos);
                 break;
         }
         spawnPos.y = posOnNavMesh;
