@@ -90,7 +90,7 @@ public Vector3 GetSpawnPos(float colliderWidth, float animationOffset = 0f)
     // Height comes from the nearest player graph node to the wall centre; with no node the spawn
     // height is 0, not the wall height.
     if(pointOnNavMesh != null)
-        posOnNavMesh = pointOnNavMesh.position.y;
+        posOnNavMesh = ((Vector3)pointOnNavMesh.position).y;
     Vector3 spawnPos = pos;
     switch (direction)
     {
@@ -104,13 +104,12 @@ public Vector3 GetSpawnPos(float colliderWidth, float animationOffset = 0f)
             break;
         case GridDirection.left:
             Debug.Log("Spawning left");
-            // Left and right both add a positive offset, unlike down and up, which use opposite
-            // signs.
+            // Left and right use opposite signs, like down and up.
             spawnPos += new Vector3(animationOffset, 0, randomPos);
             break;
         case GridDirection.right:
             Debug.Log("Spawning right");
-            spawnPos += new Vector3(animationOffset, 0, randomPos);
+            spawnPos += new Vector3(-animationOffset, 0, randomPos);
             break;
     }
     spawnPos.y = posOnNavMesh;
