@@ -24,19 +24,20 @@ public class SpawnWithAnimation : ActionTask
     protected override void OnExecute()
     {
         playingState = animancerControllerParameter.value.Play(spawnAnimationParameter.value.clip);
-        playingState.Speed = spawnAnimationParameter.value.speed;
 
-        // Reached only after Speed is set on the state.
+        // Checked before Speed is set on the state.
         if (playingState == null)
         {
             Debug.LogError("SpawnWithAnimation: Error, AnimancerState is null");
             EndAction(false);
             return;
         }
+        playingState.Speed = spawnAnimationParameter.value.speed;
 
         if (startRenderingLate.value)
         {
             DisableRenderers();
+            renderersEnabled = false;
         }
 
         playingState.Events.OnEnd += OnAnimationEnd;
