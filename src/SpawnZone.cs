@@ -67,15 +67,8 @@ public class SpawnZone : MonoBehaviour
 
     public bool hasEmptySlots
     {
-        get
-        {
-            for (int i = 0; i < slots.Count; i++)
-            {
-                if (!slots[i].isFilled)
-                    return true;
-            }
-            return false;
-        }
+        // FillSlot draws from emptySlots, so a slot whose item failed to spawn is not offered again.
+        get { return emptySlots.Count > 0; }
     }
 
     public void Initialize(RandomItemSpawner parent, RotateAngle rotateAngle)
@@ -94,7 +87,7 @@ public class SpawnZone : MonoBehaviour
             }
         }
 
-        emptySlots = slots;
+        emptySlots = new List<SpawnSlot>(slots);
         this.parent = parent;
     }
 
