@@ -100,6 +100,12 @@ public abstract class StatBar : MonoBehaviour
 		if (fadeTime == 0)
 		{
 			ToggleAllElements(true);
+			for (int i = 0; i < _childrenGraphics.Length; i++)
+			{
+				var opaqueColor = _childrenGraphics[i].color;
+				opaqueColor.a = 1f;
+				_childrenGraphics[i].color = opaqueColor;
+			}
 			StartUpdate();
 			return;
 		}
