@@ -34,6 +34,7 @@ public class TeleportElevator : SimpleStreamableObject
     [SerializeField] private SoundEventData elevatorArrivingSound;
 
     private TeleportStage moveStage;
+    private CoroutineHandle moveHandle;
 
     private Collider[] elevatorColliders;
     private List<TeleportObject> objectsToTeleport;
@@ -92,7 +93,7 @@ public class TeleportElevator : SimpleStreamableObject
     public void CallElevator(ElevatorFloor floor)
     {
         if (floor != currentFloor && !elevatorIsMoving)
-            Timing.RunCoroutine(_MoveToFloor(floor));
+            moveHandle = Timing.RunCoroutine(_MoveToFloor(floor));
     }
 
     /// <summary>
@@ -113,7 +114,7 @@ public class TeleportElevator : SimpleStreamableObject
         int floorIndex = floors.IndexOf(currentFloor);
 
         if (floorIndex != 0 && !elevatorIsMoving && !currentFloor.elevatorDoor.switchingStates)
-            Timing.RunCoroutine(_MoveToFloor(floors[floorIndex - 1]));
+            moveHandle = Timing.RunCoroutine(_MoveToFloor(floors[floorIndex - 1]));
     }
 
     /// <summary>
@@ -132,7 +133,7 @@ public class TeleportElevator : SimpleStreamableObject
 
         // The last index is the bottom floor, so moving down is refused there.
         if (floorIndex != floors.Count - 1 && !elevatorIsMoving && !currentFloor.elevatorDoor.switchingStates)
-            Timing.RunCoroutine(_MoveToFloor(floors[floorIndex + 1]));
+            moveHandle = Timing.RunCoroutine(_MoveToFloor(floors[floorIndex + 1]));
     }
 
     /// <summary>
@@ -271,7 +272,7 @@ public class TeleportElevator : SimpleStreamableObject
     /// <summary>
     /// If a dimension switch ends mid-move, the move is finished at once: at the pre stage the
     /// objects are teleported and the door opened, and at the during stage only the door is opened.
-    /// The coroutine is not stopped, so its later steps can still run.
+    /// At the pre stage the coroutine is stopped and the event sequence is ended here.
     /// </summary>
     private void OnEndDimensionSwitch()
     {
@@ -280,6 +281,8 @@ public class TeleportElevator : SimpleStreamableObject
             switch (moveStage)
             {
                 case TeleportStage.pre:
+                    Timing.KillCoroutines(moveHandle);
+                    Messenger.Broadcast(GameEvents.EventSequenceEnd);
                     GetObjectsInsideElevator();
                     TeleportObjectsInsideElevator(targetFloor.elevatorBounds);
                     currentFloor = targetFloor;
