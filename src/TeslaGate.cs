@@ -502,6 +502,8 @@ public class TeslaGate : SimpleStreamableObject
     private void TurnOnGates()
     {
         gatesTurnedOff = false;
+        // Enter and exit events were ignored while off, so take the counts from the triggers.
+        UpdateTriggerZones();
         EnableChargeParticles();
         teslaGateIdle.StoreParameter(teslaGatePowerParameter, 1f);
         _enabledWarningLight.Enable();
