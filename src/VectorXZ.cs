@@ -159,9 +159,9 @@ public struct VectorXZ : IComparable {
 		// A non-VectorXZ argument throws InvalidCastException.
 		var rhs = (VectorXZ)obj;
 
-		// The two axis results are summed, so (1,0) and (0,1) compare equal (1 + -1 = 0) and this
-		// order is not consistent with Equals.
-		return x.CompareTo(rhs.x) + z.CompareTo(rhs.z);
+		// Orders by x first, then by z, so this order is consistent with Equals.
+		int cmp = x.CompareTo(rhs.x);
+		return cmp != 0 ? cmp : z.CompareTo(rhs.z);
 	}
 
 	/// <summary>
