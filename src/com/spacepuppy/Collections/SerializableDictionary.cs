@@ -140,7 +140,7 @@ namespace com.spacepuppy.Collections
 
         public Dictionary<TKey, TValue>.Enumerator GetEnumerator()
         {
-            if (_dict == null) return new Dictionary<TKey, TValue>.Enumerator();
+            if (_dict == null) return new Dictionary<TKey, TValue>().GetEnumerator();
             else return _dict.GetEnumerator();
         }
 
