@@ -169,6 +169,20 @@ public class GameFlowTests : GameTest
     }
 
     [Fact]
+    public void QuickLoadBeforeThePlayerPressesStartReloadsTheScenes()
+    {
+        Boot().OnQuickGame();
+        Assert.True(UnityPlayer.StepUntil(() => GameServices.gameLoader.LoadingComplete, 1000));
+        Assert.True(SceneManager.GetSceneByName(SceneLoader.MENU_SCENE).isLoaded); // start not pressed yet
+        bool cleanedUp = false;
+        Messenger.AddListener(LoadEvents.GameCleanedUp, () => cleanedUp = true);
+
+        GameServices.gameLoader.LoadLatestQuicksave();
+
+        Assert.True(UnityPlayer.StepUntil(() => cleanedUp && SceneManager.GetSceneByName(SceneLoader.GAME_SCENE).isLoaded, 200));
+    }
+
+    [Fact]
     public void QuickLoadIsRefusedWhileSavingAndForAnotherGamesQuicksave()
     {
         StartGame();
