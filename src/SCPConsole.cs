@@ -417,10 +417,10 @@ public class SCPConsole : MonoBehaviour
             {
                 if (callSpawnFunc) tempRoamingEntity.GetComponent<RoamingEntity>().Spawn();
                 // Moved after Spawn, so this position replaces wherever Spawn placed the entity.
-                // The target is a random point on the pathfinding node nearest to one unit in
+                // The target is a random point on the walkable node nearest to one unit in
                 // front of the player.
                 tempRoamingEntity.transform.position =
-                    AstarPath.active.GetNearest(Engine.player.transform.position + Engine.player.transform.forward).node
+                    AstarPath.active.GetNearest(Engine.player.transform.position + Engine.player.transform.forward, Pathfinding.NNConstraint.Default).node
                         .RandomPointOnSurface();
                 console.Log("Spawning " + entityName);
             }
