@@ -76,6 +76,27 @@ public class StealthTests : GameTest
     }
 
     [Fact]
+    public void AStepCutShortByDisablingThePlayerEndsItsNoiseAndLaterStepsAreHeard()
+    {
+        Player player = NewWalkingPlayer(out NoiseEmitter emitter);
+        NoiseDetector ears = NewListener(new Vector3(2.2f, 1f, 0f), 5f);
+        UnityPlayer.Step(5);
+        player.gameObject.SendMessage("OnLeftFoot");
+        UnityPlayer.Step();
+        Assert.True(emitter.isEmitting);
+
+        player.gameObject.SetActive(false); // stops the noise's coroutine mid-way
+        UnityPlayer.Step(5);
+        player.gameObject.SetActive(true);
+        UnityPlayer.Step(60);
+        Assert.False(emitter.isEmitting);
+        Assert.False(ears.hasDetectionEvent);
+
+        Step(player);
+        Assert.True(ears.hasDetectionEvent);
+    }
+
+    [Fact]
     public void CrouchedStepsCarryLessFarAndEarsIgnoreNoiseBeyondTheirRange()
     {
         Player player = NewWalkingPlayer(out NoiseEmitter emitter);
