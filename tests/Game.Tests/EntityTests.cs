@@ -413,6 +413,22 @@ public class EntityTests : GameTest
         Assert.False(player.playerFollowers.hasFollowers);
         Assert.Equal(new[] { true }, stops);
         Assert.True(UnityPlayer.StepUntil(() => hintField.text == "SCP-131-A has stopped following you.", 400));
+
+        // Two follow; dismissing the first leaves the second's icon shown and selected.
+        var first = Set(new GameObject("SCP-131-B").AddComponent<GALRANIA.Entities.Followers.PlayerFollower>(), "_followerData",
+            new GALRANIA.Entities.Followers.FollowerData { followerName = "SCP-131-B" });
+        var second = Set(new GameObject("SCP-131-C").AddComponent<GALRANIA.Entities.Followers.PlayerFollower>(), "_followerData",
+            new GALRANIA.Entities.Followers.FollowerData { followerName = "SCP-131-C" });
+        first.StartFollowing();
+        second.StartFollowing();
+        UnityPlayer.Step(2);
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Dismiss Follower", true);
+        Assert.True(UnityPlayer.StepUntil(() => player.playerFollowers.currentFollowers.Count == 1, 70));
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Dismiss Follower", false);
+        UnityPlayer.Step(2);
+        Assert.Equal(new[] { second }, player.playerFollowers.currentFollowers);
+        var shown = ui.GetComponentsInChildren<GALRANIA.Entities.Followers.FollowerIcon>();
+        Assert.Same(second.followerData, Get(Assert.Single(shown), "data"));
     }
 
     [Fact]
