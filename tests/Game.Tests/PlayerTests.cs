@@ -293,6 +293,33 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void SCP106sStainSlowsThePlayerInsideItUntilItDecaysAway()
+    {
+        Player player = NewPlayer();
+        var stainObject = new GameObject("SCP106Decal");
+        stainObject.SetActive(false);
+        stainObject.transform.position = new Vector3(10f, 1f, 0f);
+        stainObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+        var notifier = stainObject.AddComponent<InstanceEventTrigger>();
+        notifier.triggerLayers = LayerMask.GetMask("Player");
+        var stain = Set(stainObject.AddComponent<SCP106Decal>(), "playerNotifier", notifier);
+        Set(stain, "_growTimeSeconds", 0.3f);
+        Set(stain, "_decayTimeMinutes", 0.01f); // 0.6 s
+        Set(stain, "walkStatModifier", new FloatModifier(2f, ModifierType.divide));
+        Set(stain, "sprintStatModifier", new FloatModifier(2f, ModifierType.divide));
+        stainObject.SetActive(true);
+        UnityPlayer.Step(5);
+
+        player.transform.position = new Vector3(10f, 1f, 0f);
+        UnityPlayer.Step(5);
+        Assert.Equal((1.5f, 3f), (player.Mover.walkSpeed, player.Mover.runSpeed));
+
+        Assert.True(UnityPlayer.StepUntil(() => stainObject == null, 200));
+        UnityPlayer.Step(5);
+        Assert.Equal((3f, 6f), (player.Mover.walkSpeed, player.Mover.runSpeed));
+    }
+
+    [Fact]
     public void AModifierWithAKnownIdIsIgnoredUnlessItOverrides()
     {
         Player player = NewPlayer();
