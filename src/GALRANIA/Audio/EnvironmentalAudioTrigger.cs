@@ -55,7 +55,7 @@ namespace GALRANIA.Audio
                 trigger.onEnterTrigger += OnEnterTrigger;
                 trigger.onExitTrigger += OnExitTrigger;
             }
-            if (trigger.PlayerInCollider())
+            if (trigger != null && trigger.PlayerInCollider())
             {
                 HandleEnter();
             }
