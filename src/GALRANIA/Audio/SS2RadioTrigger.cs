@@ -58,7 +58,7 @@ namespace GALRANIA.Audio
             }
             // Covers the player already standing inside the zone when it streams in, since no
             // enter event would arrive then.
-            if (trigger.PlayerInCollider())
+            if (trigger != null && trigger.PlayerInCollider())
             {
                 HandleEnter();
             }
