@@ -28,8 +28,8 @@ namespace GALRANIA.Audio
 				roomTrigger.onExitTrigger += OnExitRoomTrigger;
 			}
 			// Catches a player who is already inside when the object streams in and so never fires
-			// an enter event; roomTrigger must be assigned or this throws.
-			if (roomTrigger.PlayerInCollider())
+			// an enter event.
+			if (roomTrigger != null && roomTrigger.PlayerInCollider())
 			{
 				HandleEnterRoom();
 			}
@@ -38,9 +38,8 @@ namespace GALRANIA.Audio
 				controlRoomTrigger.onEnterTrigger += OnEnterControlTrigger;
 				controlRoomTrigger.onExitTrigger += OnExitControlTrigger;
 			}
-			// Same already-inside check for the control room; also needs controlRoomTrigger
-			// assigned.
-			if (controlRoomTrigger.PlayerInCollider())
+			// Same already-inside check for the control room.
+			if (controlRoomTrigger != null && controlRoomTrigger.PlayerInCollider())
 			{
 				HandleEnterControl();
 			}
