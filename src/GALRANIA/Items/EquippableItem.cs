@@ -237,11 +237,10 @@ namespace GALRANIA.Items
 			}
 			else
 			{
-				// These lists are taken from the template as they are, not copied as OnInstantiate
-				// copies them.
-				actionsOnEquip = equippable.actionsOnEquip;
-				actionsWhileEquipped = equippable.actionsWhileEquipped;
-				actionsOnUnequip = equippable.actionsOnUnequip;
+				// OnInstantiate runs before this copy, so the template's actions are copied here too.
+				actionsOnEquip = CopyScriptableObjectList(equippable.actionsOnEquip.Cast<ScriptableObject>().ToList()).Cast<EffectAction>().ToList();
+				actionsWhileEquipped = CopyScriptableObjectList(equippable.actionsWhileEquipped.Cast<ScriptableObject>().ToList()).Cast<LoopingEffectAction>().ToList();
+				actionsOnUnequip = CopyScriptableObjectList(equippable.actionsOnUnequip.Cast<ScriptableObject>().ToList()).Cast<EffectAction>().ToList();
 			}
 			
 			_equipmentType = equippable._equipmentType;
