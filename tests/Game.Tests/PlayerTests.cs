@@ -394,4 +394,28 @@ public class PlayerTests : GameTest
         Assert.True(UnityPlayer.StepUntil(() => !player.playerBlink.blinkSystemActive, 600));
         Assert.False(player.IsBlinking);
     }
+
+    [Fact]
+    public void AScreenOpenedWithTheEyesShutHoldsTheForcedBlinksUntilItIsLeft()
+    {
+        Player player = NewPlayer();
+        Set(player.playerBlink, "_blinkSystemDuration", 10f);
+        Messenger.Broadcast(LoadEvents.GameLoadComplete);
+        Record(GameEvents.PLAYER_BLINKED);
+        UnityPlayer.Step();
+
+        Messenger.Broadcast(SCPEvents.SCP173SpottedByPlayer);
+        UnityPlayer.Step(405);
+        Assert.True(player.IsBlinking);
+        Messenger.Broadcast<ZoomableObject>(GameEvents.OnInteractableZoomBegin, null);
+        Assert.True(UnityPlayer.StepUntil(() => !player.playerBlink.blinkSystemActive, 1000));
+        Assert.False(player.IsBlinking);
+        Assert.Single(broadcasts); // the eyes reopened, but no forced blink came on the screen
+
+        // Left after the system ran out: the next sighting blinks every interval again.
+        Messenger.Broadcast(GameEvents.OnInteractableZoomExitEnd);
+        Messenger.Broadcast(SCPEvents.SCP173SpottedByPlayer);
+        UnityPlayer.Step(830);
+        Assert.Equal(3, broadcasts.Count);
+    }
 }
