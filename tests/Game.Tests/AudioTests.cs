@@ -157,6 +157,40 @@ public class AudioTests : GameTest
     }
 
     [Fact]
+    public void AZoneStreamedOutStopsItsSnapshotAndRestoresItsParameterUntilEnteredAgain()
+    {
+        float Wetness() { RuntimeManager.StudioSystem.getParameterByName("Wetness", out float value); return value; }
+        GameObject player = NewPlayer();
+        EventTrigger zone = EntityTests.NewTrigger(Vector3.zero);
+        var hum = Set(zone.gameObject.AddComponent<MixerSnapshotTrigger>(), "trigger", zone);
+        Set(hum, "snapshotPath", "snapshot:/ServerHum");
+        var wet = Set(zone.gameObject.AddComponent<GlobalParameterTrigger>(), "trigger", zone);
+        Set(Set(wet, "parameter", "Wetness"), "value", 1f);
+        RuntimeManager.StudioSystem.setParameterByName("Wetness", 0.25f);
+        hum.OnStreamableEnable(null);
+        wet.OnStreamableEnable(null);
+        UnityPlayer.Step(2);
+        Assert.Equal(new[] { "snapshot:/ServerHum" }, Playing());
+        Assert.Equal(1f, Wetness());
+
+        // The player walks out in the frame the room streams out, so no exit event comes.
+        player.transform.position = new Vector3(10f, 0f, 0f);
+        hum.OnStreamableDisable();
+        wet.OnStreamableDisable();
+        Assert.Empty(Playing());
+        Assert.Equal(0.25f, Wetness());
+
+        // Streamed in again with the player inside, then left: the original value comes back.
+        player.transform.position = Vector3.zero;
+        hum.OnStreamableEnable(null);
+        wet.OnStreamableEnable(null);
+        player.transform.position = new Vector3(10f, 0f, 0f);
+        UnityPlayer.Step(2);
+        Assert.Empty(Playing());
+        Assert.Equal(0.25f, Wetness());
+    }
+
+    [Fact]
     public void AnIntervalEmitterPlaysAgainOnceItsDelayHasPassed()
     {
         GameServices.gameSaver = Set(audio.gameObject.AddComponent<GameSaver>(), "<cachedFile>k__BackingField", new ES3File());
