@@ -53,6 +53,39 @@ public class FacilityTests : GameTest
         Assert.Equal(bottom.id, saved.currentFloorId);
     }
 
+
+    [Fact]
+    public void ADimensionSwitchEndingMidRideFinishesTheRideOnceAtTheTurnedFloor()
+    {
+        Messenger.Broadcast(LoadEvents.GameLoadBegin);
+        ElevatorFloor top = NewFloor("Top", 10f, true);
+        ElevatorFloor bottom = NewFloor("Bottom", 0f, false);
+        Set(bottom, "_angleFromAbove", RotateAngle.deg90);
+        var elevator = new GameObject("Elevator").AddComponent<TeleportElevator>();
+        Set(elevator, "_id", WithId(elevator.gameObject));
+        Set(elevator, "currentFloor", top);
+        Set(elevator, "elevatorArrivingSound", new SoundEventData());
+        elevator.floors = new List<ElevatorFloor> { top, bottom };
+        elevator.teleportLayers = 1 << LayerMask.NameToLayer("Default");
+        elevator.OnStreamableEnable(null);
+        var crate = new GameObject("Crate").AddComponent<BoxCollider>();
+        crate.transform.position = new Vector3(0.5f, 10f, 0f);
+        var sequence = new List<string>();
+        Messenger.AddListener(GameEvents.EventSequenceBegin, () => sequence.Add("begin"));
+        Messenger.AddListener(GameEvents.EventSequenceEnd, () => sequence.Add("end"));
+
+        bottom.CallElevatorButtonClicked();
+        Assert.True(UnityPlayer.StepUntil(() => !top.elevatorDoor.IsOpen, 1000));
+        Messenger.Broadcast(WorldEvents.EndDimensionSwitch); // during the ride: it ends at once
+        UnityPlayer.Step(1000);
+
+        Assert.False(elevator.elevatorIsMoving);
+        Assert.True(elevator.IsElevatorOnFloor(bottom));
+        Assert.True(bottom.elevatorDoor.IsOpen);
+        // Turned once with the floor: the offset (0.5, 0, 0) from the car's centre becomes (0, 0, -0.5).
+        Assert.Equal(0f, Vector3.Distance(new Vector3(0f, 0f, -0.5f), crate.transform.position), 3);
+        Assert.Equal(new[] { "begin", "end" }, sequence);
+    }
     [Fact]
     public void SCP914RefinesWhatIsInItsInputByTheKnobSetting()
     {
