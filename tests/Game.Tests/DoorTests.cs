@@ -166,6 +166,26 @@ public class DoorTests : GameTest
         Assert.False(door.IsOpen);
     }
 
+    [Fact]
+    public void AScriptOpeningADoorAlreadyOpeningLeavesItOpenAndClosableAgain()
+    {
+        Door door = NewDoor("Door", false);
+        var button = NewButton<DoorButton>(b => b.doors = new List<Door> { door });
+
+        door.OpenViaScript();
+        UnityPlayer.Step(10);
+        door.OpenViaScript(); // forced while the panels still move
+        Assert.True(UnityPlayer.StepUntil(() => !door.switchingStates, 200));
+        UnityPlayer.Step(10);
+        Assert.True(door.IsOpen);
+        Assert.True(Vector3.Distance(OpenPos, Panel(door).localPosition) < 0.01f);
+
+        button.OnClick();
+        Assert.True(UnityPlayer.StepUntil(() => !door.switchingStates, 200));
+        Assert.False(door.IsOpen);
+        Assert.True(Panel(door).localPosition.magnitude < 0.01f);
+    }
+
     /// <summary>
     /// A door with one sliding panel, enabled as its room streams in.
     /// </summary>
