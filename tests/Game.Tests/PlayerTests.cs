@@ -160,6 +160,31 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void AHazardWhoseTriggerWasAskedForThePlayerStillDamagesThemWhileInside()
+    {
+        Player player = NewPlayer();
+        var hazardObject = new GameObject("Gas");
+        hazardObject.SetActive(false);
+        hazardObject.transform.position = new Vector3(10f, 1f, 0f);
+        hazardObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
+        var trigger = hazardObject.AddComponent<InstanceEventTrigger>();
+        trigger.triggerLayers = LayerMask.GetMask("Player");
+        var hazard = hazardObject.AddComponent<DamageWhileInTrigger>();
+        Set(hazard, "_minDamage", 5f);
+        Set(hazard, "_maxDamage", 5f);
+        Set(hazard, "_minDamageInterval", 0.1f);
+        Set(hazard, "_maxDamageInterval", 0.1f);
+        Set(hazard, "_persistsAfterLeaving", 0.3f);
+        hazardObject.SetActive(true);
+        UnityPlayer.Step(5);
+        Assert.False(trigger.PlayerInCollider()); // as an area sound sharing the trigger asks
+
+        player.transform.position = new Vector3(10f, 1f, 0f);
+        UnityPlayer.Step(50);
+        Assert.InRange(player.health, 45f, 60f); // hit every 0.1 s for the whole second
+    }
+
+    [Fact]
     public void SprintRunsOnStaminaUntilExhaustedAndRestRestoresIt()
     {
         Player player = NewPlayer();
