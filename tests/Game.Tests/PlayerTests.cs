@@ -160,6 +160,31 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void AHazardWhoseTriggerWasAskedForThePlayerStillDamagesThemWhileInside()
+    {
+        Player player = NewPlayer();
+        var hazardObject = new GameObject("Gas");
+        hazardObject.SetActive(false);
+        hazardObject.transform.position = new Vector3(10f, 1f, 0f);
+        hazardObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
+        var trigger = hazardObject.AddComponent<InstanceEventTrigger>();
+        trigger.triggerLayers = LayerMask.GetMask("Player");
+        var hazard = hazardObject.AddComponent<DamageWhileInTrigger>();
+        Set(hazard, "_minDamage", 5f);
+        Set(hazard, "_maxDamage", 5f);
+        Set(hazard, "_minDamageInterval", 0.1f);
+        Set(hazard, "_maxDamageInterval", 0.1f);
+        Set(hazard, "_persistsAfterLeaving", 0.3f);
+        hazardObject.SetActive(true);
+        UnityPlayer.Step(5);
+        Assert.False(trigger.PlayerInCollider()); // as an area sound sharing the trigger asks
+
+        player.transform.position = new Vector3(10f, 1f, 0f);
+        UnityPlayer.Step(50);
+        Assert.InRange(player.health, 45f, 60f); // hit every 0.1 s for the whole second
+    }
+
+    [Fact]
     public void SprintRunsOnStaminaUntilExhaustedAndRestRestoresIt()
     {
         Player player = NewPlayer();
@@ -293,6 +318,33 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void SCP106sStainSlowsThePlayerInsideItUntilItDecaysAway()
+    {
+        Player player = NewPlayer();
+        var stainObject = new GameObject("SCP106Decal");
+        stainObject.SetActive(false);
+        stainObject.transform.position = new Vector3(10f, 1f, 0f);
+        stainObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+        var notifier = stainObject.AddComponent<InstanceEventTrigger>();
+        notifier.triggerLayers = LayerMask.GetMask("Player");
+        var stain = Set(stainObject.AddComponent<SCP106Decal>(), "playerNotifier", notifier);
+        Set(stain, "_growTimeSeconds", 0.3f);
+        Set(stain, "_decayTimeMinutes", 0.01f); // 0.6 s
+        Set(stain, "walkStatModifier", new FloatModifier(2f, ModifierType.divide));
+        Set(stain, "sprintStatModifier", new FloatModifier(2f, ModifierType.divide));
+        stainObject.SetActive(true);
+        UnityPlayer.Step(5);
+
+        player.transform.position = new Vector3(10f, 1f, 0f);
+        UnityPlayer.Step(5);
+        Assert.Equal((1.5f, 3f), (player.Mover.walkSpeed, player.Mover.runSpeed));
+
+        Assert.True(UnityPlayer.StepUntil(() => stainObject == null, 200));
+        UnityPlayer.Step(5);
+        Assert.Equal((3f, 6f), (player.Mover.walkSpeed, player.Mover.runSpeed));
+    }
+
+    [Fact]
     public void AModifierWithAKnownIdIsIgnoredUnlessItOverrides()
     {
         Player player = NewPlayer();
@@ -366,5 +418,29 @@ public class PlayerTests : GameTest
         Assert.True(player.playerBlink.blinkSystemActive);
         Assert.True(UnityPlayer.StepUntil(() => !player.playerBlink.blinkSystemActive, 600));
         Assert.False(player.IsBlinking);
+    }
+
+    [Fact]
+    public void AScreenOpenedWithTheEyesShutHoldsTheForcedBlinksUntilItIsLeft()
+    {
+        Player player = NewPlayer();
+        Set(player.playerBlink, "_blinkSystemDuration", 10f);
+        Messenger.Broadcast(LoadEvents.GameLoadComplete);
+        Record(GameEvents.PLAYER_BLINKED);
+        UnityPlayer.Step();
+
+        Messenger.Broadcast(SCPEvents.SCP173SpottedByPlayer);
+        UnityPlayer.Step(405);
+        Assert.True(player.IsBlinking);
+        Messenger.Broadcast<ZoomableObject>(GameEvents.OnInteractableZoomBegin, null);
+        Assert.True(UnityPlayer.StepUntil(() => !player.playerBlink.blinkSystemActive, 1000));
+        Assert.False(player.IsBlinking);
+        Assert.Single(broadcasts); // the eyes reopened, but no forced blink came on the screen
+
+        // Left after the system ran out: the next sighting blinks every interval again.
+        Messenger.Broadcast(GameEvents.OnInteractableZoomExitEnd);
+        Messenger.Broadcast(SCPEvents.SCP173SpottedByPlayer);
+        UnityPlayer.Step(830);
+        Assert.Equal(3, broadcasts.Count);
     }
 }
