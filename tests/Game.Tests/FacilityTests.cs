@@ -28,13 +28,7 @@ public class FacilityTests : GameTest
         Messenger.Broadcast(LoadEvents.GameLoadBegin);
         ElevatorFloor top = NewFloor("Top", 10f, true);
         ElevatorFloor bottom = NewFloor("Bottom", 0f, false);
-        var elevator = new GameObject("Elevator").AddComponent<TeleportElevator>();
-        Set(elevator, "_id", WithId(elevator.gameObject));
-        Set(elevator, "currentFloor", top);
-        Set(elevator, "elevatorArrivingSound", new SoundEventData());
-        elevator.floors = new List<ElevatorFloor> { top, bottom };
-        elevator.teleportLayers = 1 << LayerMask.NameToLayer("Default");
-        elevator.OnStreamableEnable(null);
+        TeleportElevator elevator = NewElevator(top, bottom);
         var crate = new GameObject("Crate").AddComponent<BoxCollider>();
         crate.transform.position = new Vector3(0.5f, 10f, 0f);
         var arrivals = new List<ElevatorFloor>();
@@ -61,13 +55,7 @@ public class FacilityTests : GameTest
         ElevatorFloor top = NewFloor("Top", 10f, true);
         ElevatorFloor bottom = NewFloor("Bottom", 0f, false);
         Set(bottom, "_angleFromAbove", RotateAngle.deg90);
-        var elevator = new GameObject("Elevator").AddComponent<TeleportElevator>();
-        Set(elevator, "_id", WithId(elevator.gameObject));
-        Set(elevator, "currentFloor", top);
-        Set(elevator, "elevatorArrivingSound", new SoundEventData());
-        elevator.floors = new List<ElevatorFloor> { top, bottom };
-        elevator.teleportLayers = 1 << LayerMask.NameToLayer("Default");
-        elevator.OnStreamableEnable(null);
+        TeleportElevator elevator = NewElevator(top, bottom);
         var crate = new GameObject("Crate").AddComponent<BoxCollider>();
         crate.transform.position = new Vector3(0.5f, 10f, 0f);
         var sequence = new List<string>();
@@ -525,6 +513,21 @@ public class FacilityTests : GameTest
         player.transform.position = new Vector3(0f, 0f, 10f);
         player.AddComponent<CharacterController>();
         return player;
+    }
+
+    /// <summary>
+    /// An elevator standing at the top of its two floors, streamed in.
+    /// </summary>
+    private static TeleportElevator NewElevator(ElevatorFloor top, ElevatorFloor bottom)
+    {
+        var elevator = new GameObject("Elevator").AddComponent<TeleportElevator>();
+        Set(elevator, "_id", WithId(elevator.gameObject));
+        Set(elevator, "currentFloor", top);
+        Set(elevator, "elevatorArrivingSound", new SoundEventData());
+        elevator.floors = new List<ElevatorFloor> { top, bottom };
+        elevator.teleportLayers = 1 << LayerMask.NameToLayer("Default");
+        elevator.OnStreamableEnable(null);
+        return elevator;
     }
 
     /// <summary>
