@@ -131,18 +131,7 @@ public class PlayerTests : GameTest
     public void AHazardDamagesThePlayerWhileInsideAndBrieflyAfterLeaving()
     {
         Player player = NewPlayer();
-        var hazardObject = new GameObject("Gas");
-        hazardObject.SetActive(false);
-        hazardObject.transform.position = new Vector3(10f, 1f, 0f);
-        hazardObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
-        hazardObject.AddComponent<InstanceEventTrigger>().triggerLayers = LayerMask.GetMask("Player");
-        var hazard = hazardObject.AddComponent<DamageWhileInTrigger>();
-        Set(hazard, "_minDamage", 5f);
-        Set(hazard, "_maxDamage", 5f);
-        Set(hazard, "_minDamageInterval", 0.1f);
-        Set(hazard, "_maxDamageInterval", 0.1f);
-        Set(hazard, "_persistsAfterLeaving", 0.3f);
-        hazardObject.SetActive(true);
+        NewGasHazard();
         UnityPlayer.Step(5);
         Assert.Equal(100f, player.health);
 
@@ -163,25 +152,43 @@ public class PlayerTests : GameTest
     public void AHazardWhoseTriggerWasAskedForThePlayerStillDamagesThemWhileInside()
     {
         Player player = NewPlayer();
-        var hazardObject = new GameObject("Gas");
-        hazardObject.SetActive(false);
-        hazardObject.transform.position = new Vector3(10f, 1f, 0f);
-        hazardObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
-        var trigger = hazardObject.AddComponent<InstanceEventTrigger>();
-        trigger.triggerLayers = LayerMask.GetMask("Player");
-        var hazard = hazardObject.AddComponent<DamageWhileInTrigger>();
-        Set(hazard, "_minDamage", 5f);
-        Set(hazard, "_maxDamage", 5f);
-        Set(hazard, "_minDamageInterval", 0.1f);
-        Set(hazard, "_maxDamageInterval", 0.1f);
-        Set(hazard, "_persistsAfterLeaving", 0.3f);
-        hazardObject.SetActive(true);
+        InstanceEventTrigger trigger = NewGasHazard();
         UnityPlayer.Step(5);
         Assert.False(trigger.PlayerInCollider()); // as an area sound sharing the trigger asks
 
         player.transform.position = new Vector3(10f, 1f, 0f);
         UnityPlayer.Step(50);
         Assert.InRange(player.health, 45f, 60f); // hit every 0.1 s for the whole second
+    }
+
+    /// <summary>
+    /// An inactive object at (10, 1, 0) whose box of the given size notices the player.
+    /// </summary>
+    private static InstanceEventTrigger NewPlayerTrigger(string name, float size)
+    {
+        var triggerObject = new GameObject(name);
+        triggerObject.SetActive(false);
+        triggerObject.transform.position = new Vector3(10f, 1f, 0f);
+        triggerObject.AddComponent<BoxCollider>().size = new Vector3(size, size, size);
+        var trigger = triggerObject.AddComponent<InstanceEventTrigger>();
+        trigger.triggerLayers = LayerMask.GetMask("Player");
+        return trigger;
+    }
+
+    /// <summary>
+    /// A 4 m gas cloud, active, that deals 5 every 0.1 s while the player is inside and for 0.3 s after.
+    /// </summary>
+    private static InstanceEventTrigger NewGasHazard()
+    {
+        InstanceEventTrigger trigger = NewPlayerTrigger("Gas", 4f);
+        var hazard = trigger.gameObject.AddComponent<DamageWhileInTrigger>();
+        Set(hazard, "_minDamage", 5f);
+        Set(hazard, "_maxDamage", 5f);
+        Set(hazard, "_minDamageInterval", 0.1f);
+        Set(hazard, "_maxDamageInterval", 0.1f);
+        Set(hazard, "_persistsAfterLeaving", 0.3f);
+        trigger.gameObject.SetActive(true);
+        return trigger;
     }
 
     [Fact]
@@ -321,12 +328,8 @@ public class PlayerTests : GameTest
     public void SCP106sStainSlowsThePlayerInsideItUntilItDecaysAway()
     {
         Player player = NewPlayer();
-        var stainObject = new GameObject("SCP106Decal");
-        stainObject.SetActive(false);
-        stainObject.transform.position = new Vector3(10f, 1f, 0f);
-        stainObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
-        var notifier = stainObject.AddComponent<InstanceEventTrigger>();
-        notifier.triggerLayers = LayerMask.GetMask("Player");
+        InstanceEventTrigger notifier = NewPlayerTrigger("SCP106Decal", 2f);
+        GameObject stainObject = notifier.gameObject;
         var stain = Set(stainObject.AddComponent<SCP106Decal>(), "playerNotifier", notifier);
         Set(stain, "_growTimeSeconds", 0.3f);
         Set(stain, "_decayTimeMinutes", 0.01f); // 0.6 s
