@@ -212,10 +212,19 @@ public class GameSaver : MonoBehaviour
         {
             Debug.LogException(e);
             Debug.LogError("Trying to delete old save file to resolve issues with saving");
-            // Second attempt is not guarded; a second failure ends the coroutine with isSaving
-            // left true.
             ES3.DeleteFile(filePath);
-            cachedFile.Sync(filePath);
+            try
+            {
+                cachedFile.Sync(filePath);
+            }
+            catch (Exception retryException)
+            {
+                // A second failure gives up this save, so later saves are not refused.
+                Debug.LogException(retryException);
+                isSaving = false;
+                Messenger.Broadcast(SaveEvents.GameSaveEnd);
+                yield break;
+            }
         }
 
         yield return Timing.WaitForOneFrame;

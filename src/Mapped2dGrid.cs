@@ -228,9 +228,9 @@ public class Mapped2dGrid<T>: IEnumerable where T:class {
 			}
 		}
 
-		// Result is a span, not a corner position. For x at 2 and 5 it gives 3. A span of 0
-		// becomes 1 so a single row or column still counts as one wide.
-		var toReturn = new VectorXZ(maxX - minX, minZ - maxZ);
+		// Result is a width in cells, not a corner position. For x at 2 and 5 it gives 4, and a
+		// single row or column counts as one wide.
+		var toReturn = new VectorXZ(maxX - minX + 1, minZ - maxZ + 1);
 
 		if(toReturn.x == 0){
 			toReturn.x = 1;

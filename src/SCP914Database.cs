@@ -71,10 +71,8 @@ public class SCP914Database : ScriptableObject
 
         List<CycledRecipe> matchingCycles = new List<CycledRecipe>();
         // Cycled recipes apply only when the input is exactly one item and no objects.
-        if (items.Count == 1 && gameObjects.Count == 0)
+        if (items.Count == 1 && gameObjects.Count == 0 && ingredients.Count == 1)
         {
-            // Assumes the single item resolved to an ingredient; if it did not, the ingredient
-            // list is empty here.
             var ingredient = ingredients[0];
             matchingCycles = GetMatchingCycles(refinementLevel, ingredient);
         }

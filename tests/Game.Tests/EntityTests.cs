@@ -419,9 +419,12 @@ public class EntityTests : GameTest
             new GALRANIA.Entities.Followers.FollowerData { followerName = "SCP-131-B" });
         var second = Set(new GameObject("SCP-131-C").AddComponent<GALRANIA.Entities.Followers.PlayerFollower>(), "_followerData",
             new GALRANIA.Entities.Followers.FollowerData { followerName = "SCP-131-C" });
+        int started = 0;
+        second.onStartFollowing += () => started++;
         first.StartFollowing();
-        second.StartFollowing();
+        second.StartFollowing(false); // as SCP-131 loaded in follower mode: no hint, but its start
         UnityPlayer.Step(2);
+        Assert.Equal(1, started);
         Rewired.ReInput.players.GetPlayer(0).SetButton("Dismiss Follower", true);
         Assert.True(UnityPlayer.StepUntil(() => player.playerFollowers.currentFollowers.Count == 1, 70));
         Rewired.ReInput.players.GetPlayer(0).SetButton("Dismiss Follower", false);

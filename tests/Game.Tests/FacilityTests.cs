@@ -165,6 +165,8 @@ public class FacilityTests : GameTest
         Assert.Equal("Medium scrap", Refine(SCP914RefinementLevel.Fine, "coin", "gem"));
         Assert.Equal("Large scrap", Refine(SCP914RefinementLevel.Fine, "coin", "coin", "coin", "coin"));
         Assert.Equal("Coin", Refine(SCP914RefinementLevel.VeryFine, "gem")); // no recipe, but the cycle
+        var rock = Set(ScriptableObject.CreateInstance<ConsumableItem>(), "baseID", "rock"); // no ingredient
+        Assert.Equal("Small scrap", database.TryRefineObjects(new List<Item> { rock }, new List<GameObject>(), SCP914RefinementLevel.VeryFine, new System.Random(1))[0].name);
     }
 
     [Fact]

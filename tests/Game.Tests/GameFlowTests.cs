@@ -101,6 +101,12 @@ public class GameFlowTests : GameTest
         Messenger.AddListener(SaveEvents.GameSaveBegin, () => saveEvents.Add("begin"));
         Messenger.AddListener(SaveEvents.GameSaveEnd, () => saveEvents.Add("end"));
 
+        // A quicksave file that cannot be written fails this save but not the next one.
+        Directory.CreateDirectory(GameSaver.FULL_QUICKSAVE_FILENAME);
+        Press("QuickSave");
+        Assert.True(UnityPlayer.StepUntil(() => !GameServices.gameSaver.isSaving, 200));
+        Directory.Delete(GameSaver.FULL_QUICKSAVE_FILENAME);
+        saveEvents.Clear();
         Press("QuickSave");
         Assert.True(UnityPlayer.StepUntil(() => saveEvents.Count == 2, 200));
 

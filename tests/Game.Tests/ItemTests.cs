@@ -254,7 +254,8 @@ public class ItemTests : ItemsInPlayTest
         Set(scp1079, "bubbleBloodPrinterPrefab", printer);
         Set(scp1079, "lightBubbleData", new SCP1079LevelData { bleedDuration = 2f, effectDuration = 20f });
         Set(scp1079, "mediumBubbleData", new SCP1079LevelData { bleedDuration = 4f, effectDuration = 30f });
-        foreach (string sound in new[] { "_buildupFirstUse", "_buildupLowEffect", "_buildupHighEffect" })
+        Set(Set(scp1079, "heavyBubbleData", new SCP1079LevelData { effectDuration = 40f }), "powerfulEffectChance", 1f);
+        foreach (string sound in new[] { "_buildupFirstUse", "_buildupLowEffect", "_buildupHighEffect", "_buildupLoopIntro", "_healLoop", "_foamingSoundLoop" })
         {
             Set(scp1079, sound, Set(new SoundEventData(), "eventPath", "event:/scp1079/" + sound));
         }
@@ -289,6 +290,15 @@ public class ItemTests : ItemsInPlayTest
         UnityPlayer.Step(900);
         Assert.Equal(SCP1079Level.Low, Get(effect, "currentLevel"));
         UnityPlayer.Step(100);
+        Assert.Equal(SCP1079Level.None, Get(effect, "currentLevel"));
+
+        // A third dose at Medium that turns out Omega heals, and Omega too is gone 40 s later.
+        Dose();
+        Dose();
+        player.Heal(100f);
+        Dose();
+        Assert.Equal(SCP1079Level.Omega, Get(effect, "currentLevel"));
+        UnityPlayer.Step(2050);
         Assert.Equal(SCP1079Level.None, Get(effect, "currentLevel"));
     }
 

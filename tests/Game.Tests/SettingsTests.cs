@@ -17,6 +17,7 @@ public class SettingsTests : GameTest
     /// <summary>The engine object as the scene holds it: Engine.Awake has found its SettingsLoader and input before they wake.</summary>
     private static SettingsLoader StartEngineSettings()
     {
+        QualitySettings.names = new[] { "Very Low", "Low", "Medium", "Moderate (2GB+ video memory)", "Very High", "Ultra" };
         var engine = new GameObject("Engine");
         engine.SetActive(false);
         Engine.playerInput = engine.AddComponent<InputController>();
@@ -61,6 +62,7 @@ public class SettingsTests : GameTest
         Assert.Equal(4.5f, Engine.playerInput.mouseLook.mouseSensitivity.x);
         Assert.Equal(90, loader.videoSettings.fov);
         Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.Contains("qualityLevelIndex = 2", File.ReadAllText(IniPath)); // not raised to the default preset
         Assert.Equal(1, QualitySettings.masterTextureLimit);
     }
 

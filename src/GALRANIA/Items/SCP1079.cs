@@ -81,7 +81,7 @@ namespace GALRANIA.Items
 
         protected override void OnUpdate()
         {
-            // The timer is only restarted by the level setters and StopAndReset, so this fires
+            // The timer is only restarted by the level setters and the Omega stage, so this fires
             // once for each elapsed duration.
             if (reduceEffectsTimer.Done())
             {
@@ -217,6 +217,8 @@ namespace GALRANIA.Items
                 yield return Timing.WaitForSeconds(0.25f);
             }
 
+            reduceEffectsTimer.UpdateDuration(heavyBubbleData.effectDuration);
+            reduceEffectsTimer.Start(true);
             TweenEffectOff();
             yield return Timing.WaitForOneFrame;
             _healLoop.Stop();

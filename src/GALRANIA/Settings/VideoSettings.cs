@@ -42,7 +42,10 @@ namespace GALRANIA.Settings {
             }
         }
 
-        public bool initialQLSet => _initialQLSet;
+        public bool initialQLSet {
+            get => _initialQLSet;
+            set => _initialQLSet = value;
+        }
 
         /// <summary>
         /// Setting this applies the quality level at once; SetDefaultQualityLevel writes the field

@@ -52,9 +52,8 @@ namespace GALRANIA.Entities.Followers {
             if (displayMessage) {
                 HintMessageData message = new HintMessageData("playerFollowerStartHint", "Player Follower Start Hint", $"{_followerData.followerName} has started following you. Hold G to dismiss", _followerData.followerIcon);
                 GameServices.ui.hud.hintDisplay.DisplayMessage(message);
-                // onStartFollowing only fires when a message is displayed.
-                onStartFollowing?.Invoke();
             }
+            onStartFollowing?.Invoke();
         }
 
         public void StopFollowing() {
